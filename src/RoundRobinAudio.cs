@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class RoundRobinAudio
+{
+	public string name;
+	public AudioClip[] audioClips;
+}
