@@ -400,8 +400,8 @@ public class ArcherEnemyPattern1 : IEnemyState
             }
 
             //CUTSCENE SPEECH - BATTLE DIALOGUE
-            if (enemyCurHp <= 65f && !cutsceneSpeech1 && enemyBase.grounded && GameDataManager.instance.currentGameMode == GameDataManager.GAME_MODE.StoryMode
-                && !Dialoguer.GetGlobalBoolean(37) && GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Knight && !enemyBase.playerAlly)
+            if (enemyCurHp <= 65f && !cutsceneSpeech1 && enemyBase.grounded && GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.STORY
+                && !Dialoguer.GetGlobalBoolean(37) && GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Paladin && !enemyBase.playerAlly)
             {
                 cutsceneSpeech1 = true;
 
@@ -416,8 +416,8 @@ public class ArcherEnemyPattern1 : IEnemyState
                 waitingTimer = waitingDuration;
             }
 
-            if (enemyCurHp <= 35f && !cutsceneSpeech2 && enemyBase.grounded && GameDataManager.instance.currentGameMode == GameDataManager.GAME_MODE.StoryMode
-                && !Dialoguer.GetGlobalBoolean(38) && GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Knight && !enemyBase.playerAlly)
+            if (enemyCurHp <= 35f && !cutsceneSpeech2 && enemyBase.grounded && GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.STORY
+                && !Dialoguer.GetGlobalBoolean(38) && GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Paladin && !enemyBase.playerAlly)
             {
                 cutsceneSpeech2 = true;
 
@@ -465,7 +465,7 @@ public class ArcherEnemyPattern1 : IEnemyState
                     canJumpBack = true;
                     // The refresh delay after arming depends on difficulty. Any other difficulty
                     // value leaves it at 0.
-                    if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Default)
+                    if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Novice)
                         jumpBackRefreshTimer = 1f;
                     else if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Heroic)
                         jumpBackRefreshTimer = 0.75f;

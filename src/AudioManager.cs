@@ -3,6 +3,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Audio;
 
 public class AudioManager : MonoBehaviour {
+
+    public enum OTHERS { Interact1 = 8 }
     public static AudioManager instance {
         get;
         private set;

@@ -564,7 +564,7 @@ public class BattleUIHandler : MonoBehaviour
         // Nightmare 0%. Example: 50/200 HP on Normal gives 50 + 80 = 130, which is 0.65.
         switch (GameDataManager.instance.currentDifficulty)
         {
-            case GameDataManager.DIFFICULTY.Normal:
+            case GameDataManager.DIFFICULTY.Novice:
                 healAmount = 0.4f;
                 break;
             case GameDataManager.DIFFICULTY.Heroic:
@@ -633,7 +633,7 @@ public class BattleUIHandler : MonoBehaviour
         playerControl.isChangingPhase = false;
 
         // check if boss will scold player during phase transition
-        if (GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.NORMAL_MODE)
+        if (GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.STORY)
         {
             if (GameDataManager.instance.currentBoss == GameDataManager.BOSSES.DarkestEcho)
             {

@@ -34,7 +34,7 @@ public class CharacterFader : MonoBehaviour
 	public void FadeInSprites()
 	{
 		// Extra sound only for the Reaper boss in normal mode.
-		if (GameDataManager.instance.currentBoss == GameDataManager.BOSSES.Reaper && GameDataManager.instance.currentGameMode == GameDataManager.GAME_MODE.NORMAL) 
+		if (GameDataManager.instance.currentBoss == GameDataManager.BOSSES.Reaper && GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.NORMAL) 
 		{
 			AudioManager.instance.PlayRoundRobinSFX (19);
 		}

@@ -2143,7 +2143,7 @@ public class DialogueManager : MonoBehaviour
         }
         // A story run meeting these flag, boss and character conditions uses the 1-second fade.
         // Every other case waits 2 seconds on the long fade.
-        if (GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.Story && Dialoguer.GetGlobalBoolean(196) == true && GameDataManager.instance.currentBoss != GameDataManager.BOSSES.Wolf
+        if (GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.STORY && Dialoguer.GetGlobalBoolean(196) == true && GameDataManager.instance.currentBoss != GameDataManager.BOSSES.Wolf
             && GameDataManager.instance.currentBoss != GameDataManager.BOSSES.Creator && GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Assassin)
         {
             FadeController.instance.ShortFadeIn();
@@ -2187,7 +2187,7 @@ public class DialogueManager : MonoBehaviour
             AudioManager.instance.musicSource.pitch = 1;
         }
         string nextLevel = "Tutorial";
-        if (GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Knight)
+        if (GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Paladin)
         {
             nextLevel = "Tutorial";
         }else if(GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Archer)

@@ -269,7 +269,7 @@ public class EnemyAttackCollider : MonoBehaviour
             {
                 // The cast truncates toward zero. For example, base 15 × 1.5 = 22.5 becomes 22.
                 int damage = (int)(enemyBase.GetDamage() * damageMultiplier);
-                if (GameDataManager.instance.currentCharacter == GameDataManager.CHARACTER_TYPE.JACK)
+                if (GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Paladin)
                 {
                         if (player.shieldDashing || player.myAnimator.GetCurrentAnimatorStateInfo(0).IsTag("Crouching"))
                     {

@@ -1439,7 +1439,7 @@ public class EnemyBase : MonoBehaviour
 
         if (isOnHold)
         {
-            if (GameDataManager.instance.currentGameMode == GameDataManager.GAME_MODES.Arcade)
+            if (GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.ARCADE)
             {
                 return;
             }

@@ -1254,7 +1254,7 @@ public class EnemyProjectile : MonoBehaviour
 				damageTextObject.gameObject.SetActive(true);
 			}
 
-			ebase.DealDamage(damageToTake, (int)enemyBase.GetDirection().x);
+			ebase.DealDamage(damageToTake, (int)enemyBase.GetDirection().x, false, false);
 			ApplySpecialEffects();
 
 			if (isArrow)

@@ -300,7 +300,7 @@ public class FallingDebris : MonoBehaviour
 			float dmg = enemyBase.GetDamage ()*damageMultiplier;
 			int damage = (int)dmg;
 
-			if (GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Ada) 
+			if (GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Paladin) 
 			{
 				if (player.shieldDashing || player.myAnimator.GetCurrentAnimatorStateInfo (0).IsTag ("Crouching")) {
 					// Blocking halves the damage after the cast to int: 7 becomes 3.

@@ -17,7 +17,7 @@ public class GameDataManager : MonoBehaviour
     public int currentSaveSlot;
     public bool isCurrentSaveEmpty;
     public bool hasSelectedDifficulty;
-    public enum GAMEMODES { STORY, FREE, BOSSRUSH, ARCADE }
+    public enum GAMEMODES { STORY, FREE, BOSSRUSH, ARCADE, NORMAL, Arena }
 
     [Space(10)]
     [Header("Serialized")]
@@ -28,7 +28,7 @@ public class GameDataManager : MonoBehaviour
     public CharacterData[] charactersData;
 
     public BOSSES currentBoss = BOSSES.Wolf;
-    public enum BOSSES { SlimeKing, Minotaur, Reaper, Golem, SandWorm, Goblin, Mushroom, Samurai, Angel, Overlord, Wolf, ArcherEnemy, PaladinEnemy, MageEnemy, AssassinEnemy, DarkestEcho, MerchantEnemy, Creator }
+    public enum BOSSES { SlimeKing, Minotaur, Reaper, Golem, SandWorm, Goblin, Mushroom, Samurai, Angel, Overlord, Wolf, ArcherEnemy, PaladinEnemy, MageEnemy, AssassinEnemy, DarkestEcho, MerchantEnemy, Creator, Toil }
 
     public DIFFICULTY currentDifficulty = DIFFICULTY.Heroic;
     public enum DIFFICULTY { Novice, Heroic, Nightmare }
@@ -687,7 +687,6 @@ public class GameDataManager : MonoBehaviour
 
     void LoadAchievements(bool[] loadedAchievements)
     {
-        loadedAchievements = new bool[20];
         loadedAchievements.CopyTo(achievementsUnlocked, 0);
     }
 

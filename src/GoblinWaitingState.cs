@@ -19,7 +19,7 @@ public class GoblinWaitingState : IEnemyState
 
         // Only non-arena modes play the intro animation and audio; introDone is true in both
         // branches, so the battle can start at once either way.
-        if(GameDataManager.instance.currentGameMode != GameDataManager.GAME_MODE.Arena)
+        if(GameDataManager.instance.currentGameMode != GameDataManager.GAMEMODES.Arena)
         {
             introDone = true;
             enemyBase.MyAnim.SetBool("IsIntro", true);

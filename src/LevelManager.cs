@@ -83,7 +83,7 @@ public class LevelManager : MonoBehaviour
 
         // Story mode forces this stage into story behaviour whatever the inspector fields say,
         // including playing the opening dialogue.
-        if (GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.Story)
+        if (GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.STORY)
         {
             InputControlManager.instance.isInBattle = false;
             battleManager.isBattleLevel = false;
@@ -141,7 +141,7 @@ public class LevelManager : MonoBehaviour
             // Mixes enemyStart x and z with playerStart y.
             battleManager.enemyBase.transform.position = new Vector3(battleManager.enemyStart.position.x, battleManager.playerStart.position.y, battleManager.enemyStart.position.z);
         }
-        else if (GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.Story &&
+        else if (GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.STORY &&
             Dialoguer.GetGlobalBoolean(196) && GameDataManager.instance.currentBoss != GameDataManager.BOSSES.Wolf
             && GameDataManager.instance.currentBoss != GameDataManager.BOSSES.Creator
             && GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Assassin)
@@ -176,7 +176,7 @@ public class LevelManager : MonoBehaviour
 
         if (isStoryLevel)
         {
-            if (GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.Story &&
+            if (GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.STORY &&
             Dialoguer.GetGlobalBoolean(196) && GameDataManager.instance.currentBoss != GameDataManager.BOSSES.Wolf
             && GameDataManager.instance.currentBoss != GameDataManager.BOSSES.Creator
             && GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Assassin)
@@ -209,7 +209,7 @@ public class LevelManager : MonoBehaviour
         cameraController.startBattle = true;
 
 
-        if (isStoryLevel && GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.Story &&
+        if (isStoryLevel && GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.STORY &&
             Dialoguer.GetGlobalBoolean(196) && GameDataManager.instance.currentBoss != GameDataManager.BOSSES.Wolf
             && GameDataManager.instance.currentBoss != GameDataManager.BOSSES.Creator
             && GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Assassin)
@@ -227,7 +227,7 @@ public class LevelManager : MonoBehaviour
         if (!Dialoguer.GetGlobalBoolean(141) && GameDataManager.instance.currentBoss == GameDataManager.BOSSES.Wolf && GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Assassin)
         {
         }
-        else if (GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.Story &&
+        else if (GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.STORY &&
             Dialoguer.GetGlobalBoolean(196) && GameDataManager.instance.currentBoss != GameDataManager.BOSSES.Wolf
             && GameDataManager.instance.currentBoss != GameDataManager.BOSSES.Creator
             && GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Assassin)
@@ -245,7 +245,7 @@ public class LevelManager : MonoBehaviour
 
             // The end-of-dialogue handler is attached only in a hub or the Assassin branch,
             // because only those need the hero released afterwards.
-            if (isHub || GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.Story &&
+            if (isHub || GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.STORY &&
                 Dialoguer.GetGlobalBoolean(196) && GameDataManager.instance.currentBoss != GameDataManager.BOSSES.Wolf
                 && GameDataManager.instance.currentBoss != GameDataManager.BOSSES.Creator
                 && GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Assassin)

@@ -923,7 +923,7 @@ public class OverlordPattern1 : IEnemyState
 
         }
         // Only Normal gets a fourth distinct gap, making the pillars easier to dodge there.
-        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Normal)
+        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Novice)
         {
             for (; spacingRandomizerSlot4 == spacingRandomizerSlot1 || spacingRandomizerSlot4 == spacingRandomizerSlot2 || spacingRandomizerSlot4 == spacingRandomizerSlot3; spacingRandomizerSlot4 = UnityEngine.Random.Range(0, 9))
             {
@@ -935,7 +935,7 @@ public class OverlordPattern1 : IEnemyState
         // the spacing is kept.
         for (int i = 0; i < 10; i++)
         {
-            if (i == spacingRandomizerSlot1 || i == spacingRandomizerSlot2 || i == spacingRandomizerSlot3 || (i == spacingRandomizerSlot4 && GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Normal))
+            if (i == spacingRandomizerSlot1 || i == spacingRandomizerSlot2 || i == spacingRandomizerSlot3 || (i == spacingRandomizerSlot4 && GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Novice))
             {
                 //do nothing, leave an empty space
                 startingPosition += 4;

@@ -858,13 +858,13 @@ public class OverlordPattern2 : IEnemyState
         for (; nullSpawn3 == nullSpawn1 || nullSpawn3 == nullSpawn2; nullSpawn3 = Random.Range(0, 9)) { }
         // Only Normal difficulty gets a fourth safe gap. On other difficulties nullSpawn4 is drawn
         // but ignored in the slot test.
-        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Normal)
+        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Novice)
         {
             for (; nullSpawn4 == nullSpawn1 || nullSpawn4 == nullSpawn2 || nullSpawn4 == nullSpawn3; nullSpawn4 = Random.Range(0, 9)) { }
         }
         for (int i = 0; i < 10; i++)
         {
-            if (i == nullSpawn1 || i == nullSpawn2 || i == nullSpawn3 || (i == nullSpawn4 && GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Normal))
+            if (i == nullSpawn1 || i == nullSpawn2 || i == nullSpawn3 || (i == nullSpawn4 && GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Novice))
             {
                 startX += 4;
             }

@@ -914,7 +914,7 @@ public class OverlordPattern4 : IEnemyState
             thirdIndex = UnityEngine.Random.Range(0, 9);
         }
 
-        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Easy)
+        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Novice)
         {
             while (fourthIndex == firstIndex || fourthIndex == secondIndex || fourthIndex == thirdIndex)
             {
@@ -924,7 +924,7 @@ public class OverlordPattern4 : IEnemyState
         
         for (int i = 0; i < 10; i++)
         {
-            if (i == firstIndex || i == secondIndex || i == thirdIndex || (i == fourthIndex && GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Easy))
+            if (i == firstIndex || i == secondIndex || i == thirdIndex || (i == fourthIndex && GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Novice))
             {
                 spawnX = spawnX + 4;
             }

@@ -291,7 +291,7 @@ public class PaladinEnemyPattern1 : IEnemyState
             // Story mode only; the global dialogue flags skip the speech if it has already been
             // seen. The speech also waits until the boss is grounded, so a hit taken in the air
             // can delay it.
-            if (calculation <= 65f && !cutsceneSpeech1 && enemyBase.grounded && GameDataManager.instance.currentGameMode == GameDataManager.GAME_MODE.Story && !Dialoguer.GetGlobalBoolean(89) && !enemyBase.playerAlly)
+            if (calculation <= 65f && !cutsceneSpeech1 && enemyBase.grounded && GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.STORY && !Dialoguer.GetGlobalBoolean(89) && !enemyBase.playerAlly)
             {
                 // Texts
                 cutsceneSpeech1 = true;
@@ -310,7 +310,7 @@ public class PaladinEnemyPattern1 : IEnemyState
             }
             // If one hit drops health below 35% directly, both speeches can start in the same
             // frame.
-            if (calculation <= 35f && !cutsceneSpeech2 && enemyBase.grounded && GameDataManager.instance.currentGameMode == GameDataManager.GAME_MODE.Story && !Dialoguer.GetGlobalBoolean(90) && !enemyBase.playerAlly)
+            if (calculation <= 35f && !cutsceneSpeech2 && enemyBase.grounded && GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.STORY && !Dialoguer.GetGlobalBoolean(90) && !enemyBase.playerAlly)
             {
                 // Texts
                 cutsceneSpeech2 = true;

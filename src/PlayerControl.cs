@@ -222,8 +222,11 @@ public class PlayerControl : MonoBehaviour
         Paladin,
         Archer,
         Mage,
-        Assassin
+        Assassin,
+        Samurai
     }
+
+    public enum PLAYER_AUDIO_TYPE { BLOCKED = 15 }
 
     [HideInInspector]
     public enum MAGE_ELEMENTS

@@ -414,7 +414,7 @@ public class ReaperPattern1 : IEnemyState
     }
 
     /// <summary>
-    /// Only hits during a ground cast count. The second hit flinches the boss only for the Stealth
+    /// Only hits during a ground cast count. The second hit flinches the boss only for the Assassin
     /// class; the third always makes it fall and stops the rain.
     /// </summary>
     private void Damaged()
@@ -424,7 +424,7 @@ public class ReaperPattern1 : IEnemyState
             damageCounter += 1;
             if (damageCounter == requiredHitsToFlinch)
             {
-                if (enemyBase.TargetController.currentClass == GameDataManager.CLASSES.Stealth)
+                if (enemyBase.TargetController.currentClass == PlayerControl.CHARACTERCLASS.Assassin)
                 {
                     enemyBase.MyAnim.SetBool("Flinch", true);
                     if (enemyBase.enemyData.makeRainSpawner)
@@ -594,7 +594,7 @@ public class ReaperPattern1 : IEnemyState
     /// </summary>
     private void PushOnScytheAttack()
     {
-        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Normal)
+        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Novice)
         {
             enemyBase.PushForward(1000);
         }

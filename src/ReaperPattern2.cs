@@ -422,9 +422,9 @@ public class ReaperPattern2 : IEnemyState
             damageCounter++;
 
             // The second hit during a ground cast makes the boss flinch only when the player is a
-            // Warrior. The third hit makes it fall no matter the class, because damageCounter
+            // Paladin. The third hit makes it fall no matter the class, because damageCounter
             // keeps counting.
-            if (damageCounter == requiredHitsToFlinch && enemyBase.TargetController.currentClass == TargetController.CLASSES.Warrior)
+            if (damageCounter == requiredHitsToFlinch && enemyBase.TargetController.currentClass == PlayerControl.CHARACTERCLASS.Paladin)
             {
                 enemyBase.MyAnim.SetBool("Flinch", true);
                 if (enemyBase.enemyData.makeRainSpawner)
@@ -618,7 +618,7 @@ public class ReaperPattern2 : IEnemyState
 
     private void PushOnScytheAttack()
     {
-        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Normal)
+        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Novice)
         {
             enemyBase.PushForward(1000);
         }

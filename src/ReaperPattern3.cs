@@ -389,7 +389,7 @@ public class ReaperPattern3 : IEnemyState
 
             // A flinch on the second hit applies only to the Samurai class. It also delays the
             // rain.
-            if (damageCounter == requiredHitsToFlinch && enemyBase.TargetController.currentClass == PlayerController.PlayerClass.Samurai)
+            if (damageCounter == requiredHitsToFlinch && enemyBase.TargetController.currentClass == PlayerControl.CHARACTERCLASS.Samurai)
             {
                 enemyBase.MyAnim.SetBool("Flinch", true);
 
@@ -558,7 +558,7 @@ public class ReaperPattern3 : IEnemyState
     /// </summary>
     private void PushOnScytheAttack()
     {
-        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Normal)
+        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Novice)
             enemyBase.PushForward(1000f);
         else if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Heroic)
             enemyBase.PushForward(1200f);

@@ -633,7 +633,7 @@ public class SamuraiPattern2 : IEnemyState
     void DashOnLightningAttack()
     {
         // On Story difficulty the lightning attack has no forward dash.
-        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Story)
+        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Novice)
             return;
 
         enemyBase.PushForward(2500);

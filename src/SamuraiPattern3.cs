@@ -526,7 +526,7 @@ public class SamuraiPattern3 : IEnemyState {
 
 	void DashOnLightningAttack() {
 		// On Easy the lightning call has no forward dash.
-		if(GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Easy) {
+		if(GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Novice) {
 			return;
 		} else {
 			enemyBase.PushForward(2500f);

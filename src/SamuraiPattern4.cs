@@ -592,7 +592,7 @@ public class SamuraiPattern4 : IEnemyState {
     /// Only the harder difficulties lunge forward during the lightning cast.
     /// </summary>
     void DashOnLightningAttack() {
-        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Normal) {
+        if (GameDataManager.instance.currentDifficulty == GameDataManager.DIFFICULTY.Novice) {
             return;
         }
         enemyBase.PushForward(2500);

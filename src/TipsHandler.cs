@@ -26,7 +26,7 @@ using UnityEngine;
  {
  tipsTimer = tipsCycleTime;
  
- if(GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Hunter)
+ if(GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Paladin)
  {
   foreach (string tip in lionelTips)
   {

@@ -224,7 +224,7 @@ public class VictoryScreenManager : MonoBehaviour
 
                 ArcadeScreenManager.instance.StartArcadeScreen();
 
-                if (GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Knight)
+                if (GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Paladin)
                 {
                     AchievementManager.instance.UnlockAchievement(15);
                 }
@@ -310,7 +310,7 @@ public class VictoryScreenManager : MonoBehaviour
             }
         }
 
-        if (GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Knight)
+        if (GameDataManager.instance.currentCharacter == GameDataManager.CHARACTERS.Paladin)
         {
             if (currentLevelManager.levelIndex == 0)
             {

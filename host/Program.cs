@@ -1,0 +1,82 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The start program: boots the game headless and runs it from commands on standard input.
+/// </summary>
+public static class Program
+{
+    public static void Main()
+    {
+        GameHost.Boot();
+        string line;
+        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+            Command(line.Trim());
+    }
+
+    /// <summary>
+    /// One command: a key name, "hold KEY SECONDS", "wait SECONDS" or "show".
+    /// </summary>
+    public static void Command(string line)
+    {
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
+            return;
+        KeyCode key;
+        switch (words[0])
+        {
+            case "wait":
+                Engine.Run(Seconds(words[1]));
+                break;
+            case "hold":
+                if (!Enum.TryParse(words[1], true, out key))
+                {
+                    Console.WriteLine("Unknown key: " + words[1]);
+                    break;
+                }
+                Input.Hold(key);
+                Engine.Run(Seconds(words[2]));
+                Input.Release(key);
+                Engine.Step();
+                break;
+            case "show":
+                Show();
+                break;
+            default:
+                if (!Enum.TryParse(words[0], true, out key))
+                {
+                    Console.WriteLine("Unknown command: " + words[0]);
+                    break;
+                }
+                Input.Press(key);
+                Engine.Step();
+                Engine.Step();
+                break;
+        }
+    }
+
+    static float Seconds(string word)
+    {
+        return float.Parse(word, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>
+    /// Prints the loaded scenes, the selected UI object and every active text.
+    /// </summary>
+    public static void Show()
+    {
+        for (int i = 0; i < SceneManager.sceneCount; i++)
+            Console.WriteLine("Scene: " + SceneManager.GetSceneAt(i).name + (SceneManager.GetSceneAt(i) == SceneManager.GetActiveScene() ? " (active)" : ""));
+        if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != null)
+            Console.WriteLine("Selected: " + EventSystem.current.currentSelectedGameObject.name);
+        foreach (var text in Object.FindObjectsOfType<TMPro.TextMeshProUGUI>().Where(t => !string.IsNullOrEmpty(t.text)))
+            Console.WriteLine("  " + text.name + ": " + text.text);
+        foreach (var text in Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+            Console.WriteLine("  " + text.name + ": " + text.text);
+    }
+}

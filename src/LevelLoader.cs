@@ -1,0 +1,114 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Every scene change goes through here. A level load replaces all loaded scenes (the hero scene
+/// loaded additively included); the hero scene is added on top of the level that asked for it.
+/// When a level load ends, input handling is released again (the pause menu blocks it with
+/// InputControlManager.isLoadingLevel before changing scene).
+/// </summary>
+public class LevelLoader : MonoBehaviour
+{
+    public static LevelLoader instance { get; private set; }
+
+    /// <summary>
+    /// Name of the hero scene loaded additively, or empty when none is loaded.
+    /// </summary>
+    private string additiveSceneName = string.Empty;
+
+    void Awake()
+    {
+        if (instance == null)
+        {
+            instance = this;
+        }
+        else
+        {
+            Destroy(gameObject);
+        }
+    }
+
+    void OnEnable()
+    {
+        SceneManager.sceneLoaded += OnSceneLoaded;
+    }
+
+    void OnDisable()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
+    /// <summary>
+    /// Loads a scene by name, replacing every loaded scene. For example "MainMenu", "Level Select"
+    /// or "Level_3".
+    /// </summary>
+    public void LoadLevel(string sceneName)
+    {
+        // The hero scene goes with the level it was added to.
+        UnloadAdditiveScene();
+
+        Debug.Log("Loading level: " + sceneName);
+        SceneManager.LoadScene(sceneName, LoadSceneMode.Single);
+    }
+
+    /// <summary>
+    /// Level scenes are named after their index: 3 loads "Level_3".
+    /// </summary>
+    public void LoadLevelFromIndex(int levelIndex)
+    {
+        LoadLevel("Level_" + levelIndex);
+    }
+
+    /// <summary>
+    /// Adds a scene on top of the loaded ones, such as the chosen hero ("Paladin", "Archer", ...).
+    /// Its objects appear once the load ends, a frame later, so callers poll for them.
+    /// </summary>
+    public void LoadSceneAdditive(string sceneName)
+    {
+        Debug.Log("Loading additive scene: " + sceneName);
+        additiveSceneName = sceneName;
+        SceneManager.LoadScene(sceneName, LoadSceneMode.Additive);
+    }
+
+    /// <summary>
+    /// Loads the active scene again (the level, not the additive hero scene), e.g. to retry a
+    /// battle.
+    /// </summary>
+    public void ReloadLevel()
+    {
+        LoadLevel(SceneManager.GetActiveScene().name);
+    }
+
+    void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+    {
+        if (mode != LoadSceneMode.Single)
+        {
+            return;
+        }
+
+        // The hero scene of the previous level is gone with it; the new level adds its own.
+        additiveSceneName = string.Empty;
+
+        // The pause menu sets this before changing scene; the new scene takes input again.
+        if (InputControlManager.instance)
+        {
+            InputControlManager.instance.isLoadingLevel = false;
+        }
+    }
+
+    private void UnloadAdditiveScene()
+    {
+        if (string.IsNullOrEmpty(additiveSceneName))
+        {
+            return;
+        }
+
+        Scene additiveScene = SceneManager.GetSceneByName(additiveSceneName);
+        if (additiveScene.IsValid() && additiveScene.isLoaded)
+        {
+            SceneManager.UnloadSceneAsync(additiveScene);
+        }
+
+        additiveSceneName = string.Empty;
+    }
+}

@@ -1,0 +1,85 @@
+// Stand-in for InControl's InputDevice, a game controller (InControl not available here).
+using System;
+using System.Collections.Generic;
+
+namespace InControl
+{
+    /// <summary>
+    /// A controller. None is plugged in here: a test makes one, attaches it with InputManager.AttachDevice and
+    /// sets its controls with SetControlState. InputDevice.Null ("None") stands for no controller.
+    /// </summary>
+    public class InputDevice
+    {
+        /// <summary>The device used when none is attached: no controls, records vibration only.</summary>
+        public static readonly InputDevice Null = new InputDevice("None");
+
+        private readonly Dictionary<InputControlType, float> controls = new Dictionary<InputControlType, float>();
+
+        public InputDevice(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; private set; }
+
+        internal bool IsNull
+        {
+            get { return ReferenceEquals(this, Null); }
+        }
+
+        /// <summary>The last vibration intensity asked for (0 after StopVibration). Not InControl API.</summary>
+        public float VibrationIntensity { get; private set; }
+
+        public void Vibrate(float intensity)
+        {
+            VibrationIntensity = intensity;
+        }
+
+        public void StopVibration()
+        {
+            VibrationIntensity = 0f;
+        }
+
+        /// <summary>
+        /// Test hook (not InControl API): sets how far a control is pressed (0..1); it stays so until set again.
+        /// Input on an attached device makes it the active one. Ignored on InputDevice.Null.
+        /// </summary>
+        public void SetControlState(InputControlType control, float value)
+        {
+            if (IsNull || control == InputControlType.None)
+            {
+                return;
+            }
+            controls[control] = Math.Clamp(value, 0f, 1f);
+            if (value > 0f)
+            {
+                InputManager.OnInput(this);
+            }
+        }
+
+        /// <summary>Test hook (not InControl API): presses (1) or releases (0) a control.</summary>
+        public void SetControlState(InputControlType control, bool pressed)
+        {
+            SetControlState(control, pressed ? 1f : 0f);
+        }
+
+        /// <summary>How far a control is pressed, 0..1. Not InControl API.</summary>
+        public float GetControlState(InputControlType control)
+        {
+            float value;
+            return controls.TryGetValue(control, out value) ? value : 0f;
+        }
+
+        /// <summary>Releases every control and stops vibrating.</summary>
+        internal void ClearState()
+        {
+            controls.Clear();
+            VibrationIntensity = 0f;
+        }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+}

@@ -1,0 +1,391 @@
+// Stand-in for UnityEngine's Physics2D simulation step (engine not available here).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static partial class Physics2D
+    {
+        /// <summary>Solid colliders closer than this count as touching for collision messages.</summary>
+        const float ContactSkin = 0.01f;
+
+        // Pairs touching at the end of the last step, in the order they were found.
+        static readonly List<Contact> s_Contacts = new List<Contact>();
+        static readonly Dictionary<ColliderPair, Contact> s_ContactIndex = new Dictionary<ColliderPair, Contact>();
+
+        /// <summary>
+        /// One fixed step, called by the Engine after FixedUpdate: moves the bodies, then sends the
+        /// trigger and collision Enter/Stay/Exit messages of the pairs that began, go on or ended.
+        /// </summary>
+        internal static void Simulate(float dt)
+        {
+            s_IgnoredPairs.RemoveWhere(p => p.HasDestroyed());
+
+            List<Entry> entries = Snapshot();
+            Dictionary<Rigidbody2D, List<Entry>> byBody = new Dictionary<Rigidbody2D, List<Entry>>(ReferenceEqualityComparer.Instance);
+            foreach (Entry e in entries)
+            {
+                if (e.moves)
+                {
+                    List<Entry> list;
+                    if (!byBody.TryGetValue(e.body, out list))
+                    {
+                        list = new List<Entry>();
+                        byBody.Add(e.body, list);
+                    }
+                    list.Add(e);
+                }
+            }
+            List<Entry> none = new List<Entry>();
+            foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
+            {
+                if (body == null || !body.simulated || body.bodyType == RigidbodyType2D.Static)
+                {
+                    continue;
+                }
+                List<Entry> own;
+                StepBody(body, dt, byBody.TryGetValue(body, out own) ? own : none, entries);
+            }
+
+            // A body moved inside another body's hierarchy carries that one's colliders along too.
+            foreach (Entry e in entries)
+            {
+                if (e.moves)
+                {
+                    e.Refresh();
+                }
+            }
+
+            List<Contact> contacts = FindContacts(entries);
+            List<Message> messages = new List<Message>();
+            Dictionary<ColliderPair, Contact> index = new Dictionary<ColliderPair, Contact>();
+            foreach (Contact c in contacts)
+            {
+                index[c.key] = c;
+            }
+            foreach (Contact old in s_Contacts)
+            {
+                Contact now;
+                if (!index.TryGetValue(old.key, out now) || now.isTrigger != old.isTrigger)
+                {
+                    Queue(messages, old, "Exit");
+                }
+            }
+            foreach (Contact c in contacts)
+            {
+                Contact old;
+                bool goesOn = s_ContactIndex.TryGetValue(c.key, out old) && old.isTrigger == c.isTrigger;
+                Queue(messages, c, goesOn ? "Stay" : "Enter");
+            }
+            s_Contacts.Clear();
+            s_Contacts.AddRange(contacts);
+            s_ContactIndex.Clear();
+            foreach (KeyValuePair<ColliderPair, Contact> pair in index)
+            {
+                s_ContactIndex.Add(pair.Key, pair.Value);
+            }
+
+            foreach (Message m in messages)
+            {
+                if (m.receiver == null || !m.receiver.activeInHierarchy)
+                {
+                    continue;
+                }
+                m.receiver.SendMessage(m.method, m.argument, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
+        static void StepBody(Rigidbody2D body, float dt, List<Entry> own, List<Entry> entries)
+        {
+            bool dynamic = body.bodyType == RigidbodyType2D.Dynamic;
+            Vector2 v = body.velocity;
+            if (dynamic)
+            {
+                float invMass = 1f / body.mass;
+                float vx = v.x + (s_Gravity.x * body.gravityScale + body.m_PendingForce.x * invMass) * dt;
+                float vy = v.y + (s_Gravity.y * body.gravityScale + body.m_PendingForce.y * invMass) * dt;
+                if (body.drag > 0f)
+                {
+                    float damping = 1f / (1f + dt * body.drag);
+                    vx *= damping;
+                    vy *= damping;
+                }
+                v = new Vector2(vx, vy);
+            }
+            body.m_PendingForce = Vector2.zero;
+            body.m_PreSolveVelocity = v;
+
+            Transform t = body.transform;
+            Vector3 start = t.position;
+            float dx;
+            float dy;
+            if (body.m_HasMovePosition)
+            {
+                body.m_HasMovePosition = false;
+                dx = body.m_MovePosition.x - start.x;
+                dy = body.m_MovePosition.y - start.y;
+            }
+            else
+            {
+                dx = v.x * dt;
+                dy = v.y * dt;
+            }
+
+            if (dynamic)
+            {
+                bool blocked;
+                dx = Sweep(own, entries, body, 0, dx, out blocked);
+                if (blocked)
+                {
+                    v = new Vector2(0f, v.y);
+                }
+                foreach (Entry e in own)
+                {
+                    for (int i = 0; i < e.shapes.Count; i++)
+                    {
+                        e.shapes[i] = e.shapes[i].Offset(dx, 0f);
+                    }
+                }
+                dy = Sweep(own, entries, body, 1, dy, out blocked);
+                if (blocked)
+                {
+                    v = new Vector2(v.x, 0f);
+                }
+                body.velocity = v;
+            }
+
+            if (dx != 0f || dy != 0f)
+            {
+                t.position = new Vector3(start.x + dx, start.y + dy, start.z);
+            }
+            float turn = body.angularVelocity * dt;
+            if (!body.freezeRotation && turn != 0f)
+            {
+                t.rotation = Quaternion.AngleAxis(turn, Vector3.forward) * t.rotation;
+            }
+            foreach (Entry e in own)
+            {
+                e.Refresh();
+            }
+        }
+
+        /// <summary>
+        /// How far the body's solid colliders can go along one axis, up to delta, before touching a solid
+        /// collider of something else. Pairs that already overlap do not block (so they can separate).
+        /// </summary>
+        static float Sweep(List<Entry> own, List<Entry> entries, Rigidbody2D body, int axis, float delta, out bool blocked)
+        {
+            blocked = false;
+            if (delta == 0f)
+            {
+                return 0f;
+            }
+            float sign = delta > 0f ? 1f : -1f;
+            float allowed = Math.Abs(delta);
+            foreach (Entry mine in own)
+            {
+                if (mine.isTrigger)
+                {
+                    continue;
+                }
+                foreach (Entry other in entries)
+                {
+                    if (other.isTrigger || ReferenceEquals(other.body, body))
+                    {
+                        continue;
+                    }
+                    bool checkedIgnore = false;
+                    foreach (Shape2D a in mine.shapes)
+                    {
+                        // The region a sweeps through, to pass over far shapes cheaply.
+                        float minX = a.MinX - (axis == 0 && sign < 0f ? allowed : 0f) - Geometry2D.Epsilon;
+                        float maxX = a.MaxX + (axis == 0 && sign > 0f ? allowed : 0f) + Geometry2D.Epsilon;
+                        float minY = a.MinY - (axis == 1 && sign < 0f ? allowed : 0f) - Geometry2D.Epsilon;
+                        float maxY = a.MaxY + (axis == 1 && sign > 0f ? allowed : 0f) + Geometry2D.Epsilon;
+                        foreach (Shape2D b in other.shapes)
+                        {
+                            if (b.MaxX < minX || b.MinX > maxX || b.MaxY < minY || b.MinY > maxY)
+                            {
+                                continue;
+                            }
+                            if (!checkedIgnore)
+                            {
+                                checkedIgnore = true;
+                                if (Ignored(mine, other))
+                                {
+                                    goto nextOther;
+                                }
+                            }
+                            float gap = Geometry2D.Gap(a, b, axis, sign);
+                            if (gap < -Geometry2D.Epsilon || gap >= allowed)
+                            {
+                                continue;
+                            }
+                            allowed = Math.Max(gap, 0f);
+                            blocked = true;
+                        }
+                    }
+                nextOther:;
+                }
+            }
+            return sign * allowed;
+        }
+
+        /// <summary>
+        /// Overlapping pairs (triggers: at least one non-static body) and touching solid pairs (at least
+        /// one dynamic body), skipping pairs on the same body and ignored pairs.
+        /// </summary>
+        static List<Contact> FindContacts(List<Entry> entries)
+        {
+            List<Contact> contacts = new List<Contact>();
+            for (int i = 0; i < entries.Count; i++)
+            {
+                Entry a = entries[i];
+                for (int j = i + 1; j < entries.Count; j++)
+                {
+                    Entry b = entries[j];
+                    if (!a.moves && !b.moves)
+                    {
+                        continue;
+                    }
+                    if (ReferenceEquals(a.body, b.body))
+                    {
+                        continue;
+                    }
+                    bool trigger = a.isTrigger || b.isTrigger;
+                    if (!trigger && !a.dynamic && !b.dynamic)
+                    {
+                        continue;
+                    }
+                    if (Ignored(a, b))
+                    {
+                        continue;
+                    }
+                    float limit = trigger ? Geometry2D.Epsilon : ContactSkin;
+                    Contact best = null;
+                    foreach (Shape2D sa in a.shapes)
+                    {
+                        foreach (Shape2D sb in b.shapes)
+                        {
+                            if (sa.MinX > sb.MaxX + limit || sb.MinX > sa.MaxX + limit || sa.MinY > sb.MaxY + limit || sb.MinY > sa.MaxY + limit)
+                            {
+                                continue;
+                            }
+                            float nx;
+                            float ny;
+                            float px;
+                            float py;
+                            float d = Geometry2D.Distance(sa, sb, out nx, out ny, out px, out py);
+                            if (d <= limit && (best == null || d < best.separation))
+                            {
+                                if (best == null)
+                                {
+                                    best = new Contact(a, b, trigger);
+                                }
+                                best.separation = d;
+                                best.normal = new Vector2(nx, ny);
+                                best.point = new Vector2(px, py);
+                            }
+                        }
+                    }
+                    if (best != null)
+                    {
+                        contacts.Add(best);
+                    }
+                }
+            }
+            return contacts;
+        }
+
+        /// <summary>
+        /// Queues the message of that phase for both sides: each collider's object gets it, and so does its
+        /// body's object when that is another one. Triggers pass the other collider, collisions a
+        /// Collision2D seen from the receiving side.
+        /// </summary>
+        static void Queue(List<Message> messages, Contact c, string phase)
+        {
+            string method = (c.isTrigger ? "OnTrigger" : "OnCollision") + phase + "2D";
+            bool exit = phase == "Exit";
+            QueueSide(messages, method, c, c.a, c.b, 1f, exit);
+            QueueSide(messages, method, c, c.b, c.a, -1f, exit);
+        }
+
+        static void QueueSide(List<Message> messages, string method, Contact c, Entry self, Entry other, float normalSign, bool exit)
+        {
+            // A destroyed collider's own object gets nothing (the dispatch skips it), its body's object still does.
+            object argument;
+            if (c.isTrigger)
+            {
+                argument = other.collider;
+            }
+            else
+            {
+                Collision2D collision = new Collision2D();
+                collision.m_Collider = other.collider;
+                collision.m_OtherCollider = self.collider;
+                collision.m_Rigidbody = other.body;
+                collision.m_OtherRigidbody = self.body;
+                collision.m_RelativeVelocity = VelocityOf(other.body) - VelocityOf(self.body);
+                if (!exit)
+                {
+                    ContactPoint2D point = new ContactPoint2D();
+                    point.m_Point = c.point;
+                    point.m_Normal = new Vector2(c.normal.x * normalSign + 0f, c.normal.y * normalSign + 0f);
+                    point.m_Separation = c.separation;
+                    point.m_Collider = other.collider;
+                    point.m_OtherCollider = self.collider;
+                    collision.m_Contacts = new ContactPoint2D[] { point };
+                }
+                argument = collision;
+            }
+            messages.Add(new Message(self.gameObject, method, argument));
+            if (self.body != null && !ReferenceEquals(self.body.gameObject, self.gameObject))
+            {
+                messages.Add(new Message(self.body.gameObject, method, argument));
+            }
+        }
+
+        static Vector2 VelocityOf(Rigidbody2D body)
+        {
+            if (body == null || body.bodyType == RigidbodyType2D.Static)
+            {
+                return Vector2.zero;
+            }
+            return body.m_PreSolveVelocity;
+        }
+
+        /// <summary>A touching pair. Normal points from b towards a; point lies on b's surface.</summary>
+        sealed class Contact
+        {
+            public readonly Entry a;
+            public readonly Entry b;
+            public readonly ColliderPair key;
+            public readonly bool isTrigger;
+            public float separation;
+            public Vector2 normal;
+            public Vector2 point;
+
+            public Contact(Entry a, Entry b, bool isTrigger)
+            {
+                this.a = a;
+                this.b = b;
+                this.isTrigger = isTrigger;
+                key = new ColliderPair(a.collider, b.collider);
+            }
+        }
+
+        readonly struct Message
+        {
+            public readonly GameObject receiver;
+            public readonly string method;
+            public readonly object argument;
+
+            public Message(GameObject receiver, string method, object argument)
+            {
+                this.receiver = receiver;
+                this.method = method;
+                this.argument = argument;
+            }
+        }
+    }
+}

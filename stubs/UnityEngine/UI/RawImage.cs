@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.UI's RawImage (engine not available here; nothing is drawn).
+using UnityEngine;
+
+namespace UnityEngine.UI
+{
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture { get; set; }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test runs in an emptied world with its own save folder; derive a test class from this.
+/// </summary>
+public abstract class World : IDisposable
+{
+    protected readonly string dataPath;
+
+    protected World()
+    {
+        dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dataPath);
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+        Engine.Reset();
+    }
+
+    /// <summary>
+    /// Runs frames until the condition holds or the game time runs out; returns whether it held.
+    /// </summary>
+    protected static bool RunUntil(Func<bool> condition, float seconds = 30f)
+    {
+        float end = Time.unscaledTime + seconds;
+        while (!condition())
+        {
+            if (Time.unscaledTime > end)
+                return false;
+            Engine.Step();
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Presses a key for one frame and runs that frame.
+    /// </summary>
+    protected static void Press(KeyCode key)
+    {
+        Input.Press(key);
+        Engine.Step();
+        Engine.Step();
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+        try { Directory.Delete(dataPath, true); } catch (IOException) { }
+    }
+}
