@@ -141,10 +141,7 @@ namespace UnityEngine
                 }
                 foreach (Entry e in own)
                 {
-                    for (int i = 0; i < e.shapes.Count; i++)
-                    {
-                        e.shapes[i] = e.shapes[i].Offset(dx, 0f);
-                    }
+                    e.Offset(dx, 0f);
                 }
                 dy = Sweep(own, entries, body, 1, dy, out blocked);
                 if (blocked)
@@ -188,35 +185,28 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                foreach (Entry other in entries)
+                // The region this collider sweeps through, to pass over far colliders cheaply.
+                float e = Geometry2D.Epsilon;
+                float minX = mine.minX - (axis == 0 && sign < 0f ? allowed : 0f) - e;
+                float maxX = mine.maxX + (axis == 0 && sign > 0f ? allowed : 0f) + e;
+                float minY = mine.minY - (axis == 1 && sign < 0f ? allowed : 0f) - e;
+                float maxY = mine.maxY + (axis == 1 && sign > 0f ? allowed : 0f) + e;
+                for (int k = 0; k < entries.Count; k++)
                 {
-                    if (other.isTrigger || ReferenceEquals(other.body, body))
+                    Entry other = entries[k];
+                    if (other.isTrigger || other.maxX < minX || other.minX > maxX || other.maxY < minY || other.minY > maxY)
                     {
                         continue;
                     }
-                    bool checkedIgnore = false;
-                    foreach (Shape2D a in mine.shapes)
+                    if (ReferenceEquals(other.body, body) || Ignored(mine, other))
                     {
-                        // The region a sweeps through, to pass over far shapes cheaply.
-                        float minX = a.MinX - (axis == 0 && sign < 0f ? allowed : 0f) - Geometry2D.Epsilon;
-                        float maxX = a.MaxX + (axis == 0 && sign > 0f ? allowed : 0f) + Geometry2D.Epsilon;
-                        float minY = a.MinY - (axis == 1 && sign < 0f ? allowed : 0f) - Geometry2D.Epsilon;
-                        float maxY = a.MaxY + (axis == 1 && sign > 0f ? allowed : 0f) + Geometry2D.Epsilon;
-                        foreach (Shape2D b in other.shapes)
+                        continue;
+                    }
+                    for (int i = 0; i < mine.shapes.Count; i++)
+                    {
+                        for (int j = 0; j < other.shapes.Count; j++)
                         {
-                            if (b.MaxX < minX || b.MinX > maxX || b.MaxY < minY || b.MinY > maxY)
-                            {
-                                continue;
-                            }
-                            if (!checkedIgnore)
-                            {
-                                checkedIgnore = true;
-                                if (Ignored(mine, other))
-                                {
-                                    goto nextOther;
-                                }
-                            }
-                            float gap = Geometry2D.Gap(a, b, axis, sign);
+                            float gap = Geometry2D.Gap(mine.shapes[i], other.shapes[j], axis, sign);
                             if (gap < -Geometry2D.Epsilon || gap >= allowed)
                             {
                                 continue;
@@ -225,7 +215,6 @@ namespace UnityEngine
                             blocked = true;
                         }
                     }
-                nextOther:;
                 }
             }
             return sign * allowed;
@@ -237,13 +226,30 @@ namespace UnityEngine
         /// </summary>
         static List<Contact> FindContacts(List<Entry> entries)
         {
-            List<Contact> contacts = new List<Contact>();
-            for (int i = 0; i < entries.Count; i++)
+            // Sweep and prune along x: entries in order of their left edge (then of discovery).
+            int[] order = new int[entries.Count];
+            for (int i = 0; i < order.Length; i++)
             {
-                Entry a = entries[i];
-                for (int j = i + 1; j < entries.Count; j++)
+                order[i] = i;
+            }
+            Array.Sort(order, (p, q) =>
+            {
+                int byX = entries[p].minX.CompareTo(entries[q].minX);
+                return byX != 0 ? byX : p.CompareTo(q);
+            });
+
+            List<Contact> contacts = new List<Contact>();
+            for (int i = 0; i < order.Length; i++)
+            {
+                Entry a = entries[order[i]];
+                float reach = a.maxX + ContactSkin;
+                for (int j = i + 1; j < order.Length; j++)
                 {
-                    Entry b = entries[j];
+                    Entry b = entries[order[j]];
+                    if (b.minX > reach)
+                    {
+                        break;
+                    }
                     if (!a.moves && !b.moves)
                     {
                         continue;
@@ -257,16 +263,22 @@ namespace UnityEngine
                     {
                         continue;
                     }
+                    float limit = trigger ? Geometry2D.Epsilon : ContactSkin;
+                    if (a.minY > b.maxY + limit || b.minY > a.maxY + limit || b.minX > a.maxX + limit)
+                    {
+                        continue;
+                    }
                     if (Ignored(a, b))
                     {
                         continue;
                     }
-                    float limit = trigger ? Geometry2D.Epsilon : ContactSkin;
                     Contact best = null;
-                    foreach (Shape2D sa in a.shapes)
+                    for (int si = 0; si < a.shapes.Count; si++)
                     {
-                        foreach (Shape2D sb in b.shapes)
+                        Shape2D sa = a.shapes[si];
+                        for (int sj = 0; sj < b.shapes.Count; sj++)
                         {
+                            Shape2D sb = b.shapes[sj];
                             if (sa.MinX > sb.MaxX + limit || sb.MinX > sa.MaxX + limit || sa.MinY > sb.MaxY + limit || sb.MinY > sa.MaxY + limit)
                             {
                                 continue;

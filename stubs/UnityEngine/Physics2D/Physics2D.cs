@@ -227,19 +227,26 @@ namespace UnityEngine
             y = v.y / len;
         }
 
+        /// <summary>The colliders a query sees: on a layer in the mask, triggers only if queries hit them.</summary>
         static IEnumerable<Entry> QueryEntries(int layerMask)
         {
-            foreach (Entry e in Snapshot())
+            foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>())
             {
-                if ((layerMask & (1 << e.layer)) == 0)
+                // The cheap filters first: most queries look at a few layers only.
+                if ((layerMask & (1 << (c.gameObject.layer & 31))) == 0 || (c.isTrigger && !s_QueriesHitTriggers))
                 {
                     continue;
                 }
-                if (e.isTrigger && !s_QueriesHitTriggers)
+                Rigidbody2D body;
+                if (!TakesPart(c, out body))
                 {
                     continue;
                 }
-                yield return e;
+                Entry e = new Entry(c, body);
+                if (e.shapes.Count > 0)
+                {
+                    yield return e;
+                }
             }
         }
 
@@ -340,10 +347,40 @@ namespace UnityEngine
                 Refresh();
             }
 
+            // Bounds of the shapes.
+            public float minX;
+            public float minY;
+            public float maxX;
+            public float maxY;
+
             public void Refresh()
             {
                 shapes.Clear();
                 collider.AddShapes(shapes);
+                minX = float.PositiveInfinity;
+                minY = float.PositiveInfinity;
+                maxX = float.NegativeInfinity;
+                maxY = float.NegativeInfinity;
+                for (int i = 0; i < shapes.Count; i++)
+                {
+                    Shape2D s = shapes[i];
+                    minX = Math.Min(minX, s.MinX);
+                    minY = Math.Min(minY, s.MinY);
+                    maxX = Math.Max(maxX, s.MaxX);
+                    maxY = Math.Max(maxY, s.MaxY);
+                }
+            }
+
+            public void Offset(float dx, float dy)
+            {
+                for (int i = 0; i < shapes.Count; i++)
+                {
+                    shapes[i] = shapes[i].Offset(dx, dy);
+                }
+                minX += dx;
+                maxX += dx;
+                minY += dy;
+                maxY += dy;
             }
         }
 
