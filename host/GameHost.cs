@@ -49,10 +49,25 @@ public static class GameHost
     public static void Boot()
     {
         Engine.Reset();
-        SceneManager.buildScenes = new List<string> { BootSceneName, "MainMenu", "Level Select", "Tutorial", "Intro", "Credits" };
+        SceneManager.buildScenes = BuildScenes();
+        // Once per process, however many times the game boots (tests boot it again and again).
+        SceneManager.sceneLoaded -= OnSceneLoaded;
         SceneManager.sceneLoaded += OnSceneLoaded;
         SceneManager.LoadScene(BootSceneName);
         Engine.Step();
+    }
+
+    /// <summary>
+    /// The build settings' scene list: the boot scene (index 0) and the main menu (index 1, which the demo's F2 loads),
+    /// then every scene the game loads by name.
+    /// </summary>
+    static List<string> BuildScenes()
+    {
+        var scenes = new List<string> { BootSceneName, "MainMenu", "Level Select", "Tutorial", "Intro", "Fain_CG_Scene1", "Fritz_CG_Scene1", "Credits", "Level_0_HUB" };
+        for (int i = 0; i <= 12; i++)
+            scenes.Add("Level_" + i);
+        scenes.AddRange(new[] { "Paladin", "Archer", "Mage", "Assassin" });
+        return scenes;
     }
 
     static void OnSceneLoaded(Scene scene, LoadSceneMode mode)

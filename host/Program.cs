@@ -17,6 +17,8 @@ public static class Program
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
             Command(line.Trim());
+        if (Engine.QuitRequested)
+            Console.WriteLine("Application quit");
     }
 
     /// <summary>
@@ -66,17 +68,25 @@ public static class Program
     }
 
     /// <summary>
-    /// Prints the loaded scenes, the selected UI object and every active text.
+    /// Prints the loaded scenes, the selected UI object and every active text, each with its place in the hierarchy.
     /// </summary>
     public static void Show()
     {
         for (int i = 0; i < SceneManager.sceneCount; i++)
             Console.WriteLine("Scene: " + SceneManager.GetSceneAt(i).name + (SceneManager.GetSceneAt(i) == SceneManager.GetActiveScene() ? " (active)" : ""));
         if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != null)
-            Console.WriteLine("Selected: " + EventSystem.current.currentSelectedGameObject.name);
+            Console.WriteLine("Selected: " + PathOf(EventSystem.current.currentSelectedGameObject.transform));
         foreach (var text in Object.FindObjectsOfType<TMPro.TextMeshProUGUI>().Where(t => !string.IsNullOrEmpty(t.text)))
-            Console.WriteLine("  " + text.name + ": " + text.text);
+            Console.WriteLine("  " + PathOf(text.transform) + ": " + text.text.Replace("\n", " / "));
         foreach (var text in Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => !string.IsNullOrEmpty(t.text)))
-            Console.WriteLine("  " + text.name + ": " + text.text);
+            Console.WriteLine("  " + PathOf(text.transform) + ": " + text.text.Replace("\n", " / "));
+    }
+
+    static string PathOf(Transform transform)
+    {
+        string path = transform.name;
+        for (Transform parent = transform.parent; parent != null; parent = parent.parent)
+            path = parent.name + "/" + path;
+        return path;
     }
 }

@@ -4,9 +4,10 @@ using TMPro;
 
 /// <summary>
 /// Boss rush run order and end-of-run screen. The thirteen levels are shuffled for each run; the
-/// next boss is the one of the level at bossRushLevelIndex. When the run ends, the screen shows
-/// the bosses defeated and counts up the total score; once the player accepts, a new high score is
-/// saved and the game returns to the main menu.
+/// next boss is the one of the level at bossRushLevelIndex. After each boss beaten and when the
+/// run ends, the screen shows the bosses defeated and counts up the total score; once the player
+/// accepts, a new high score is saved and the game goes on to the next boss, or returns to the
+/// main menu after a defeat or the last boss.
 /// </summary>
 public class BossRushScreenManager : MonoBehaviour
 {
@@ -97,7 +98,8 @@ public class BossRushScreenManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Opens the end-of-run screen with the bosses defeated and the run's total score.
+    /// Opens the screen with the bosses defeated and the run's total score, between bosses and at
+    /// the run's end.
     /// </summary>
     public void StartBossRushScreen()
     {
@@ -118,15 +120,22 @@ public class BossRushScreenManager : MonoBehaviour
 
         SaveBossRushHighscore(GameDataManager.instance.GetTotalBossRushScore());
 
-        StartCoroutine(CorBackToMainMenu());
+        // Every boss so far beaten and a level left: the run goes on. Otherwise it ends.
+        string nextScene = "MainMenu";
+        if (GameDataManager.instance.bossRushBossesDefeated > bossRushLevelIndex && bossRushLevelIndex < bossRushLevels.Length - 1)
+        {
+            SetNextBossRushEnemy();
+            nextScene = "Level_" + bossRushLevels[bossRushLevelIndex];
+        }
+
+        StartCoroutine(CorLoadScene(nextScene));
     }
     #endregion
 
     #region Coroutines
     private IEnumerator CorOpenBossRushScreen()
     {
-        // Index of the boss that ended the run, so it also counts the bosses defeated before it.
-        bossesDefeatedText.text = bossRushLevelIndex.ToString();
+        bossesDefeatedText.text = GameDataManager.instance.bossRushBossesDefeated.ToString();
         totalScoreText.text = string.Empty;
         highScoreText.text = string.Empty;
 
@@ -172,7 +181,7 @@ public class BossRushScreenManager : MonoBehaviour
         canContinue = true;
     }
 
-    private IEnumerator CorBackToMainMenu()
+    private IEnumerator CorLoadScene(string sceneName)
     {
         FadeController.instance.FadeIn();
 
@@ -182,7 +191,7 @@ public class BossRushScreenManager : MonoBehaviour
 
         yield return new WaitForSecondsRealtime(0.5f);
 
-        LevelLoader.instance.LoadLevel("MainMenu");
+        LevelLoader.instance.LoadLevel(sceneName);
     }
     #endregion
 

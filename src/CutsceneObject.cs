@@ -30,6 +30,9 @@ public class CutsceneObject : MonoBehaviour
     void Start()
     {
         Initialize();
+        // Listed with the dialogue manager, so dialogue commands find it by objectID.
+        if (DialogueManager.instance)
+            DialogueManager.instance.cutsceneObjects.Add(this);
     }
 
     void Update()

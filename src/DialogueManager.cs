@@ -1523,14 +1523,15 @@ public class DialogueManager : MonoBehaviour
             lastDialogueActor.currentDialogueBox.CloseDialogue();
         }
 
-        if (!isChoiceOpen)
-        {
-            ContinueDialogue();
-        }
-
+        // Read before continuing: the next line sets the flag for itself.
         if (lastDialogueIsSubtitle)
         {
             subtitleTextDoTweenInstance.DORestartById("FADEOUT");
+        }
+
+        if (!isChoiceOpen)
+        {
+            ContinueDialogue();
         }
 
 

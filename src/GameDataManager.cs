@@ -279,8 +279,6 @@ public class GameDataManager : MonoBehaviour
             keyBindingsData = systemData.keyBindingsData;
             InputControlManager.instance.playerControllerActions.Load(keyBindingsData);
 
-            // The passed array is replaced with a fresh one before copying, so every achievement
-            // ends up false after load.
             achievementsUnlocked = new bool[20];
             LoadAchievements(systemData.achievementsUnlocked);
 

@@ -274,6 +274,7 @@ public class PauseMenuManager : MonoBehaviour {
 	private void BackFromDeletePrompt ()
 	{
 		deletePromptActive = false;
+		InputControlManager.instance.isInYesNoPrompt = false;
 
 		yesNoMenu.SetActive(false);
 

@@ -242,6 +242,14 @@ public class VictoryScreenManager : MonoBehaviour
                 }
             }
         }
+        else if (GameDataManager.instance.currentGameMode == GameDataManager.GAMEMODES.BOSSRUSH)
+        {
+            // The boss's total joins the run's score; the boss rush screen then leads to the next
+            // boss.
+            GameDataManager.instance.bossRushBossesDefeated++;
+            GameDataManager.instance.AddBossRushScore((int)totalScore);
+            BossRushScreenManager.instance.StartBossRushScreen();
+        }
         else
         {
             // Story levels play dialogue in place. Other levels fade out to level select.
@@ -1214,6 +1222,10 @@ public class VictoryScreenManager : MonoBehaviour
                 scoretocheck = GameDataManager.instance.golemHighscore;
                 
                 break;
+            case GameDataManager.BOSSES.SandWorm:
+                scoretocheck = GameDataManager.instance.sandwormHighscore;
+                
+                break;
             case GameDataManager.BOSSES.Goblin:
                 scoretocheck = GameDataManager.instance.goblinHighscore;
                 
@@ -1292,6 +1304,10 @@ public class VictoryScreenManager : MonoBehaviour
                 break;
             case GameDataManager.BOSSES.Golem:
                 GameDataManager.instance.golemHighscore = (int)newHighscore;
+                
+                break;
+            case GameDataManager.BOSSES.SandWorm:
+                GameDataManager.instance.sandwormHighscore = (int)newHighscore;
                 
                 break;
             case GameDataManager.BOSSES.Goblin:

@@ -10,11 +10,14 @@ using Xunit;
 /// </summary>
 public abstract class World : IDisposable
 {
+    readonly string folder;
     protected readonly string dataPath;
 
     protected World()
     {
-        dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        // The game names its save files by appending to persistentDataPath, so they sit beside it: keep both in one folder.
+        folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        dataPath = Path.Combine(folder, "data");
         Directory.CreateDirectory(dataPath);
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
         Engine.Reset();
@@ -49,6 +52,6 @@ public abstract class World : IDisposable
     {
         Engine.Reset();
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-        try { Directory.Delete(dataPath, true); } catch (IOException) { }
+        try { Directory.Delete(folder, true); } catch (IOException) { }
     }
 }

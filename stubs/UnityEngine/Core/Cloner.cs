@@ -252,6 +252,13 @@ namespace UnityEngine
             }
             if (v is Delegate)
             {
+                // A listener bound to an object of the copied hierarchy calls its copy, as a serialized call would.
+                Delegate d = (Delegate)v;
+                object mappedTarget;
+                if (d.Target is Object && d.GetInvocationList().Length == 1 && map.TryGetValue(d.Target, out mappedTarget))
+                {
+                    return Delegate.CreateDelegate(t, mappedTarget, d.Method);
+                }
                 return v;
             }
             if (t.IsValueType)
