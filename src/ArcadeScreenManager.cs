@@ -94,10 +94,22 @@ public class ArcadeScreenManager : MonoBehaviour
 
         // add score to leaderboards
         LeaderboardsManager.instance.AddScoreToLeaderboards(GameDataManager.instance.GetTotalAradeScore());
+
+        // the run is over: back to the title
+        StartCoroutine(CorBackToMainMenu());
     }
     #endregion
 
     #region Coroutines
+    private IEnumerator CorBackToMainMenu()
+    {
+        FadeController.instance.FadeIn();
+
+        yield return new WaitForSecondsRealtime(2f);
+
+        LevelLoader.instance.LoadLevel("MainMenu");
+    }
+
     private IEnumerator CorOpenArcadeScreen()
     {
         level_0_Score.text = FormatScore(GameDataManager.instance.GetArcadeScore(0));

@@ -208,8 +208,9 @@ public class BattleManager : MonoBehaviour
     {
         if (ally && ally.gameObject.activeInHierarchy)
         {
-            // Allies keep the hero as their controller, as EnemyBase itself sets it.
+            // Allies keep the hero as their controller, as EnemyBase itself sets it, and aim at the boss.
             ally.TargetController = playerControl;
+            ally.Target = enemyBase.transform;
             ally.battleStart = true;
         }
     }

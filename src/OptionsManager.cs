@@ -348,6 +348,7 @@ public class OptionsManager : MonoBehaviour {
             InputControlManager.instance.CloseOptionsWindow();
         } else {
             optionsMainPanel.SetActive(false);
+            InputControlManager.instance.isInOptionsMenu = false;
             PauseMenuManager.instance.OpenPauseMenu();
         }
     }

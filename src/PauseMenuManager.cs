@@ -359,6 +359,7 @@ public class PauseMenuManager : MonoBehaviour {
 	public void SelectYesNoPrompt ()
 	{
 		AudioManager.instance.PlayRoundRobinSFX(3);
+		InputControlManager.instance.isInYesNoPrompt = false;
 
 		if (yesNoPromptIndex == 0)
 		{

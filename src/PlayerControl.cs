@@ -422,7 +422,15 @@ public class PlayerControl : MonoBehaviour
         if (InputControlManager.instance.playerControllerActions.JumpController.WasPressed ||
             InputControlManager.instance.playerControllerActions.JumpPC.WasPressed)
         {
-            JumpOnInput();
+            // Jump while crouching drops down through a platform, as on the touch controls.
+            if (crouch)
+            {
+                CrouchJumpDownOnInput();
+            }
+            else
+            {
+                JumpOnInput();
+            }
         }
         else if (InputControlManager.instance.playerControllerActions.JumpController.WasReleased ||
           InputControlManager.instance.playerControllerActions.JumpPC.WasReleased)
@@ -882,6 +890,7 @@ public class PlayerControl : MonoBehaviour
                 }
             }
         }
+        crouchJumpDown = false;
     }
 
     void MoveCharacterOnUpdate()
@@ -2116,8 +2125,8 @@ public class PlayerControl : MonoBehaviour
         }
 
         // Every one-shot request is cleared here each frame. An input therefore acts only in the
-        // frame it arrives, and holding a button does not repeat the action.
-        crouchJumpDown = false;
+        // frame it arrives, and holding a button does not repeat the action. The drop-through
+        // request is read by MoveCharacter in the next physics step, which clears it.
         crouchAttack1 = false;
         crouchAttack2 = false;
         attack = false;

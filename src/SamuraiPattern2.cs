@@ -226,7 +226,7 @@ public class SamuraiPattern2 : IEnemyState
                 // drives the sequence.
                 return;
             }
-            else if (canUnlimitedCuts)
+            else if (canUnlimitedCuts && unlimitedCutsEnabled)
             {
                 if (HasFinishedAttacking())
                 {
@@ -262,7 +262,7 @@ public class SamuraiPattern2 : IEnemyState
                     }
                 }
             }
-            else if (canLightningDive)
+            else if (canLightningDive && lightningDiveEnabled)
             {
                 if (HasFinishedAttacking())
                 {

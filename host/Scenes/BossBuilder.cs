@@ -40,7 +40,10 @@ public class BossSpec
 
     /// <summary>Rain spawner this boss's EnemyData points at (spawnerID), built in the level.</summary>
     public string spawnerID = "";
-    /// <summary>Other spawner IDs its states look up by name (EnemyBase.GetMakeRainSpawner).</summary>
+    /// <summary>What its rain spawner drops (a pooled name), and whether that is FallingDebris.</summary>
+    public string rainProjectile = Pool.RainProjectile;
+    public bool rainIsDebris;
+    /// <summary>Other spawner IDs its states look up by name (EnemyBase.GetMakeRainSpawner); these shoot from the side.</summary>
     public string[] otherSpawnerIDs = new string[0];
 
     /// <summary>Anything else on the built boss.</summary>
@@ -89,12 +92,21 @@ public static partial class BossBuilder
         return Build(Spec(boss), LevelScene.EnemyStart + offset);
     }
 
-    public static EnemyBase Build(BossSpec spec, Vector3 position)
+    /// <summary>
+    /// An ally fighting beside the hero (a hero's EnemyBase with playerAlly): on the "PlayerAlly" layer, where the
+    /// boss's hits reach it, with hitboxes that hurt the boss (AttackCollider from a player ally).
+    /// </summary>
+    public static EnemyBase Ally(GameDataManager.BOSSES kind, Vector3 position)
+    {
+        return Build(Spec(kind), position, true);
+    }
+
+    public static EnemyBase Build(BossSpec spec, Vector3 position, bool ally = false)
     {
         LevelScene.Layers.Register();
-        GameObject root = Ui.Obj(spec.name);
+        GameObject root = Ui.Obj(spec.name + (ally ? " (Ally)" : ""));
         root.tag = "Enemy";
-        root.layer = LevelScene.Layers.Enemy;
+        root.layer = ally ? LayerMask.NameToLayer("PlayerAlly") : LevelScene.Layers.Enemy;
         Transform t = root.transform;
         t.position = position;
 
@@ -112,10 +124,14 @@ public static partial class BossBuilder
         renderer.sprite = Ui.Sprite();
 
         var enemy = root.AddComponent<EnemyBase>();
+        enemy.playerAlly = ally;
+        enemy.playerAllyName = ally ? spec.name : "";
         enemy.BossType = spec.type;
         enemy.enemyData = Data(spec);
         enemy.isOnHold = true;
         enemy.isInversedSprite = spec.isInversedSprite;
+        // Drawn facing right (scale +1): hitboxes and projectile positions lie to its right.
+        LevelScene.SetField(enemy, "facingRight", true);
         enemy.phases = spec.phases;
         enemy.phaseHPs = Ui.Many(spec.phases, i => spec.phaseHP);
         enemy.maxHealth = spec.phaseHP;
@@ -142,7 +158,7 @@ public static partial class BossBuilder
 
         // Hitboxes that animation events switch on (EnableAttackColliderObject); each switches itself off in Start.
         Transform hitboxes = Ui.Obj("Hitboxes", t).transform;
-        enemy.attackColliders = Ui.Many(spec.attackColliders, i => Hitbox("Hitbox " + i, hitboxes));
+        enemy.attackColliders = Ui.Many(spec.attackColliders, i => ally ? AllyHitbox("Hitbox " + i, hitboxes, enemy) : Hitbox("Hitbox " + i, hitboxes));
 
         enemy.projectileNames = Ui.Many(Math.Max(spec.projectilePositions, 1), i => Pool.EnemyProjectile);
         enemy.projectilePositions = Ui.Many(spec.projectilePositions, i => Point("Projectile Position " + i, t, new Vector3(1.5f, 1f + 0.2f * i, 0f)));
@@ -171,6 +187,10 @@ public static partial class BossBuilder
         enemy.customForces = Ui.Many(spec.customForces, i => new Vector2(300f, 300f));
         enemy.customBools = new bool[spec.customBools];
         enemy.enemyHitSpots = Ui.Many(spec.enemyHitSpots, i => HitSpot("Hit Spot " + i, t, enemy));
+        // The body as arrows see it: they hurt bosses only through hit spots; melee and other shots hit the body.
+        var hurtbox = HitSpot("Hurtbox", t, enemy).GetComponent<BoxCollider2D>();
+        hurtbox.size = spec.bodySize;
+        hurtbox.offset = box.offset;
         enemy.shadowObjects = new[] { Shadow(spec, root) };
 
         enemy.audioClips = Ui.Clips(spec.name, 4);
@@ -207,32 +227,37 @@ public static partial class BossBuilder
         data.makeRainCooldown = 6f;
         data.makeRainDelay = 0.3f;
         data.makeRainSpawnAmount = 5;
+        data.isHorizontalMakeRain = true;
         data.spawnerID = spec.spawnerID;
         return data;
     }
 
     /// <summary>
-    /// The rain spawners of the level's boss (found by spawnerID or GetMakeRainSpawner), with markers.
+    /// The rain spawners of the level's boss (found by spawnerID or GetMakeRainSpawner), with warning markers: the
+    /// boss's own rain falls from above, the others shoot in from the left side.
     /// </summary>
     public static void Spawners(Transform levelRoot, GameDataManager.BOSSES boss)
     {
         BossSpec spec = Spec(boss);
         if (spec.spawnerID != "")
-            Spawner(levelRoot, spec.spawnerID, false);
+            Spawner(levelRoot, spec.spawnerID, false, spec.rainProjectile, spec.rainIsDebris);
         foreach (string id in spec.otherSpawnerIDs)
-            Spawner(levelRoot, id, true);
+            Spawner(levelRoot, id, true, Pool.RainProjectile, false);
     }
 
-    static ProjectileSpawner Spawner(Transform levelRoot, string id, bool horizontal)
+    static ProjectileSpawner Spawner(Transform levelRoot, string id, bool fromSide, string projectile, bool debris)
     {
         var spawner = Ui.Add<ProjectileSpawner>("Projectile Spawner " + id, levelRoot);
-        spawner.transform.position = new Vector3(0f, 14f, 0f);
+        spawner.transform.position = fromSide ? new Vector3(-LevelScene.ArenaHalfWidth, 0f, 0f) : new Vector3(0f, 14f, 0f);
         spawner.projectileSpawnerID = id;
-        spawner.projectileNames = new[] { Pool.RainProjectile };
-        spawner.minValue = horizontal ? new Vector2(-LevelScene.ArenaHalfWidth, 1f) : new Vector2(-LevelScene.ArenaHalfWidth + 2f, 14f);
-        spawner.maxValue = horizontal ? new Vector2(-LevelScene.ArenaHalfWidth, 8f) : new Vector2(LevelScene.ArenaHalfWidth - 2f, 14f);
+        spawner.projectileNames = new[] { projectile };
+        // x range of a fall from above, y range of a shot from the side.
+        spawner.minValue = new Vector2(-LevelScene.ArenaHalfWidth + 2f, 1f);
+        spawner.maxValue = new Vector2(LevelScene.ArenaHalfWidth - 2f, 6f);
         spawner.hasProjectileMarker = true;
-        spawner.projectileMarkerName = horizontal ? "Projectile Marker Side" : "Projectile Marker";
+        spawner.isFallingDebris = debris;
+        spawner.projectileMarkerName = fromSide ? "Projectile Marker Side" : "Projectile Marker";
+        spawner.markerOffset = new Vector2(0f, 0.5f);
         spawner.spawnedExtraObjectName = Pool.HitEffect;
         return spawner;
     }
@@ -247,6 +272,24 @@ public static partial class BossBuilder
         box.offset = new Vector2(1.5f, 1f);
         var hit = hitbox.AddComponent<EnemyAttackCollider>();
         hit.hitEffectObject = Pool.HitEffect;
+        hit.audioClips = new AudioClip[0];
+        hit.roundRobinAudioClips = new RoundRobinAudio[0];
+        return hitbox;
+    }
+
+    static GameObject AllyHitbox(string name, Transform parent, EnemyBase ally)
+    {
+        GameObject hitbox = Ui.Obj(name, parent);
+        var box = hitbox.AddComponent<BoxCollider2D>();
+        box.isTrigger = true;
+        box.size = new Vector2(3f, 2f);
+        box.offset = new Vector2(1.5f, 1f);
+        var hit = hitbox.AddComponent<AttackCollider>();
+        hit.isParentPlayer = false;
+        hit.isFromPlayerAlly = true;
+        hit.playerAllyEnemyBase = ally;
+        hit.hitEffectObject = Pool.HitEffect;
+        hit.criticalEffectObject = Pool.CriticalEffect;
         hit.audioClips = new AudioClip[0];
         hit.roundRobinAudioClips = new RoundRobinAudio[0];
         return hitbox;
@@ -275,7 +318,6 @@ public static partial class BossBuilder
         box.size = new Vector2(1f, 1f);
         var hitSpot = spot.AddComponent<EnemyHitSpot>();
         hitSpot.enemyBase = enemy;
-        hitSpot.canGetMeleeHit = true;
         hitSpot.spriteRenderers = new[] { Sprite("Sprite", spot.transform) };
         hitSpot.spriteMeshInstanceRenderers = new SpriteMeshInstance[0];
         hitSpot.defaultSpriteMaterial = Ui.Material("Sprite");

@@ -15,7 +15,7 @@ public static class HeroScene
     {
         var heroClass = (PlayerControl.CHARACTERCLASS)System.Enum.Parse(typeof(PlayerControl.CHARACTERCLASS), scene.name);
         PlayerControl hero = Hero(heroClass);
-        TouchControls(hero);
+        TouchControls().playerControl = hero;
         Platforms();
     }
 
@@ -90,7 +90,10 @@ public static class HeroScene
         Set(hero, "groundWalkSmokeParticle", LevelScene.Particle("Walk Smoke", t));
         Set(hero, "staminaRegenParticle", LevelScene.Particle("Stamina Regen", t));
         hero.affectedByStatusEffects = true;
+        // The status effect particles keep their own scale whatever flips the hero (LocalScaleFix).
         hero.statusEffectParticles = Ui.Many(2, i => LevelScene.Particle("Status Effect " + i, t));
+        foreach (ParticleSystem status in hero.statusEffectParticles)
+            status.gameObject.AddComponent<LocalScaleFix>();
         hero.effectsParticleSystems = Ui.Many(27, i => LevelScene.Particle("Effect " + i, t));
         hero.colors = new[] { Color.white, Color.red, Color.cyan, Color.yellow };
 
@@ -147,6 +150,8 @@ public static class HeroScene
         var hit = hitbox.AddComponent<AttackCollider>();
         hit.isParentPlayer = true;
         hit.hitInterval = 0.2f;
+        hit.spawnHitEffectOnHit = true;
+        hit.spawnCriticalEffectOnHit = true;
         hit.hitEffectObject = Pool.HitEffect;
         hit.criticalEffectObject = Pool.CriticalEffect;
         hit.audioClips = new AudioClip[0];
@@ -155,20 +160,22 @@ public static class HeroScene
     }
 
     /// <summary>
-    /// The on-screen buttons (held = pressed) and the handler that turns them into the hero's input.
+    /// The on-screen buttons (held = pressed) and the handler that turns them into the hero's input. Only a mobile
+    /// build shows them: the handler sends "no direction" every frame nothing is touched, which would cancel the
+    /// keyboard's moves, so elsewhere the object stays inactive.
     /// </summary>
-    static void TouchControls(PlayerControl hero)
+    static MobileControllerHandler TouchControls()
     {
-        var canvas = Ui.Add<Canvas>("Mobile Controls", null);
+        var canvas = Ui.Add<Canvas>("Mobile Controls", null, Application.isMobilePlatform);
         var handler = canvas.gameObject.AddComponent<MobileControllerHandler>();
         canvas.gameObject.AddComponent<CanvasGroup>();
-        handler.playerControl = hero;
         handler.pl_moveRight = Pointer("Move Right", canvas.transform);
         handler.pl_moveLeft = Pointer("Move Left", canvas.transform);
         handler.pl_crouch = Pointer("Crouch", canvas.transform);
         handler.pl_jump = Pointer("Jump", canvas.transform);
         handler.pl_attack1 = Pointer("Attack 1", canvas.transform);
         handler.pl_attack2 = Pointer("Attack 2", canvas.transform);
+        return handler;
     }
 
     static PointerListener Pointer(string name, Transform parent)

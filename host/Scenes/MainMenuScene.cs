@@ -187,7 +187,7 @@ public static class MainMenuScene
         achievementsButton.onClick.AddListener(() => achievementsButton.Select());
         Button leaderboardsButton = Ui.Button("LeaderboardsButton", extras, null, "Leaderboards");
         var link = Ui.Button("WebsiteButton", extras, null, "Website").gameObject.AddComponent<ClickableURL>();
-        typeof(ClickableURL).GetField("linkURL", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(link, "https://example.com/towertale");
+        typeof(ClickableURL).GetField("linkURL", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(link, "https://example.com/");
         link.GetComponent<Button>().onClick.AddListener(link.GoToURL);
         Button back = Ui.Button("BackButton", extras, menu.BackFromSubMainMenu, "Back");
         Button[] items = { galleryButton, creditsButton, achievementsButton, leaderboardsButton, link.GetComponent<Button>(), back };

@@ -11,6 +11,8 @@ public static partial class Persistent
         var gameData = Ui.Add<GameDataManager>("GameDataManager", root);
         // Read as the inspector left it until a system save exists (UnlockLevel indexes it by level).
         gameData.systemLevelsData = Ui.Many(13, i => new LevelData());
+        // The options' default frame rate, until a system save says otherwise.
+        gameData.is60FPS = true;
 
         Ui.Add<InputControlManager>("InputControlManager", root);
         BuildAudio(root);

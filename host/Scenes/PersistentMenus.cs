@@ -16,6 +16,7 @@ public static partial class Persistent
     public static void BuildMenus(Transform root)
     {
         var popUps = Ui.Add<PopUpManager>("PopUpManager", root);
+        popUps.currentWindow = PopUpManager.POPUP_WINDOWS.Closed;
         OptionsManager options = BuildOptions(root);
         PauseMenuManager pause = BuildPause(root, options);
         BuildAssist(root, pause);

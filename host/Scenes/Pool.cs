@@ -23,6 +23,7 @@ public static class Pool
     {
         EnemyShot,      // EnemyProjectile (moving, hurts the hero)
         EnemyHit,       // EnemyAttackCollider (a hit zone placed by a boss)
+        Laser,          // EnemyAttackCollider drawn as a widening line (LaserObjectScript)
         PlayerShot,     // PlayerProjectile
         Arrow,          // PlayerProjectile with isArrow
         PlayerHit,      // AttackCollider (a hit zone placed by the hero or an ally)
@@ -69,7 +70,7 @@ public static class Pool
 
         // Boss hit zones (EnemyAttackCollider)
         ("Holy Spear Front", Kind.EnemyHit), ("Explosion(enemy)", Kind.EnemyHit), ("Ice Geyser(enemy)", Kind.EnemyHit),
-        ("Rock Drop (enemy)", Kind.EnemyHit), ("Earth Spike(enemy)", Kind.EnemyHit), ("Creator Beam", Kind.EnemyHit),
+        ("Rock Drop (enemy)", Kind.EnemyHit), ("Earth Spike(enemy)", Kind.EnemyHit), ("Creator Beam", Kind.Laser),
         ("Rock Shield(enemy)", Kind.EnemyShield),
 
         // Hero and ally projectiles (PlayerProjectile)
@@ -131,10 +132,26 @@ public static class Pool
         {
             case Kind.EnemyShot:
             {
-                Body(go, 0f, true);
+                // Rain falls (physics, gravity); the others fly straight on, moved each physics step.
+                bool rain = go.name == RainProjectile;
+                Body(go, rain ? 2f : 0f, true);
                 go.AddComponent<SpriteRenderer>().sprite = Ui.Sprite();
                 var shot = go.AddComponent<global::EnemyProjectile>();
-                shot.projectileSpeed = new Vector2(12f, 0f);
+                shot.isPhysicsBased = rain;
+                shot.projectileSpeed = rain ? Vector2.zero : new Vector2(0.25f, 0f);
+                if (go.name == "Spinning Scythe")
+                {
+                    shot.hasRotateObjectScript = true;
+                    var spin = go.AddComponent<RotateObject>();
+                    spin.rotateSpeed = 720f;
+                    spin.loopingSource = Ui.Source("Spin Loop", go.transform);
+                }
+                if (Fast(go.name))
+                {
+                    // Fast enough to pass through the hero between two steps: the ray check catches it.
+                    shot.projectileSpeed = new Vector2(2f, 0f);
+                    go.AddComponent<DontGoThroughThings>().layerMask = (1 << LevelScene.Layers.Player) | (1 << LevelScene.Layers.Level);
+                }
                 shot.lifetime = 4f;
                 shot.destroyOffscreen = false;
                 shot.collidesWithLevel = true;
@@ -147,10 +164,18 @@ public static class Pool
                 shot.objectToSpawnOnHitName = HitEffect;
                 shot.objectToSpawnOnHitGroundName = HitEffect;
                 shot.healEffect = HitEffect;
+                // The gold glow a goldifying shot shows (the Goblin's tridents, thrown and rained).
+                shot.goldEffects = Ui.Obj("Gold Effects", go.transform, false);
                 break;
             }
+            case Kind.Laser:
             case Kind.EnemyHit:
             {
+                if (kind == Kind.Laser)
+                {
+                    go.AddComponent<LineRenderer>().positionCount = 2;
+                    go.AddComponent<LaserObjectScript>().laserEnd = Ui.Obj("Laser End", go.transform).transform;
+                }
                 Trigger(go, new Vector2(2f, 2f));
                 go.tag = "EnemyAttackCollider";
                 go.AddComponent<Animator>().Play("Idle");
@@ -158,7 +183,7 @@ public static class Pool
                 var hit = go.AddComponent<EnemyAttackCollider>();
                 hit.disableOnStart = false;
                 hit.disableObjectAfterDelay = true;
-                hit.disableObjectDelaySecs = 1f;
+                hit.disableObjectDelaySecs = kind == Kind.Laser ? 3f : 1f;
                 hit.hitEffectObject = HitEffect;
                 hit.audioClips = new AudioClip[0];
                 hit.roundRobinAudioClips = new RoundRobinAudio[0];
@@ -170,7 +195,8 @@ public static class Pool
                 Body(go, 0f, true);
                 go.AddComponent<SpriteRenderer>().sprite = Ui.Sprite();
                 var shot = go.AddComponent<PlayerProjectile>();
-                shot.projectileSpeed = new Vector2(20f, 0f);
+                // Moved by projectileSpeed each physics step (30 units a second).
+                shot.projectileSpeed = new Vector2(0.5f, 0f);
                 shot.lifetime = 3f;
                 shot.hitEffectName = HitEffect;
                 shot.criticalEffectObject = CriticalEffect;
@@ -181,6 +207,10 @@ public static class Pool
                 shot.roundRobinAudioClips = new RoundRobinAudio[0];
                 if (kind == Kind.Arrow)
                 {
+                    // Arrows fade in and out (hasFade also gives the projectile its sprite renderer, which
+                    // the arrow's sprite swaps use).
+                    shot.hasFade = true;
+                    go.AddComponent<TweenSpriteRendererAlpha>().transitionDurationMultiplier = 4f;
                     shot.isArrow = true;
                     shot.isPhysicsBased = true;
                     shot.useAddForce = true;
@@ -254,7 +284,19 @@ public static class Pool
             }
             case Kind.Effect:
                 go.AddComponent<Animator>().Play("Idle");
-                Effect(go, 1f);
+                SpawnedDecal effect = Effect(go, 1f);
+                if (go.name == HitEffect || go.name == CriticalEffect)
+                {
+                    // A burst of sparks each time it shows.
+                    go.AddComponent<ParticleSystem>().playOnAwake = false;
+                    go.AddComponent<ParticleEmitOnEnable>();
+                }
+                if (go.name == BossDecal)
+                {
+                    // A decal fades out before it goes back to the pool.
+                    effect.hasTweenScript = true;
+                    go.AddComponent<TweenSpriteRendererAlpha>().transitionDurationMultiplier = 2f;
+                }
                 break;
             case Kind.GroundEffect:
                 go.AddComponent<Animator>().Play("Idle");
@@ -272,6 +314,7 @@ public static class Pool
             case Kind.Debris:
             {
                 Body(go, 0f, false);
+                go.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
                 go.tag = "Debris";
                 go.AddComponent<SpriteRenderer>().sprite = Ui.Sprite();
                 var debris = go.AddComponent<FallingDebris>();
@@ -282,11 +325,18 @@ public static class Pool
                 debris.damageMultiplier = 1f;
                 debris.objectToSpawnOnDeathName = HitEffect;
                 debris.objectToSpawnonHitGroundName = HitEffect;
+                debris.flashMaterial = Ui.Material("Flash");
+                debris.spawnObjectOnDeath = true;
                 debris.audioClips = new AudioClip[0];
                 debris.roundRobinAudioClips = new RoundRobinAudio[0];
                 break;
             }
         }
+    }
+
+    static bool Fast(string name)
+    {
+        return name == "Lightning Strike" || name == "Holy Spear" || name == "Darkest Echo Spear";
     }
 
     /// <summary>A rigidbody without gravity and a circle collider (a trigger unless solid).</summary>

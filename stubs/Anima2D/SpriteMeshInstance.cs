@@ -12,8 +12,6 @@ namespace Anima2D
         private Material m_Material;
         [SerializeField]
         private string m_SortingLayerName = "Default";
-        [SerializeField]
-        private int m_SortingOrder;
 
         public Color color
         {
@@ -31,12 +29,6 @@ namespace Anima2D
         {
             get { return m_SortingLayerName; }
             set { m_SortingLayerName = value; }
-        }
-
-        public int sortingOrder
-        {
-            get { return m_SortingOrder; }
-            set { m_SortingOrder = value; }
         }
     }
 }

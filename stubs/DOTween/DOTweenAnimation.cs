@@ -212,13 +212,6 @@ namespace DG.Tweening
             SetColor(c, new Color(color.r, color.g, color.b, alpha));
         }
 
-        internal static string GetText(Component c)
-        {
-            if (c is TextMeshProUGUI tmp) return tmp.text ?? "";
-            if (c is Text text) return text.text ?? "";
-            return "";
-        }
-
         internal static void SetText(Component c, string value)
         {
             if (c is TextMeshProUGUI tmp) tmp.text = value;

@@ -1,11 +1,4 @@
 // Stand-in for DOTween's DG and DG.Tweening.Core namespaces (DOTween not available here): the game only names them in usings.
-namespace DG
-{
-    internal static class NamespacePlaceholder
-    {
-    }
-}
-
 namespace DG.Tweening.Core
 {
     /// <summary>What a DOTweenAnimation animates, as chosen in its inspector.</summary>

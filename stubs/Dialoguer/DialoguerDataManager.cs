@@ -118,16 +118,6 @@ namespace DialoguerCore
             }
         }
 
-        internal static string GetString(int index)
-        {
-            EnsureInitialized();
-            if (!InRange(index, strings.Length, "string"))
-            {
-                return string.Empty;
-            }
-            return strings[index];
-        }
-
         internal static void SetString(int index, string value)
         {
             EnsureInitialized();

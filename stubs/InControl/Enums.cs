@@ -56,7 +56,6 @@ namespace InControl
     public enum BindingSourceRejectionType
     {
         None,
-        DuplicateBindingOnAction,
-        DuplicateBindingOnActionSet
+        DuplicateBindingOnAction
     }
 }

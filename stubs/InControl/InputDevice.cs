@@ -1,12 +1,11 @@
 // Stand-in for InControl's InputDevice, a game controller (InControl not available here).
-using System;
 using System.Collections.Generic;
 
 namespace InControl
 {
     /// <summary>
-    /// A controller. None is plugged in here: a test makes one, attaches it with InputManager.AttachDevice and
-    /// sets its controls with SetControlState. InputDevice.Null ("None") stands for no controller.
+    /// A controller. None is plugged in here: a test makes one and attaches it with InputManager.AttachDevice.
+    /// InputDevice.Null ("None") stands for no controller.
     /// </summary>
     public class InputDevice
     {
@@ -38,29 +37,6 @@ namespace InControl
         public void StopVibration()
         {
             VibrationIntensity = 0f;
-        }
-
-        /// <summary>
-        /// Test hook (not InControl API): sets how far a control is pressed (0..1); it stays so until set again.
-        /// Input on an attached device makes it the active one. Ignored on InputDevice.Null.
-        /// </summary>
-        public void SetControlState(InputControlType control, float value)
-        {
-            if (IsNull || control == InputControlType.None)
-            {
-                return;
-            }
-            controls[control] = Math.Clamp(value, 0f, 1f);
-            if (value > 0f)
-            {
-                InputManager.OnInput(this);
-            }
-        }
-
-        /// <summary>Test hook (not InControl API): presses (1) or releases (0) a control.</summary>
-        public void SetControlState(InputControlType control, bool pressed)
-        {
-            SetControlState(control, pressed ? 1f : 0f);
         }
 
         /// <summary>How far a control is pressed, 0..1. Not InControl API.</summary>

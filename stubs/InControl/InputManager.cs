@@ -1,7 +1,6 @@
 // Stand-in for InControl's InputManager and its per-frame update (InControl not available here).
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
 
 namespace InControl
@@ -15,7 +14,6 @@ namespace InControl
     public static class InputManager
     {
         private static readonly List<InputDevice> devices = new List<InputDevice>();
-        private static readonly ReadOnlyCollection<InputDevice> devicesView = new ReadOnlyCollection<InputDevice>(devices);
         private static readonly List<WeakReference<PlayerActionSet>> sets = new List<WeakReference<PlayerActionSet>>();
         private static InputDevice activeDevice = InputDevice.Null;
         private static InControlRunner runner;
@@ -51,11 +49,6 @@ namespace InControl
             get { return activeDevice; }
         }
 
-        public static ReadOnlyCollection<InputDevice> Devices
-        {
-            get { return devicesView; }
-        }
-
         /// <summary>
         /// Test hook (not InControl API): plugs a controller in. Raises OnDeviceAttached; the first one attached
         /// also becomes the active device (OnActiveDeviceChanged).
@@ -88,14 +81,6 @@ namespace InControl
             if (ReferenceEquals(activeDevice, device))
             {
                 SetActiveDevice(devices.Count > 0 ? devices[devices.Count - 1] : InputDevice.Null);
-            }
-        }
-
-        internal static void OnInput(InputDevice device)
-        {
-            if (devices.Contains(device) && !ReferenceEquals(activeDevice, device))
-            {
-                SetActiveDevice(device);
             }
         }
 

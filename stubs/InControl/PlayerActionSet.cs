@@ -54,12 +54,6 @@ namespace InControl
             actions.Add(action);
         }
 
-        /// <summary>The set's actions, in creation order. Not InControl API.</summary>
-        internal IReadOnlyList<PlayerAction> Actions
-        {
-            get { return actions; }
-        }
-
         // ---- per-frame update ----
 
         internal void Sync()

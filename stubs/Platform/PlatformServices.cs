@@ -53,12 +53,6 @@ namespace Platform
             return achievements.Contains(id);
         }
 
-        /// <summary>Locks an achievement again.</summary>
-        public static void ClearAchievement(string id)
-        {
-            achievements.Remove(id);
-        }
-
         /// <summary>The unlocked achievements, in the order they were unlocked.</summary>
         public static string[] ListAchievements()
         {

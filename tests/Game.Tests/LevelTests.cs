@@ -112,4 +112,19 @@ public class LevelTests : World
         Assert.True(PauseMenuManager.instance.isTutorialFromFreeMode);
         Assert.Equal(1, PauseMenuManager.instance.levelAfterTutorialFreeMode);
     }
+
+    [Fact]
+    public void TappingAnUnlockedStageOnTheTowerOpensItsDifficultyPanel()
+    {
+        OpenLevelSelect(5);
+        var controller = Object.FindObjectOfType<LevelSelectController>();
+        // A tap (mouse up on the stage, no drag) selects it, as the Up/Down cursor and Accept do.
+        Object.FindObjectsOfType<LevelAreaButton>().Single(b => b.levelIndex == 4).OnMouseUp();
+        Engine.Run(1f);
+        Assert.Equal(GameDataManager.BOSSES.Golem, GameDataManager.instance.currentBoss);
+        Assert.Equal("Ethereal Guardian", controller.bossName.text);
+        Assert.Equal(1f, controller.difficultySelectCanvasGroup.alpha);
+        Assert.False(controller.levelTowerInteractable);
+        Assert.Empty(Engine.Errors);
+    }
 }

@@ -22,6 +22,135 @@ public class ResultsTests : World, IDisposable
     // ---- one test per job ----
 
     [Fact]
+    public void Job16_VictoryCountsUpSavesTheHighScoreAndGoesToLevelSelect()
+    {
+        BattleSetup.Fight(0);
+        var victory = VictoryScreenManager.instance;
+        float bossScore = BattleSetup.Boss.enemyData.bossScore;
+        BattleSetup.Manager.BattleEnd(true);
+
+        Assert.True(RunUntil(() => victory.victoryScreenPanelObject.activeSelf, 5f));
+        Assert.True(RunUntil(() => victory.bossScoreText.text != "" && victory.bossScoreText.text != bossScore.ToString(), 3f));
+        Assert.True(RunUntil(() => victory.victoryConfirmUI.activeSelf, 15f));
+        Assert.Equal(bossScore.ToString(), victory.bossScoreText.text);
+        Assert.Matches(@"^0:0:\d+$", victory.totalTimeText.text);
+        Assert.Equal("100%", victory.remainingHealthText.text);
+        int total = (int)((bossScore + bossScore * 0.2f) * 2f * 2f);
+        Assert.Equal(Score(total), victory.totalScoreText.text);
+        Assert.Equal(Score(total), victory.highScoreText.text);
+        Assert.Equal(total, SaveLoadManager.LoadHighscores(GameDataManager.instance).wolfHighscore);
+
+        Engine.Run(1f);
+        Press(KeyCode.Return);
+        Assert.False(victory.victoryScreenPanelObject.activeSelf);
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "Level Select", 4f));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void Job17_DefeatWindowTriesTheLevelAgain()
+    {
+        BattleSetup.Fight(3);
+        var victory = VictoryScreenManager.instance;
+        BattleManager level = BattleSetup.Manager;
+        level.BattleEnd(false);
+
+        Assert.True(RunUntil(() => victory.defeatCanvasGroup.gameObject.activeSelf && victory.defeatCanvasGroup.alpha >= 1f, 5f));
+        Assert.Equal(AudioManager.instance.musicClips[10], AudioManager.instance.nonLoopingMusicSource.clip);
+        Assert.True(victory.levelSelectButton.activeSelf);
+        Assert.False(victory.mainMenuButton.activeSelf);
+        Press(KeyCode.Return);
+
+        Assert.True(RunUntil(() => level == null && BattleSetup.Manager != null, 4f));
+        Assert.Equal("Level_3", SceneManager.GetActiveScene().name);
+        Assert.False(victory.defeatCanvasGroup.gameObject.activeSelf);
+        Assert.True(RunUntil(() => BattleSetup.Hero != null && !BattleSetup.Hero.isOnHold, 30f));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void Job18_ArcadeRunGoesThroughTheBossesInOrderToTheResults()
+    {
+        BootToMenu();
+        Keys(KeyCode.Return, KeyCode.DownArrow, KeyCode.Return, KeyCode.Return, KeyCode.Return);
+        GameDataManager data = GameDataManager.instance;
+        Assert.Equal(GameDataManager.GAMEMODES.ARCADE, data.currentGameMode);
+        var victory = VictoryScreenManager.instance;
+
+        for (int level = 0; level < 13; level++)
+        {
+            Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "Level_" + level, 10f));
+            Assert.Equal(LevelScene.LevelBosses[level], data.currentBoss);
+            Assert.True(RunUntil(() => BattleSetup.Boss != null && !BattleSetup.Boss.isOnHold, 30f));
+            BattleSetup.Manager.BattleEnd(true);
+            Assert.True(RunUntil(() => victory.victoryConfirmUI.activeSelf, 20f));
+            Engine.Run(1f);
+            Press(KeyCode.Return);
+            if (level < 12)
+                Assert.Equal(4800, data.GetArcadeScore(level));
+        }
+
+        var arcade = ArcadeScreenManager.instance;
+        Assert.True(arcade.arcadeFinishedPanel.activeSelf);
+        Assert.True(data.bossRushEnabled);
+        Assert.Equal("Boss Rush Mode Unlocked!", EventNotifierManager.instance.notifierText.text);
+        Assert.True(PlatformServices.GetAchievement("ACH_15"));
+        int total = data.GetTotalAradeScore();
+        Assert.Equal(13 * 4800, total);
+        Assert.True(RunUntil(() => arcade.total_Score.text == Score(total), 6f));
+        Assert.Equal("4,800", arcade.level_5_Score.text);
+
+        Engine.Run(1f);
+        Press(KeyCode.Return);
+        Assert.False(arcade.arcadeFinishedPanel.activeSelf);
+        Assert.Equal(("Player", total), PlatformServices.GetScores("Arcade").Single());
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void Job19_BossRushRunChainsShuffledBossesUntilADefeat()
+    {
+        BootToMenu();
+        GameDataManager data = GameDataManager.instance;
+        data.EnableBossRushMode();
+        Keys(KeyCode.Return, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return, KeyCode.Return, KeyCode.Return);
+        Assert.Equal(GameDataManager.GAMEMODES.BOSSRUSH, data.currentGameMode);
+        var bossRush = BossRushScreenManager.instance;
+        int[] levels = bossRush.bossRushLevels;
+        Assert.Equal(Enumerable.Range(0, 13), levels.OrderBy(l => l));
+        var victory = VictoryScreenManager.instance;
+
+        // The first boss is beaten: its total joins the run, and the boss rush screen leads on.
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "Level_" + levels[0], 10f));
+        Assert.Equal(LevelScene.LevelBosses[levels[0]], data.currentBoss);
+        Assert.True(RunUntil(() => BattleSetup.Boss != null && !BattleSetup.Boss.isOnHold, 30f));
+        BattleSetup.Manager.BattleEnd(true);
+        Assert.True(RunUntil(() => victory.victoryConfirmUI.activeSelf, 20f));
+        Engine.Run(1f);
+        Press(KeyCode.Return);
+        Assert.True(bossRush.bossRushFinishedPanel.activeSelf);
+        Assert.Equal("1", bossRush.bossesDefeatedText.text);
+        Assert.True(RunUntil(() => bossRush.totalScoreText.text == "4,800", 5f));
+        Engine.Run(3f);
+        Press(KeyCode.Return);
+
+        // The hero falls to the second boss: a tenth of its score joins the run, which ends in the
+        // main menu.
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "Level_" + levels[1], 4f));
+        Assert.Equal(LevelScene.LevelBosses[levels[1]], data.currentBoss);
+        Assert.True(RunUntil(() => BattleSetup.Boss != null && !BattleSetup.Boss.isOnHold, 30f));
+        BattleSetup.Manager.BattleEnd(false);
+        Assert.True(RunUntil(() => bossRush.bossRushFinishedPanel.activeSelf, 5f));
+        Assert.Equal("1", bossRush.bossesDefeatedText.text);
+        Assert.True(RunUntil(() => bossRush.totalScoreText.text == "4,900", 5f));
+        Engine.Run(3f);
+        Press(KeyCode.Return);
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 4f));
+        Assert.Equal(4900, SaveLoadManager.LoadHighscores(data).bossRushHighscore);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void Job27_AchievementIsKeptAcrossLaunchesAndNoticesShowInTurn()
     {
         UseDialogues("dialogue 1\n    message UNLOCKACHIEVEMENT|3\n");
@@ -61,12 +190,156 @@ public class ResultsTests : World, IDisposable
         string shown = Output(() => Press(KeyCode.Return));
 
         Assert.Contains("Platform overlay: Arcade", shown);
-        Assert.True(shown.IndexOf("1. Rival 90000") < shown.IndexOf("2. Player 12345"));
-        Assert.True(shown.IndexOf("1. Rival 90000") >= 0);
+        int first = shown.IndexOf("1. Rival 90000");
+        Assert.True(first >= 0 && first < shown.IndexOf("2. Player 12345"));
         Assert.Empty(Engine.Errors);
     }
 
     // ---- rules and branches ----
+
+    /// <summary>
+    /// Each boss has its own high score: a better total is shown and saved as the new one, a lower
+    /// total leaves the saved one shown and kept.
+    /// </summary>
+    [Theory]
+    [InlineData(5, "sandwormHighscore", 0)]
+    [InlineData(5, "sandwormHighscore", 1000000)]
+    [InlineData(12, "creatorHighscore", 1000000)]
+    public void VictorySavesTheBossHighScoreOnlyWhenItIsBeaten(int level, string field, int saved)
+    {
+        BattleSetup.Fight(level);
+        GameDataManager data = GameDataManager.instance;
+        typeof(GameDataManager).GetField(field).SetValue(data, saved);
+        data.SaveHighscores();
+        var victory = VictoryScreenManager.instance;
+        BattleSetup.Manager.BattleEnd(true);
+        Assert.True(RunUntil(() => victory.victoryConfirmUI.activeSelf, 20f));
+
+        int total = (int)(1200f * 2f * 2f);
+        int best = Math.Max(total, saved);
+        Assert.Equal(Score(total), victory.totalScoreText.text);
+        Assert.Equal(Score(best), victory.highScoreText.text);
+        Assert.Equal(best, typeof(TowertaleScoreData).GetField(field).GetValue(SaveLoadManager.LoadHighscores(data)));
+    }
+
+    /// <summary>
+    /// A lost arcade or boss rush fight still records a tenth of the boss score, raised by the
+    /// difficulty, and opens that mode's results screen.
+    /// </summary>
+    [Theory]
+    [InlineData(GameDataManager.GAMEMODES.ARCADE, GameDataManager.DIFFICULTY.Novice, 100)]
+    [InlineData(GameDataManager.GAMEMODES.ARCADE, GameDataManager.DIFFICULTY.Nightmare, 150)]
+    [InlineData(GameDataManager.GAMEMODES.BOSSRUSH, GameDataManager.DIFFICULTY.Heroic, 120)]
+    public void DefeatInARunRecordsATenthOfTheBossScore(GameDataManager.GAMEMODES mode, GameDataManager.DIFFICULTY difficulty, int score)
+    {
+        BattleSetup.Enter(2, GameDataManager.CHARACTERS.Paladin, mode, difficulty);
+        Assert.True(RunUntil(() => !BattleSetup.Boss.isOnHold, 30f));
+        BattleSetup.Manager.BattleEnd(false);
+        Engine.Run(4f);
+
+        GameDataManager data = GameDataManager.instance;
+        if (mode == GameDataManager.GAMEMODES.ARCADE)
+        {
+            Assert.Equal(score, data.GetArcadeScore(2));
+            Assert.True(ArcadeScreenManager.instance.arcadeFinishedPanel.activeSelf);
+            Assert.Equal(score.ToString(), ArcadeScreenManager.instance.level_2_Score.text);
+        }
+        else
+        {
+            Assert.Equal(score, data.GetTotalBossRushScore());
+            Assert.True(BossRushScreenManager.instance.bossRushFinishedPanel.activeSelf);
+        }
+        Assert.False(VictoryScreenManager.instance.defeatCanvasGroup.gameObject.activeSelf);
+        Assert.Empty(Engine.Errors);
+    }
+
+    /// <summary>
+    /// Out of free mode the defeat window offers the main menu instead of the level select; the
+    /// arrows pass over the hidden button.
+    /// </summary>
+    [Theory]
+    [InlineData(GameDataManager.GAMEMODES.FREE, "Level Select")]
+    [InlineData(GameDataManager.GAMEMODES.STORY, "MainMenu")]
+    public void DefeatWindowLeadsToTheModesMenu(GameDataManager.GAMEMODES mode, string scene)
+    {
+        BattleSetup.Fight(1);
+        GameDataManager.instance.currentGameMode = mode;
+        BattleSetup.Manager.BattleEnd(false);
+        var victory = VictoryScreenManager.instance;
+        Assert.True(RunUntil(() => victory.defeatCanvasGroup.alpha >= 1f, 5f));
+
+        Keys(KeyCode.DownArrow, KeyCode.Return);
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == scene, 4f));
+        Assert.False(victory.defeatCanvasGroup.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void StoryVictoryPlaysThePostBattleDialogueAndSaves()
+    {
+        BattleSetup.Enter(1, GameDataManager.CHARACTERS.Paladin, GameDataManager.GAMEMODES.STORY);
+        var dialogue = DialogueManager.instance;
+        Assert.True(RunUntil(() => dialogue.isDialogueActive, 10f));
+        while (dialogue.isDialogueActive)
+            NextLine();
+        Assert.True(RunUntil(() => BattleSetup.Manager.isInBattle && !BattleSetup.Boss.isOnHold, 30f));
+        BattleSetup.Manager.BattleEnd(true);
+        var victory = VictoryScreenManager.instance;
+        Assert.True(RunUntil(() => victory.victoryConfirmUI.activeSelf, 20f));
+        string save = Application.persistentDataPath + "TTSav" + GameDataManager.instance.currentSaveSlot + ".boi";
+        File.Delete(save);
+        Engine.Run(1f);
+        Press(KeyCode.Return);
+
+        Assert.True(dialogue.isDialogueActive);
+        Assert.Equal(21, dialogue.currentlyPlayingDialogue);
+        Assert.True(Dialoguer.GetGlobalBoolean(3));
+        Assert.True(File.Exists(save));
+        NextLine();
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "Level_2", 10f));
+        Assert.Equal(GameDataManager.BOSSES.Minotaur, GameDataManager.instance.currentBoss);
+        Assert.Empty(Engine.Errors);
+    }
+
+    /// <summary>
+    /// The arcade's last boss unlocks the hero's arcade achievement and boss rush; the notice shows
+    /// only on the first unlock.
+    /// </summary>
+    [Theory]
+    [InlineData(GameDataManager.CHARACTERS.Archer, 16, false)]
+    [InlineData(GameDataManager.CHARACTERS.Mage, 17, true)]
+    [InlineData(GameDataManager.CHARACTERS.Assassin, 18, false)]
+    public void ArcadeEndUnlocksTheHerosAchievement(GameDataManager.CHARACTERS hero, int achievement, bool bossRushWasOpen)
+    {
+        BattleSetup.Enter(12, hero, GameDataManager.GAMEMODES.ARCADE);
+        GameDataManager data = GameDataManager.instance;
+        data.bossRushEnabled = bossRushWasOpen;
+        Assert.True(RunUntil(() => !BattleSetup.Boss.isOnHold, 30f));
+        BattleSetup.Manager.BattleEnd(true);
+        Assert.True(RunUntil(() => VictoryScreenManager.instance.victoryConfirmUI.activeSelf, 20f));
+        Engine.Run(1f);
+        Press(KeyCode.Return);
+
+        Assert.Equal(new[] { "ACH_" + achievement }, PlatformServices.ListAchievements());
+        Assert.True(data.bossRushEnabled);
+        Assert.Equal(!bossRushWasOpen, EventNotifierManager.instance.notifierObject.activeSelf);
+        Assert.True(ArcadeScreenManager.instance.arcadeFinishedPanel.activeSelf);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void BeatingTheLastUnbeatenBossUnlocksTheAllBossesAchievement()
+    {
+        BattleSetup.Fight(1);
+        GameDataManager data = GameDataManager.instance;
+        foreach (var flag in typeof(GameDataManager).GetFields().Where(f => f.Name.EndsWith("Defeated") && f.FieldType == typeof(bool)))
+            flag.SetValue(data, flag.Name != "slimeKingDefeated");
+        var drive = new BossDriver(BattleSetup.Boss);
+        Assert.True(drive.RunUntilVictory(60f));
+
+        Assert.True(PlatformServices.GetAchievement("ACH_12"));
+        Assert.True(SaveLoadManager.LoadSystemData(data).achievementsUnlocked[12]);
+        Assert.True(RunUntil(() => VictoryScreenManager.instance.victoryScreenOpen, 10f));
+    }
 
     [Theory]
     [InlineData(3, false, true)]
@@ -139,6 +412,20 @@ public class ResultsTests : World, IDisposable
         GameHost.Boot();
         Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 15f));
         Engine.Step();
+    }
+
+    static string Score(int score)
+    {
+        return string.Format("{0:#,###0}", score);
+    }
+
+    /// <summary>
+    /// Waits for the current line to be shown, then presses a key to go on.
+    /// </summary>
+    static void NextLine()
+    {
+        Assert.True(RunUntil(() => DialogueManager.instance.textHasBeenDisplayed || !DialogueManager.instance.isDialogueActive, 5f));
+        Press(KeyCode.Return);
     }
 
     static void Keys(params KeyCode[] keys)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    // No animation asset drives this animator. It keeps its parameters (bool, float, int, trigger),
+    // No animation asset drives this animator. It keeps its parameters (bool, trigger),
     // its speed and a current state. Whoever plays the controller's part (host, tests) calls
     // Play(stateName) to change the state, reads and consumes the triggers the game sets, and
     // may describe states (tag, length, loop) with DefineState.
@@ -12,8 +12,6 @@ namespace UnityEngine
         private enum ParameterKind
         {
             Bool,
-            Float,
-            Int,
             Trigger
         }
 
@@ -31,7 +29,6 @@ namespace UnityEngine
         }
 
         private float m_Speed = 1f;
-        private RuntimeAnimatorController m_Controller;
 
         // Per-instance state, rebuilt when this component turns out to be a copy (Instantiate).
         private int m_StateOwner;
@@ -47,32 +44,10 @@ namespace UnityEngine
             set { m_Speed = value; }
         }
 
-        public RuntimeAnimatorController runtimeAnimatorController
-        {
-            get { return m_Controller; }
-            set { m_Controller = value; }
-        }
-
-        public bool isInitialized
-        {
-            get { return true; }
-        }
-
-        public bool hasBoundPlayables
-        {
-            get { return false; }
-        }
-
         // Not Unity API: every trigger name passed to SetTrigger, oldest first (capped at 256).
         public IList<string> triggerHistory
         {
             get { EnsureOwnState(); return m_TriggerHistory.AsReadOnly(); }
-        }
-
-        // Not Unity API: the current state's name as last set by Play ("" before any Play).
-        public string currentStateName
-        {
-            get { EnsureOwnState(); return m_StateName; }
         }
 
         private void EnsureOwnState()
@@ -104,31 +79,6 @@ namespace UnityEngine
         public bool GetBool(string name)
         {
             return Get(name) != 0f;
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            Set(name, ParameterKind.Float, value);
-        }
-
-        public void SetFloat(string name, float value, float dampTime, float deltaTime)
-        {
-            Set(name, ParameterKind.Float, value);
-        }
-
-        public float GetFloat(string name)
-        {
-            return Get(name);
-        }
-
-        public void SetInteger(string name, int value)
-        {
-            Set(name, ParameterKind.Int, value);
-        }
-
-        public int GetInteger(string name)
-        {
-            return (int)Get(name);
         }
 
         // A trigger stays set until ResetTrigger, or until the controller's part consumes it.
@@ -197,40 +147,12 @@ namespace UnityEngine
             Play(stateName, -1, 0f);
         }
 
-        public void Play(string stateName, int layer)
-        {
-            Play(stateName, layer, 0f);
-        }
-
         public void Play(string stateName, int layer, float normalizedTime)
         {
             EnsureOwnState();
             m_StateName = StripLayer(stateName ?? "");
             float start = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
             m_StateTime = start * StateLength(m_StateName);
-        }
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration)
-        {
-            Play(stateName, -1, 0f);
-        }
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer)
-        {
-            Play(stateName, layer, 0f);
-        }
-
-        public bool HasState(int layerIndex, int stateID)
-        {
-            EnsureOwnState();
-            foreach (string name in m_States.Keys)
-            {
-                if (StringToHash(name) == stateID)
-                {
-                    return true;
-                }
-            }
-            return StringToHash(m_StateName) == stateID;
         }
 
         // Not Unity API: describes a state as a controller would (tag, clip length, looping).
@@ -251,33 +173,9 @@ namespace UnityEngine
             return new AnimatorStateInfo(m_StateName, d.tag, d.length, m_StateTime / d.length, m_Speed, d.loop);
         }
 
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
-        {
-            return new AnimatorStateInfo("", "", 0f, 0f, 1f, false);
-        }
-
         public bool IsInTransition(int layerIndex)
         {
             return false;
-        }
-
-        public int layerCount
-        {
-            get { return 1; }
-        }
-
-        public static int StringToHash(string name)
-        {
-            // FNV-1a: stable for a given name.
-            unchecked
-            {
-                uint h = 2166136261u;
-                foreach (char c in name ?? "")
-                {
-                    h = (h ^ c) * 16777619u;
-                }
-                return (int)h;
-            }
         }
 
         private StateDefinition Definition(string stateName)

@@ -35,45 +35,5 @@ namespace UnityEngine
         {
             return tag != null && tag == (m_Tag ?? "") && tag.Length > 0;
         }
-
-        public float normalizedTime
-        {
-            get { return m_NormalizedTime; }
-        }
-
-        public float length
-        {
-            get { return m_Length; }
-        }
-
-        public float speed
-        {
-            get { return m_Speed; }
-        }
-
-        public float speedMultiplier
-        {
-            get { return 1f; }
-        }
-
-        public bool loop
-        {
-            get { return m_Loop; }
-        }
-
-        public int shortNameHash
-        {
-            get { return Animator.StringToHash(m_Name ?? ""); }
-        }
-
-        public int fullPathHash
-        {
-            get { return Animator.StringToHash("Base Layer." + (m_Name ?? "")); }
-        }
-
-        public int tagHash
-        {
-            get { return Animator.StringToHash(m_Tag ?? ""); }
-        }
     }
 }

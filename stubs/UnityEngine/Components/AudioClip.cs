@@ -22,20 +22,5 @@ namespace UnityEngine
         {
             get { return m_Length; }
         }
-
-        public int frequency
-        {
-            get { return 44100; }
-        }
-
-        public int channels
-        {
-            get { return 2; }
-        }
-
-        public int samples
-        {
-            get { return (int)(m_Length * frequency); }
-        }
     }
 }

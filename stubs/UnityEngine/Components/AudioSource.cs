@@ -12,7 +12,6 @@ namespace UnityEngine
         private float m_Volume = 1f;
         private float m_Pitch = 1f;
         private bool m_Loop;
-        private bool m_Mute;
         private bool m_PlayOnAwake = true;
 
         // Per-instance playback state, reset when this component turns out to be a copy (Instantiate).
@@ -59,12 +58,6 @@ namespace UnityEngine
         {
             get { return m_Loop; }
             set { m_Loop = value; }
-        }
-
-        public bool mute
-        {
-            get { return m_Mute; }
-            set { m_Mute = value; }
         }
 
         public bool playOnAwake
@@ -132,37 +125,12 @@ namespace UnityEngine
             m_Paused = false;
         }
 
-        public void Play(ulong delay)
-        {
-            Play();
-        }
-
-        public void PlayDelayed(float delay)
-        {
-            Play();
-        }
-
         public void Stop()
         {
             EnsureOwnState();
             m_Playing = false;
             m_Paused = false;
             m_Time = 0f;
-        }
-
-        public void Pause()
-        {
-            EnsureOwnState();
-            if (m_Playing)
-            {
-                m_Paused = true;
-            }
-        }
-
-        public void UnPause()
-        {
-            EnsureOwnState();
-            m_Paused = false;
         }
 
         public void PlayOneShot(AudioClip clip)

@@ -13,20 +13,5 @@ namespace UnityEngine
         {
             get { return m_Intersection; }
         }
-
-        public Vector3 normal
-        {
-            get { return m_Normal; }
-        }
-
-        public Vector3 velocity
-        {
-            get { return m_Velocity; }
-        }
-
-        public Component colliderComponent
-        {
-            get { return m_ColliderComponent; }
-        }
     }
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
         private Color m_StartColor = Color.white;
         private float m_StartSize = 1f;
         private float m_StartLifetime = 5f;
-        private float m_StartSpeed = 5f;
-        private float m_StartRotation;
         private int m_MaxParticles = 1000;
         private float m_EmissionRate = 10f;
         private bool m_Loop = true;
@@ -143,41 +141,10 @@ namespace UnityEngine
             set { m_StartLifetime = value; }
         }
 
-        public float startSpeed
-        {
-            get { return m_StartSpeed; }
-            set { m_StartSpeed = value; }
-        }
-
-        public float startRotation
-        {
-            get { return m_StartRotation; }
-            set { m_StartRotation = value; }
-        }
-
         public int maxParticles
         {
             get { return m_MaxParticles; }
             set { m_MaxParticles = value < 0 ? 0 : value; }
-        }
-
-        public float emissionRate
-        {
-            get { return m_EmissionRate; }
-            set { m_EmissionRate = value < 0f ? 0f : value; }
-        }
-
-        public bool loop
-        {
-            get { return m_Loop; }
-            set { m_Loop = value; }
-        }
-
-        // Read-only in Unity (set in the inspector); the setter is not Unity API, for the host.
-        public float duration
-        {
-            get { return m_Duration; }
-            set { m_Duration = value > 0f ? value : 0f; }
         }
 
         public bool playOnAwake
@@ -186,51 +153,11 @@ namespace UnityEngine
             set { m_PlayOnAwake = value; }
         }
 
-        public float playbackSpeed
-        {
-            get { return m_PlaybackSpeed; }
-            set { m_PlaybackSpeed = value < 0f ? 0f : value; }
-        }
-
         // ------------------------------------------------------------ state
 
         public bool isPlaying
         {
             get { Advance(); return m_Playing && !m_Paused; }
-        }
-
-        public bool isEmitting
-        {
-            get { Advance(); return m_Playing && m_Emitting && !m_Paused; }
-        }
-
-        public bool isPaused
-        {
-            get { Advance(); return m_Paused; }
-        }
-
-        public bool isStopped
-        {
-            get { Advance(); return !m_Playing && !m_Paused && m_DeathTimes.Count == 0; }
-        }
-
-        public int particleCount
-        {
-            get { Advance(); return m_DeathTimes.Count; }
-        }
-
-        // Playback position in seconds (wraps at duration when looping).
-        public float time
-        {
-            get
-            {
-                Advance();
-                if (m_Loop && m_Duration > 0f)
-                {
-                    return Mathf.Repeat(m_PlayTime, m_Duration);
-                }
-                return Mathf.Min(m_PlayTime, m_Duration);
-            }
         }
 
         // Not Unity API: how many particles this system has emitted in all (Play emission and Emit).
@@ -296,25 +223,6 @@ namespace UnityEngine
                     p.m_DeathTimes.Clear();
                 }
             }
-        }
-
-        public void Pause()
-        {
-            Pause(true);
-        }
-
-        public void Pause(bool withChildren)
-        {
-            foreach (ParticleSystem p in Systems(withChildren))
-            {
-                p.Advance();
-                p.m_Paused = true;
-            }
-        }
-
-        public void Clear()
-        {
-            Clear(true);
         }
 
         public void Clear(bool withChildren)
@@ -416,17 +324,6 @@ namespace UnityEngine
                 collisionEvents[i] = list[i];
             }
             return n;
-        }
-
-        public int GetCollisionEvents(GameObject go, List<ParticleCollisionEvent> collisionEvents)
-        {
-            List<ParticleCollisionEvent> list = CurrentCollisions(go);
-            collisionEvents.Clear();
-            if (list != null)
-            {
-                collisionEvents.AddRange(list);
-            }
-            return collisionEvents.Count;
         }
 
         // Enough room for every collision event of this frame.

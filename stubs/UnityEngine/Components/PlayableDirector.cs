@@ -5,8 +5,8 @@ namespace UnityEngine.Playables
 {
     // Nothing is animated: the director keeps its asset, a clock and a state. While playing, time
     // advances each frame by the game frame time (GameTime, the default), the unscaled frame time
-    // (UnscaledGameTime, DSPClock) or not at all (Manual). At the asset's end: Hold stays at the end,
-    // still playing; Loop wraps around; None stops and goes back to initialTime.
+    // (DSPClock) or not at all (Manual). At the asset's end: Hold stays at the end, still playing; Loop
+    // wraps around; otherwise it stops and goes back to the initial time.
     public class PlayableDirector : Behaviour
     {
         private PlayableAsset m_Asset;
@@ -49,24 +49,6 @@ namespace UnityEngine.Playables
             set { m_PlayOnAwake = value; }
         }
 
-        public DirectorWrapMode extrapolationMode
-        {
-            get { return m_WrapMode; }
-            set { m_WrapMode = value; }
-        }
-
-        public DirectorUpdateMode timeUpdateMode
-        {
-            get { return m_UpdateMode; }
-            set { m_UpdateMode = value; }
-        }
-
-        public double initialTime
-        {
-            get { return m_InitialTime; }
-            set { m_InitialTime = value; }
-        }
-
         public PlayState state
         {
             get { EnsureOwnState(); return m_State; }
@@ -100,12 +82,6 @@ namespace UnityEngine.Playables
             }
         }
 
-        public void Play(PlayableAsset asset)
-        {
-            m_Asset = asset;
-            Play();
-        }
-
         public void Pause()
         {
             EnsureOwnState();
@@ -134,7 +110,7 @@ namespace UnityEngine.Playables
             }
         }
 
-        // Stops and goes back to initialTime.
+        // Stops and goes back to the initial time.
         public void Stop()
         {
             EnsureOwnState();
@@ -146,10 +122,6 @@ namespace UnityEngine.Playables
             {
                 stopped(this);
             }
-        }
-
-        public void Evaluate()
-        {
         }
 
         private void OnEnable()
@@ -240,15 +212,13 @@ namespace UnityEngine.Playables
     public enum DirectorWrapMode
     {
         Hold = 0,
-        Loop = 1,
-        None = 2
+        Loop = 1
     }
 
     public enum DirectorUpdateMode
     {
         DSPClock = 0,
         GameTime = 1,
-        UnscaledGameTime = 2,
         Manual = 3
     }
 }

@@ -19,21 +19,6 @@ namespace UnityEngine
             set { m_RendererEnabled = value; }
         }
 
-        public bool isVisible
-        {
-            get { return m_RendererEnabled && gameObject != null && gameObject.activeInHierarchy; }
-        }
-
-        public Material sharedMaterial
-        {
-            get { return m_SharedMaterial; }
-            set
-            {
-                m_SharedMaterial = value;
-                m_OwnMaterial = null;
-            }
-        }
-
         public Material material
         {
             get
@@ -65,22 +50,6 @@ namespace UnityEngine
             }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return m_SharedMaterial != null ? new Material[] { m_SharedMaterial } : new Material[0]; }
-            set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                Material m = material;
-                return m != null ? new Material[] { m } : new Material[0];
-            }
-            set { material = value != null && value.Length > 0 ? value[0] : null; }
-        }
-
         public string sortingLayerName
         {
             get { return m_SortingLayerName; }
@@ -91,17 +60,6 @@ namespace UnityEngine
         {
             get { return m_SortingOrder; }
             set { m_SortingOrder = value; }
-        }
-
-        // A unit box around the object's position (sizes are not known without art).
-        public Bounds bounds
-        {
-            get
-            {
-                Vector3 center = transform != null ? transform.position : Vector3.zero;
-                Vector3 size = transform != null ? transform.lossyScale : Vector3.one;
-                return new Bounds(center, new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)));
-            }
         }
     }
 }

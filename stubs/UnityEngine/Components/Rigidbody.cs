@@ -4,22 +4,14 @@ namespace UnityEngine
     // Only spin is simulated (no 3D physics here): a torque changes angularVelocity at once by one
     // fixed step's worth, as the physics step would, and the speed is capped at maxAngularVelocity.
     // Inertia is taken as mass times one on every axis. Each fixed step turns the transform by the
-    // angular velocity and slows it by angularDrag.
+    // angular velocity and slows it by its angular drag.
     public class Rigidbody : Component
     {
-        private Vector3 m_Velocity;
         private Vector3 m_AngularVelocity;
         private float m_MaxAngularVelocity = 7f;
         private float m_Mass = 1f;
         private bool m_IsKinematic;
-        private bool m_UseGravity = true;
         private float m_AngularDrag = 0.05f;
-
-        public Vector3 velocity
-        {
-            get { return m_Velocity; }
-            set { m_Velocity = value; }
-        }
 
         public Vector3 angularVelocity
         {
@@ -31,35 +23,6 @@ namespace UnityEngine
         {
             get { return m_MaxAngularVelocity; }
             set { m_MaxAngularVelocity = value < 0f ? 0f : value; }
-        }
-
-        public float mass
-        {
-            get { return m_Mass; }
-            set { m_Mass = value > 1e-7f ? value : 1e-7f; }
-        }
-
-        public bool isKinematic
-        {
-            get { return m_IsKinematic; }
-            set { m_IsKinematic = value; }
-        }
-
-        public bool useGravity
-        {
-            get { return m_UseGravity; }
-            set { m_UseGravity = value; }
-        }
-
-        public float angularDrag
-        {
-            get { return m_AngularDrag; }
-            set { m_AngularDrag = value < 0f ? 0f : value; }
-        }
-
-        public void AddTorque(Vector3 torque)
-        {
-            AddTorque(torque, ForceMode.Force);
         }
 
         public void AddTorque(Vector3 torque, ForceMode mode)
@@ -85,12 +48,6 @@ namespace UnityEngine
                     break;
             }
             angularVelocity = m_AngularVelocity + change;
-        }
-
-        // The torque is given in the body's own axes.
-        public void AddRelativeTorque(Vector3 torque)
-        {
-            AddRelativeTorque(torque, ForceMode.Force);
         }
 
         public void AddRelativeTorque(Vector3 torque, ForceMode mode)

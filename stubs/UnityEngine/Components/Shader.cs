@@ -39,24 +39,5 @@ namespace UnityEngine
             }
             return id;
         }
-
-        internal static string PropertyName(int id)
-        {
-            if (id >= 1 && id <= s_PropertyNames.Count)
-            {
-                return s_PropertyNames[id - 1];
-            }
-            return "#" + id;
-        }
-
-        public bool isSupported
-        {
-            get { return true; }
-        }
-
-        public int renderQueue
-        {
-            get { return 2000; }
-        }
     }
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
         private Sprite m_Sprite;
         private Color m_Color = Color.white;
         private bool m_FlipX;
-        private bool m_FlipY;
 
         public Sprite sprite
         {
@@ -24,12 +23,6 @@ namespace UnityEngine
         {
             get { return m_FlipX; }
             set { m_FlipX = value; }
-        }
-
-        public bool flipY
-        {
-            get { return m_FlipY; }
-            set { m_FlipY = value; }
         }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Video's VideoPlayer and VideoClip (engine not available here): playback state, no picture.
-using System;
 
 namespace UnityEngine.Video
 {
@@ -11,7 +10,6 @@ namespace UnityEngine.Video
         public delegate void EventHandler(VideoPlayer source);
 
         private VideoClip m_Clip;
-        private string m_Url = "";
         private float m_PlaybackSpeed = 1f;
         private bool m_IsLooping;
         private bool m_PlayOnAwake = true;
@@ -24,7 +22,6 @@ namespace UnityEngine.Video
 
         public event EventHandler loopPointReached;
         public event EventHandler started;
-        public event EventHandler prepareCompleted;
 
         private void EnsureOwnState()
         {
@@ -49,22 +46,10 @@ namespace UnityEngine.Video
             }
         }
 
-        public string url
-        {
-            get { return m_Url; }
-            set { m_Url = value ?? ""; }
-        }
-
         public float playbackSpeed
         {
             get { return m_PlaybackSpeed; }
             set { m_PlaybackSpeed = value < 0f ? 0f : value; }
-        }
-
-        public bool isLooping
-        {
-            get { return m_IsLooping; }
-            set { m_IsLooping = value; }
         }
 
         public bool playOnAwake
@@ -76,56 +61,6 @@ namespace UnityEngine.Video
         public bool isPlaying
         {
             get { EnsureOwnState(); return m_Playing && !m_Paused; }
-        }
-
-        public bool isPaused
-        {
-            get { EnsureOwnState(); return m_Paused; }
-        }
-
-        public bool isPrepared
-        {
-            get { return true; }
-        }
-
-        // Seconds into the clip.
-        public double time
-        {
-            get { EnsureOwnState(); return m_Time; }
-            set
-            {
-                EnsureOwnState();
-                double length = m_Clip != null ? m_Clip.length : double.MaxValue;
-                m_Time = Math.Max(0.0, Math.Min(value, length));
-            }
-        }
-
-        public double length
-        {
-            get { return m_Clip != null ? m_Clip.length : 0.0; }
-        }
-
-        public long frame
-        {
-            get { return (long)(time * frameRate); }
-        }
-
-        public float frameRate
-        {
-            get { return m_Clip != null ? (float)m_Clip.frameRate : 30f; }
-        }
-
-        public ulong frameCount
-        {
-            get { return m_Clip != null ? m_Clip.frameCount : 0UL; }
-        }
-
-        public void Prepare()
-        {
-            if (prepareCompleted != null)
-            {
-                prepareCompleted(this);
-            }
         }
 
         public void Play()
@@ -141,15 +76,6 @@ namespace UnityEngine.Video
             if (!wasPlaying && started != null)
             {
                 started(this);
-            }
-        }
-
-        public void Pause()
-        {
-            EnsureOwnState();
-            if (m_Playing)
-            {
-                m_Paused = true;
             }
         }
 
@@ -224,21 +150,6 @@ namespace UnityEngine.Video
         public double length
         {
             get { return m_Length; }
-        }
-
-        public double frameRate
-        {
-            get { return 30.0; }
-        }
-
-        public ulong frameCount
-        {
-            get { return (ulong)(m_Length * frameRate); }
-        }
-
-        public string originalPath
-        {
-            get { return name; }
         }
     }
 }

@@ -4,19 +4,6 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16,
-        WebGLPlayer = 17
-    }
-
     public static class Application
     {
         const string DefaultCompanyName = "DefaultCompany";
@@ -59,16 +46,6 @@ namespace UnityEngine
             }
         }
 
-        public static string dataPath
-        {
-            get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); }
-        }
-
-        public static string streamingAssetsPath
-        {
-            get { return Path.Combine(dataPath, "StreamingAssets"); }
-        }
-
         public static bool isEditor
         {
             get { return false; }
@@ -82,28 +59,6 @@ namespace UnityEngine
         public static bool isMobilePlatform
         {
             get { return false; }
-        }
-
-        public static bool isFocused
-        {
-            get { return true; }
-        }
-
-        public static bool runInBackground { get; set; }
-
-        public static RuntimePlatform platform
-        {
-            get { return RuntimePlatform.LinuxPlayer; }
-        }
-
-        public static string version
-        {
-            get { return "1.0"; }
-        }
-
-        public static string unityVersion
-        {
-            get { return "2017.1.0f3"; }
         }
 
         public static int targetFrameRate { get; set; } = -1;
@@ -122,24 +77,6 @@ namespace UnityEngine
         public static void LoadLevel(int index)
         {
             SceneManagement.SceneManager.LoadScene(index);
-        }
-
-        [Obsolete("Use SceneManager.LoadScene")]
-        public static void LoadLevel(string name)
-        {
-            SceneManagement.SceneManager.LoadScene(name);
-        }
-
-        [Obsolete("Use SceneManager.GetActiveScene().buildIndex")]
-        public static int loadedLevel
-        {
-            get { return SceneManagement.SceneManager.GetActiveScene().buildIndex; }
-        }
-
-        [Obsolete("Use SceneManager.GetActiveScene().name")]
-        public static string loadedLevelName
-        {
-            get { return SceneManagement.SceneManager.GetActiveScene().name; }
         }
     }
 }

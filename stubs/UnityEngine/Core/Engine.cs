@@ -19,11 +19,6 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested { get; set; }
 
-        public static int frameCount
-        {
-            get { return Time.s_FrameCount; }
-        }
-
         // ---------------------------------------------------------------- world registries
 
         static readonly List<GameObject> s_Objects = new List<GameObject>();
@@ -303,42 +298,6 @@ namespace UnityEngine
             {
                 s_Roots.Remove(t);
             }
-        }
-
-        internal static int GetRootSiblingIndex(Transform t)
-        {
-            int i = 0;
-            foreach (Transform r in s_Roots)
-            {
-                if (ReferenceEquals(r, t))
-                {
-                    return i;
-                }
-                if (r.m_GameObject.m_Scene == t.m_GameObject.m_Scene && !r.m_Destroyed)
-                {
-                    i++;
-                }
-            }
-            return 0;
-        }
-
-        internal static void SetRootSiblingIndex(Transform t, int index)
-        {
-            s_Roots.Remove(t);
-            int seen = 0;
-            for (int i = 0; i < s_Roots.Count; i++)
-            {
-                if (s_Roots[i].m_GameObject.m_Scene == t.m_GameObject.m_Scene && !s_Roots[i].m_Destroyed)
-                {
-                    if (seen == index)
-                    {
-                        s_Roots.Insert(i, t);
-                        return;
-                    }
-                    seen++;
-                }
-            }
-            s_Roots.Add(t);
         }
 
         internal static IEnumerable<GameObject> LiveGameObjects()

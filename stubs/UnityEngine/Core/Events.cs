@@ -7,11 +7,9 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     public abstract class UnityEventBase
     {
-        public abstract void RemoveAllListeners();
     }
 
     [Serializable]
@@ -22,21 +20,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             m_Listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            m_Listeners.Remove(call);
-        }
-
-        public override void RemoveAllListeners()
-        {
-            m_Listeners.Clear();
-        }
-
-        public int GetListenerCount()
-        {
-            return m_Listeners.Count;
         }
 
         public void Invoke()
@@ -58,55 +41,11 @@ namespace UnityEngine.Events
             m_Listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            m_Listeners.Remove(call);
-        }
-
-        public override void RemoveAllListeners()
-        {
-            m_Listeners.Clear();
-        }
-
-        public int GetListenerCount()
-        {
-            return m_Listeners.Count;
-        }
-
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> a in m_Listeners.ToArray())
             {
                 a(arg0);
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        List<UnityAction<T0, T1>> m_Listeners = new List<UnityAction<T0, T1>>();
-
-        public void AddListener(UnityAction<T0, T1> call)
-        {
-            m_Listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1> call)
-        {
-            m_Listeners.Remove(call);
-        }
-
-        public override void RemoveAllListeners()
-        {
-            m_Listeners.Clear();
-        }
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (UnityAction<T0, T1> a in m_Listeners.ToArray())
-            {
-                a(arg0, arg1);
             }
         }
     }

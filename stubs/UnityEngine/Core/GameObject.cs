@@ -159,16 +159,6 @@ namespace UnityEngine
             {
                 return ReplaceWithRectTransform();
             }
-            foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                foreach (Type t in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (t != null && t != componentType && GetComponent(t) == null && !t.IsAbstract)
-                    {
-                        AddComponent(t);
-                    }
-                }
-            }
             Component c = (Component)Activator.CreateInstance(componentType, true);
             return Engine.AttachComponent(this, c);
         }
@@ -223,18 +213,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_Components)
-            {
-                if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type))
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
@@ -243,19 +221,6 @@ namespace UnityEngine
                 if (!c.m_Destroyed && c is T)
                 {
                     list.Add((T)(object)c);
-                }
-            }
-            return list.ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> list = new List<Component>();
-            foreach (Component c in m_Components)
-            {
-                if (Matches(c, type))
-                {
-                    list.Add(c);
                 }
             }
             return list.ToArray();
@@ -270,11 +235,6 @@ namespace UnityEngine
         {
             Component c = GetComponentInChildren(typeof(T), includeInactive);
             return c == null ? default(T) : (T)(object)c;
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
         }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
@@ -342,50 +302,7 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>()
-        {
-            Transform t = m_Transform;
-            while (t != null)
-            {
-                if (t.m_GameObject.activeInHierarchy)
-                {
-                    T c = t.m_GameObject.GetComponent<T>();
-                    if (c != null)
-                    {
-                        return c;
-                    }
-                }
-                t = t.m_Parent;
-            }
-            return default(T);
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> list = new List<T>();
-            Transform t = m_Transform;
-            while (t != null)
-            {
-                if (t.m_GameObject.activeInHierarchy)
-                {
-                    list.AddRange(t.m_GameObject.GetComponents<T>());
-                }
-                t = t.m_Parent;
-            }
-            return list.ToArray();
-        }
-
         // ---------------------------------------------------------------- messages
-
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
@@ -404,18 +321,6 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in m_Transform.m_Children.ToArray())
-            {
-                if (child.m_GameObject.activeInHierarchy)
-                {
-                    child.m_GameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-                }
             }
         }
 
@@ -452,23 +357,6 @@ namespace UnityEngine
             foreach (GameObject go in Engine.LiveGameObjects())
             {
                 if (go.name == name && go.activeInHierarchy)
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.LiveGameObjects())
-            {
-                if (go.m_Tag == tag && go.activeInHierarchy)
                 {
                     return go;
                 }

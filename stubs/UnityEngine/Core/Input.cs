@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine's Input and KeyCode (engine not available here): a keyboard the host and tests press.
-using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -167,8 +165,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_Current = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_Previous = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
-        static string s_InputString = "";
 
         // ---------------------------------------------------------------- host/tests (not Unity API)
 
@@ -202,12 +198,6 @@ namespace UnityEngine
             s_PressQueue.Clear();
         }
 
-        /// <summary>Not Unity API: the keys down in this frame.</summary>
-        public static IReadOnlyCollection<KeyCode> HeldKeys
-        {
-            get { return s_Current; }
-        }
-
         internal static void ResetState()
         {
             s_PressQueue.Clear();
@@ -215,8 +205,6 @@ namespace UnityEngine
             s_Current.Clear();
             s_Previous.Clear();
             s_Down.Clear();
-            s_Up.Clear();
-            s_InputString = "";
             mousePosition = Vector3.zero;
         }
 
@@ -244,28 +232,13 @@ namespace UnityEngine
             s_PressQueue.AddRange(deferred);
 
             s_Down.Clear();
-            s_Up.Clear();
-            StringBuilder typed = new StringBuilder();
             foreach (KeyCode k in s_Current)
             {
                 if (!s_Previous.Contains(k))
                 {
                     s_Down.Add(k);
-                    char c = CharOf(k);
-                    if (c != '\0')
-                    {
-                        typed.Append(c);
-                    }
                 }
             }
-            foreach (KeyCode k in s_Previous)
-            {
-                if (!s_Current.Contains(k))
-                {
-                    s_Up.Add(k);
-                }
-            }
-            s_InputString = typed.ToString();
         }
 
         internal static void EndFrame()
@@ -275,31 +248,6 @@ namespace UnityEngine
             {
                 s_Previous.Add(k);
             }
-        }
-
-        static char CharOf(KeyCode k)
-        {
-            if (k >= KeyCode.A && k <= KeyCode.Z)
-            {
-                return (char)k;
-            }
-            if (k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9)
-            {
-                return (char)('0' + (k - KeyCode.Alpha0));
-            }
-            if (k == KeyCode.Space)
-            {
-                return ' ';
-            }
-            if (k == KeyCode.Backspace)
-            {
-                return '\b';
-            }
-            if (k == KeyCode.Return)
-            {
-                return '\n';
-            }
-            return '\0';
         }
 
         // ---------------------------------------------------------------- Unity API
@@ -314,64 +262,6 @@ namespace UnityEngine
             return s_Down.Contains(key);
         }
 
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return s_Up.Contains(key);
-        }
-
-        public static bool GetKey(string name)
-        {
-            KeyCode k;
-            return TryKey(name, out k) && GetKey(k);
-        }
-
-        public static bool GetKeyDown(string name)
-        {
-            KeyCode k;
-            return TryKey(name, out k) && GetKeyDown(k);
-        }
-
-        public static bool GetKeyUp(string name)
-        {
-            KeyCode k;
-            return TryKey(name, out k) && GetKeyUp(k);
-        }
-
-        static bool TryKey(string name, out KeyCode key)
-        {
-            string n = (name ?? "").Trim().ToLowerInvariant();
-            switch (n)
-            {
-                case "up": key = KeyCode.UpArrow; return true;
-                case "down": key = KeyCode.DownArrow; return true;
-                case "left": key = KeyCode.LeftArrow; return true;
-                case "right": key = KeyCode.RightArrow; return true;
-                case "enter":
-                case "return": key = KeyCode.Return; return true;
-                case "escape": key = KeyCode.Escape; return true;
-                case "space": key = KeyCode.Space; return true;
-                case "left shift": key = KeyCode.LeftShift; return true;
-                case "right shift": key = KeyCode.RightShift; return true;
-                case "left ctrl": key = KeyCode.LeftControl; return true;
-                case "right ctrl": key = KeyCode.RightControl; return true;
-                case "left alt": key = KeyCode.LeftAlt; return true;
-                case "tab": key = KeyCode.Tab; return true;
-                case "backspace": key = KeyCode.Backspace; return true;
-                case "delete": key = KeyCode.Delete; return true;
-            }
-            if (n.Length == 1 && n[0] >= 'a' && n[0] <= 'z')
-            {
-                key = (KeyCode)n[0];
-                return true;
-            }
-            if (n.Length == 1 && n[0] >= '0' && n[0] <= '9')
-            {
-                key = KeyCode.Alpha0 + (n[0] - '0');
-                return true;
-            }
-            return Enum.TryParse(name, true, out key);
-        }
-
         public static bool anyKey
         {
             get { return s_Current.Count > 0; }
@@ -382,22 +272,7 @@ namespace UnityEngine
             get { return s_Down.Count > 0; }
         }
 
-        public static string inputString
-        {
-            get { return s_InputString; }
-        }
-
         public static Vector3 mousePosition { get; private set; }
-
-        public static Vector2 mouseScrollDelta
-        {
-            get { return Vector2.zero; }
-        }
-
-        public static bool mousePresent
-        {
-            get { return true; }
-        }
 
         public static bool GetMouseButton(int button)
         {
@@ -407,11 +282,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button)
         {
             return GetKeyDown(KeyCode.Mouse0 + button);
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return GetKeyUp(KeyCode.Mouse0 + button);
         }
 
         // Axes of the default input settings: arrows and WASD.
@@ -437,11 +307,6 @@ namespace UnityEngine
                 }
             }
             return 0f;
-        }
-
-        public static float GetAxis(string axisName)
-        {
-            return GetAxisRaw(axisName);
         }
 
         static float Axis(KeyCode pos1, KeyCode pos2, KeyCode neg1, KeyCode neg2)
@@ -484,32 +349,6 @@ namespace UnityEngine
             foreach (KeyCode k in keys)
             {
                 if (GetKey(k))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        public static bool GetButtonDown(string buttonName)
-        {
-            KeyCode[] keys = ButtonKeys(buttonName);
-            foreach (KeyCode k in keys)
-            {
-                if (GetKeyDown(k))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        public static bool GetButtonUp(string buttonName)
-        {
-            KeyCode[] keys = ButtonKeys(buttonName);
-            foreach (KeyCode k in keys)
-            {
-                if (GetKeyUp(k))
                 {
                     return true;
                 }

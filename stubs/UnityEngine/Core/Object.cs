@@ -91,7 +91,7 @@ namespace UnityEngine
             return name + " (" + GetType().FullName + ")";
         }
 
-        // Called when the object is actually destroyed (end of frame or DestroyImmediate).
+        // Called when the object is actually destroyed (end of frame).
         internal virtual void DestroyNow()
         {
             m_Destroyed = true;
@@ -116,25 +116,6 @@ namespace UnityEngine
                 return;
             }
             Engine.ScheduleDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            DestroyImmediate(obj, false);
-        }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            if (IsNull(obj))
-            {
-                return;
-            }
-            if (obj is Transform)
-            {
-                Debug.LogError("Destroying the transform component is not allowed (" + obj.name + ").");
-                return;
-            }
-            obj.DestroyNow();
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -167,24 +148,9 @@ namespace UnityEngine
             return Cloner.Clone(original, null, false, false, Vector3.zero, Quaternion.identity);
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Clone(original, null, false, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloner.Clone(original, parent, true, true, position, rotation);
-        }
-
         public static Object Instantiate(Object original, Transform parent)
         {
             return Cloner.Clone(original, parent, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Cloner.Clone(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity);
         }
 
         public static T Instantiate<T>(T original) where T : Object
@@ -192,24 +158,9 @@ namespace UnityEngine
             return (T)Instantiate((Object)original);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation, parent);
-        }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Instantiate((Object)original, parent);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
         }
 
         internal Object CloneShallow()
@@ -243,16 +194,6 @@ namespace UnityEngine
             foreach (Object o in Engine.EnumerateFindable(typeof(T)))
             {
                 list.Add((T)o);
-            }
-            return list.ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            List<Object> list = new List<Object>();
-            foreach (Object o in Engine.EnumerateFindable(type))
-            {
-                list.Add(o);
             }
             return list.ToArray();
         }

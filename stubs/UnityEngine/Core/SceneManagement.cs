@@ -25,34 +25,14 @@ namespace UnityEngine.SceneManagement
             get { return SceneManager.FindData(m_Handle); }
         }
 
-        public int handle
-        {
-            get { return m_Handle; }
-        }
-
         public string name
         {
             get { SceneManager.SceneData d = Data; return d != null ? d.name : null; }
         }
 
-        public string path
-        {
-            get { SceneManager.SceneData d = Data; return d != null ? "Assets/Scenes/" + d.name + ".unity" : null; }
-        }
-
-        public int buildIndex
-        {
-            get { SceneManager.SceneData d = Data; return d != null ? d.buildIndex : -1; }
-        }
-
         public bool isLoaded
         {
             get { SceneManager.SceneData d = Data; return d != null && d.loaded; }
-        }
-
-        public int rootCount
-        {
-            get { return GetRootGameObjects().Length; }
         }
 
         public bool IsValid()
@@ -67,12 +47,6 @@ namespace UnityEngine.SceneManagement
                 return new GameObject[0];
             }
             return Engine.RootsOfScene(this).ToArray();
-        }
-
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            rootGameObjects.AddRange(GetRootGameObjects());
         }
 
         public static bool operator ==(Scene a, Scene b)
@@ -132,14 +106,12 @@ namespace UnityEngine.SceneManagement
         static SceneData s_DontDestroy;
         static SceneData s_Building;
         static int s_NextHandle = 1;
-        internal static double s_LevelLoadTime;
 
         /// <summary>Not Unity API: the build settings' scene list (index 0 = boot scene), filled by the host.</summary>
         public static List<string> buildScenes { get; set; } = new List<string>();
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         static SceneManager()
         {
@@ -153,7 +125,6 @@ namespace UnityEngine.SceneManagement
             s_DontDestroy = null;
             s_Building = null;
             s_Active = NewScene("Untitled", -1);
-            s_LevelLoadTime = 0;
         }
 
         static SceneData NewScene(string name, int buildIndex)
@@ -209,31 +180,9 @@ namespace UnityEngine.SceneManagement
             get { return s_Scenes.Count; }
         }
 
-        public static int sceneCountInBuildSettings
-        {
-            get { return buildScenes.Count; }
-        }
-
         public static Scene GetActiveScene()
         {
             return new Scene(s_Active != null ? s_Active.handle : 0);
-        }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            SceneData d = FindData(scene.m_Handle);
-            if (d == null || !d.loaded || d == s_DontDestroy)
-            {
-                return false;
-            }
-            Scene previous = GetActiveScene();
-            s_Active = d;
-            UnityAction<Scene, Scene> handler = activeSceneChanged;
-            if (handler != null && previous != scene)
-            {
-                Raise(() => handler(previous, scene));
-            }
-            return true;
         }
 
         public static Scene GetSceneAt(int index)
@@ -246,18 +195,6 @@ namespace UnityEngine.SceneManagement
             foreach (SceneData d in s_Scenes)
             {
                 if (d.name == name)
-                {
-                    return new Scene(d.handle);
-                }
-            }
-            return new Scene(0);
-        }
-
-        public static Scene GetSceneByBuildIndex(int buildIndex)
-        {
-            foreach (SceneData d in s_Scenes)
-            {
-                if (d.buildIndex == buildIndex)
                 {
                     return new Scene(d.handle);
                 }
@@ -282,16 +219,6 @@ namespace UnityEngine.SceneManagement
             LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
         }
 
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            LoadSceneAsync(sceneBuildIndex, mode);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             int index = buildScenes.IndexOf(sceneName);
@@ -301,11 +228,6 @@ namespace UnityEngine.SceneManagement
                 return null;
             }
             return Queue(sceneName, index, mode);
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
         }
 
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
@@ -327,16 +249,6 @@ namespace UnityEngine.SceneManagement
             p.mode = mode;
             s_Pending.Add(p);
             return p.op;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            return UnloadSceneAsync(GetSceneByName(sceneName));
-        }
-
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex)
-        {
-            return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
         }
 
         public static AsyncOperation UnloadSceneAsync(Scene scene)
@@ -369,7 +281,6 @@ namespace UnityEngine.SceneManagement
                         next = p;
                         break;
                     }
-                    p.op.m_Progress = 0.9f;
                 }
                 if (next == null)
                 {
@@ -440,7 +351,6 @@ namespace UnityEngine.SceneManagement
             if (p.mode == LoadSceneMode.Single)
             {
                 s_Active = scene;
-                s_LevelLoadTime = Time.s_Time;
             }
             Scene s = new Scene(scene.handle);
             SceneData previousBuilding = s_Building;

@@ -61,23 +61,11 @@ namespace UnityEngine
             get { return s_Width; }
         }
 
-        public static int height
-        {
-            get { return s_Height; }
-        }
-
-        public static float dpi
-        {
-            get { return 96f; }
-        }
-
         public static bool fullScreen
         {
             get { return s_FullScreen; }
             set { s_FullScreen = value; }
         }
-
-        public static int sleepTimeout { get; set; }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
@@ -85,24 +73,16 @@ namespace UnityEngine
             s_Height = height;
             s_FullScreen = fullscreen;
         }
-
-        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
-        {
-            SetResolution(width, height, fullscreen);
-        }
     }
 
     public static class QualitySettings
     {
         public static int vSyncCount { get; set; } = 1;
-        public static int antiAliasing { get; set; }
     }
 
     public enum CursorLockMode
     {
-        None = 0,
-        Locked = 1,
-        Confined = 2
+        None = 0
     }
 
     public static class Cursor

@@ -58,11 +58,6 @@ namespace UnityEngine
             get { return s_InFixedStep ? s_FixedUnscaledDeltaTime : s_UnscaledDeltaTime; }
         }
 
-        public static float smoothDeltaTime
-        {
-            get { return s_DeltaTime; }
-        }
-
         public static float fixedDeltaTime
         {
             get { return s_FixedDeltaTime; }
@@ -79,36 +74,14 @@ namespace UnityEngine
             get { return (float)(s_InFixedStep ? s_FixedTime : s_Time); }
         }
 
-        public static float fixedTime
-        {
-            get { return (float)s_FixedTime; }
-        }
-
         public static float unscaledTime
         {
             get { return (float)(s_InFixedStep ? s_FixedUnscaledTime : s_UnscaledTime); }
-        }
-
-        public static float fixedUnscaledTime
-        {
-            get { return (float)s_FixedUnscaledTime; }
-        }
-
-        public static float timeSinceLevelLoad
-        {
-            get { return (float)(s_Time - SceneManagement.SceneManager.s_LevelLoadTime); }
-        }
-
-        public static float realtimeSinceStartup
-        {
-            get { return (float)s_Realtime; }
         }
 
         public static int frameCount
         {
             get { return s_FrameCount; }
         }
-
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
     }
 }

@@ -97,50 +97,14 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly System.Func<bool> m_Predicate;
-
-        public WaitUntil(System.Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !m_Predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly System.Func<bool> m_Predicate;
-
-        public WaitWhile(System.Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return m_Predicate(); }
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_IsDone;
         internal bool m_AllowSceneActivation = true;
-        internal float m_Progress;
 
         public bool isDone
         {
             get { return m_IsDone; }
-        }
-
-        public float progress
-        {
-            get { return m_IsDone ? 1f : m_Progress; }
         }
 
         public bool allowSceneActivation
@@ -149,14 +113,11 @@ namespace UnityEngine
             set { m_AllowSceneActivation = value; }
         }
 
-        public int priority { get; set; }
-
         public event System.Action<AsyncOperation> completed;
 
         internal void Complete()
         {
             m_IsDone = true;
-            m_Progress = 1f;
             System.Action<AsyncOperation> handler = completed;
             if (handler != null)
             {

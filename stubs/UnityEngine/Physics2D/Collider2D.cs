@@ -79,25 +79,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>True if the point lies inside this collider while it takes part in physics.</summary>
-        public bool OverlapPoint(Vector2 point)
-        {
-            if (!Physics2D.TakesPart(this))
-            {
-                return false;
-            }
-            List<Shape2D> shapes = new List<Shape2D>();
-            AddShapes(shapes);
-            foreach (Shape2D s in shapes)
-            {
-                if (s.Contains(point.x, point.y))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         /// <summary>Adds this collider's world-space pieces. Not Unity API.</summary>
         internal virtual void AddShapes(List<Shape2D> shapes)
         {

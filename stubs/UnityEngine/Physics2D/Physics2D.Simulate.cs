@@ -113,23 +113,11 @@ namespace UnityEngine
                 v = new Vector2(vx, vy);
             }
             body.m_PendingForce = Vector2.zero;
-            body.m_PreSolveVelocity = v;
 
             Transform t = body.transform;
             Vector3 start = t.position;
-            float dx;
-            float dy;
-            if (body.m_HasMovePosition)
-            {
-                body.m_HasMovePosition = false;
-                dx = body.m_MovePosition.x - start.x;
-                dy = body.m_MovePosition.y - start.y;
-            }
-            else
-            {
-                dx = v.x * dt;
-                dy = v.y * dt;
-            }
+            float dx = v.x * dt;
+            float dy = v.y * dt;
 
             if (dynamic)
             {
@@ -295,8 +283,6 @@ namespace UnityEngine
                                     best = new Contact(a, b, trigger);
                                 }
                                 best.separation = d;
-                                best.normal = new Vector2(nx, ny);
-                                best.point = new Vector2(px, py);
                             }
                         }
                     }
@@ -317,12 +303,11 @@ namespace UnityEngine
         static void Queue(List<Message> messages, Contact c, string phase)
         {
             string method = (c.isTrigger ? "OnTrigger" : "OnCollision") + phase + "2D";
-            bool exit = phase == "Exit";
-            QueueSide(messages, method, c, c.a, c.b, 1f, exit);
-            QueueSide(messages, method, c, c.b, c.a, -1f, exit);
+            QueueSide(messages, method, c, c.a, c.b);
+            QueueSide(messages, method, c, c.b, c.a);
         }
 
-        static void QueueSide(List<Message> messages, string method, Contact c, Entry self, Entry other, float normalSign, bool exit)
+        static void QueueSide(List<Message> messages, string method, Contact c, Entry self, Entry other)
         {
             // A destroyed collider's own object gets nothing (the dispatch skips it), its body's object still does.
             object argument;
@@ -334,20 +319,6 @@ namespace UnityEngine
             {
                 Collision2D collision = new Collision2D();
                 collision.m_Collider = other.collider;
-                collision.m_OtherCollider = self.collider;
-                collision.m_Rigidbody = other.body;
-                collision.m_OtherRigidbody = self.body;
-                collision.m_RelativeVelocity = VelocityOf(other.body) - VelocityOf(self.body);
-                if (!exit)
-                {
-                    ContactPoint2D point = new ContactPoint2D();
-                    point.m_Point = c.point;
-                    point.m_Normal = new Vector2(c.normal.x * normalSign + 0f, c.normal.y * normalSign + 0f);
-                    point.m_Separation = c.separation;
-                    point.m_Collider = other.collider;
-                    point.m_OtherCollider = self.collider;
-                    collision.m_Contacts = new ContactPoint2D[] { point };
-                }
                 argument = collision;
             }
             messages.Add(new Message(self.gameObject, method, argument));
@@ -357,16 +328,7 @@ namespace UnityEngine
             }
         }
 
-        static Vector2 VelocityOf(Rigidbody2D body)
-        {
-            if (body == null || body.bodyType == RigidbodyType2D.Static)
-            {
-                return Vector2.zero;
-            }
-            return body.m_PreSolveVelocity;
-        }
-
-        /// <summary>A touching pair. Normal points from b towards a; point lies on b's surface.</summary>
+        /// <summary>A touching pair.</summary>
         sealed class Contact
         {
             public readonly Entry a;
@@ -374,8 +336,6 @@ namespace UnityEngine
             public readonly ColliderPair key;
             public readonly bool isTrigger;
             public float separation;
-            public Vector2 normal;
-            public Vector2 point;
 
             public Contact(Entry a, Entry b, bool isTrigger)
             {

@@ -7,14 +7,13 @@ namespace UnityEngine
 {
     /// <summary>
     /// 2D physics over the live colliders (boxes and circles in world space). Queries honour the layer
-    /// mask (bit 1 &lt;&lt; gameObject.layer) and <see cref="queriesHitTriggers"/>; casts return the nearest hit.
+    /// mask (bit 1 &lt;&lt; gameObject.layer) and hit triggers; casts return the nearest hit.
     /// The step itself is in Physics2D.Simulate.cs.
     /// </summary>
     public static partial class Physics2D
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         static readonly Vector2 s_DefaultGravity = new Vector2(0f, -9.81f);
         static Vector2 s_Gravity = s_DefaultGravity;
@@ -32,12 +31,6 @@ namespace UnityEngine
         {
             get { return s_Gravity; }
             set { s_Gravity = value; }
-        }
-
-        public static bool queriesHitTriggers
-        {
-            get { return s_QueriesHitTriggers; }
-            set { s_QueriesHitTriggers = value; }
         }
 
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2)
@@ -63,15 +56,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2)
-        {
-            if (collider1 == null || collider2 == null)
-            {
-                return false;
-            }
-            return s_IgnoredPairs.Contains(new ColliderPair(collider1, collider2));
-        }
-
         public static void IgnoreLayerCollision(int layer1, int layer2)
         {
             IgnoreLayerCollision(layer1, layer2, true);
@@ -92,13 +76,6 @@ namespace UnityEngine
                 s_IgnoredLayers[layer1] &= ~(1u << layer2);
                 s_IgnoredLayers[layer2] &= ~(1u << layer1);
             }
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            CheckLayer(layer1, "layer1");
-            CheckLayer(layer2, "layer2");
-            return (s_IgnoredLayers[layer1] & (1u << layer2)) != 0;
         }
 
         static void CheckLayer(int layer, string name)
@@ -132,7 +109,6 @@ namespace UnityEngine
                         best.m_Collider = e.collider;
                         best.m_Distance = t;
                         best.m_Point = new Vector2(origin.x + dx * t, origin.y + dy * t);
-                        best.m_Normal = new Vector2(nx, ny);
                     }
                 }
             }
@@ -181,7 +157,6 @@ namespace UnityEngine
                         best.m_Collider = e.collider;
                         best.m_Distance = t;
                         best.m_Point = new Vector2(px, py);
-                        best.m_Normal = new Vector2(nx, ny);
                     }
                 }
             }
@@ -205,13 +180,6 @@ namespace UnityEngine
                 }
             }
             return found.ToArray();
-        }
-
-        /// <summary>The first collider touching or inside the circle, or null.</summary>
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-        {
-            Collider2D[] all = OverlapCircleAll(point, radius, layerMask);
-            return all.Length > 0 ? all[0] : null;
         }
 
         static void Normalize(Vector2 v, out float x, out float y)
@@ -248,16 +216,6 @@ namespace UnityEngine
                     yield return e;
                 }
             }
-        }
-
-        /// <summary>
-        /// Whether a collider takes part in physics now: alive, enabled, on an active object, its body
-        /// (if any) simulated, and not folded into an active CompositeCollider2D.
-        /// </summary>
-        internal static bool TakesPart(Collider2D c)
-        {
-            Rigidbody2D body;
-            return TakesPart(c, out body);
         }
 
         static bool TakesPart(Collider2D c, out Rigidbody2D body)

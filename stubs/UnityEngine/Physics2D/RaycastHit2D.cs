@@ -6,20 +6,13 @@ namespace UnityEngine
     {
         internal Collider2D m_Collider;
         internal Vector2 m_Point;
-        internal Vector2 m_Normal;
         internal float m_Distance;
 
         public Collider2D collider { get { return m_Collider; } }
 
         public Vector2 point { get { return m_Point; } }
 
-        public Vector2 normal { get { return m_Normal; } }
-
         public float distance { get { return m_Distance; } }
-
-        public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-
-        public Rigidbody2D rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
 
         public static implicit operator bool(RaycastHit2D hit)
         {

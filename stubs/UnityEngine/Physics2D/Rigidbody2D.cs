@@ -19,13 +19,6 @@ namespace UnityEngine
         // Force added with ForceMode2D.Force since the last step, applied over the next one.
         internal Vector2 m_PendingForce;
 
-        // Target given to MovePosition, taken by the next step.
-        internal bool m_HasMovePosition;
-        internal Vector2 m_MovePosition;
-
-        // Velocity at the start of the last step's move, before contacts stopped it.
-        internal Vector2 m_PreSolveVelocity;
-
         public RigidbodyType2D bodyType
         {
             get { return m_BodyType; }
@@ -100,28 +93,6 @@ namespace UnityEngine
         {
             get { return m_FreezeRotation; }
             set { m_FreezeRotation = value; }
-        }
-
-        /// <summary>The body's Transform position in the XY plane.</summary>
-        public Vector2 position
-        {
-            get
-            {
-                Vector3 p = transform.position;
-                return new Vector2(p.x, p.y);
-            }
-            set
-            {
-                Vector3 p = transform.position;
-                transform.position = new Vector3(value.x, value.y, p.z);
-            }
-        }
-
-        /// <summary>Moves the body to that position during the next physics step.</summary>
-        public void MovePosition(Vector2 position)
-        {
-            m_HasMovePosition = true;
-            m_MovePosition = position;
         }
 
         public void AddForce(Vector2 force)

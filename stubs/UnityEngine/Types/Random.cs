@@ -3,15 +3,10 @@ using System;
 
 namespace UnityEngine
 {
-    // One shared pseudo-random stream; InitState makes runs repeatable.
+    // One shared pseudo-random stream.
     public static class Random
     {
         private static System.Random generator = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            generator = new System.Random(seed);
-        }
 
         // In [0, 1], both ends included.
         public static float value
@@ -42,31 +37,6 @@ namespace UnityEngine
                 double angle = generator.NextDouble() * Math.PI * 2.0;
                 double radius = Math.Sqrt(generator.NextDouble());
                 return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                double z = generator.NextDouble() * 2.0 - 1.0;
-                double angle = generator.NextDouble() * Math.PI * 2.0;
-                double r = Math.Sqrt(1.0 - z * z);
-                return new Vector3((float)(r * Math.Cos(angle)), (float)(r * Math.Sin(angle)), (float)z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get { return onUnitSphere * (float)Math.Pow(generator.NextDouble(), 1.0 / 3.0); }
-        }
-
-        public static Quaternion rotation
-        {
-            get
-            {
-                float angle = Range(0f, 360f);
-                return Quaternion.AngleAxis(angle, onUnitSphere);
             }
         }
     }

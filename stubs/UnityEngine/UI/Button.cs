@@ -5,8 +5,8 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    /// <summary>Invokes <see cref="onClick"/> when clicked or submitted while active and interactable.</summary>
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    /// <summary>Invokes <see cref="onClick"/> when submitted while active and interactable.</summary>
+    public class Button : Selectable, ISubmitHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -19,15 +19,6 @@ namespace UnityEngine.UI
         {
             get { return m_OnClick; }
             set { m_OnClick = value; }
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left)
-            {
-                return;
-            }
-            Press();
         }
 
         public virtual void OnSubmit(BaseEventData eventData)

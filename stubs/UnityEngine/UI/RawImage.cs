@@ -5,6 +5,5 @@ namespace UnityEngine.UI
 {
     public class RawImage : MaskableGraphic
     {
-        public Texture texture { get; set; }
     }
 }

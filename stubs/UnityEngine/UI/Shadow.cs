@@ -4,22 +4,15 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    /// <summary>A graphic's shadow effect; colour and offset kept as values.</summary>
+    /// <summary>A graphic's shadow effect; colour kept as a value.</summary>
     public class Shadow : UIBehaviour
     {
         private Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
-        private Vector2 m_EffectDistance = new Vector2(1f, -1f);
 
         public Color effectColor
         {
             get { return m_EffectColor; }
             set { m_EffectColor = value; }
-        }
-
-        public Vector2 effectDistance
-        {
-            get { return m_EffectDistance; }
-            set { m_EffectDistance = value; }
         }
     }
 
