@@ -80,6 +80,11 @@ public static class Program
             Console.WriteLine("  " + PathOf(text.transform) + ": " + text.text.Replace("\n", " / "));
         foreach (var text in Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => !string.IsNullOrEmpty(t.text)))
             Console.WriteLine("  " + PathOf(text.transform) + ": " + text.text.Replace("\n", " / "));
+        // No picture: the fighters' places and health stand in for what the screen would show.
+        foreach (var hero in Object.FindObjectsOfType<PlayerControl>())
+            Console.WriteLine("Hero " + hero.currentClass + " at " + hero.transform.position + ", HP " + hero.currentHealth + "/" + hero.maxHealth);
+        foreach (var boss in Object.FindObjectsOfType<EnemyBase>())
+            Console.WriteLine("Boss " + boss.name + " at " + boss.transform.position + ", HP " + boss.currentHealth + "/" + boss.maxHealth);
     }
 
     static string PathOf(Transform transform)

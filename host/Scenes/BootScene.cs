@@ -10,10 +10,7 @@ public static class BootScene
     [SceneBuilder(GameHost.BootSceneName)]
     static void Build(Scene scene)
     {
-        var mainGameController = Ui.Add<MainGameController>("MainGameController");
-        // The inspector's debug flag (bosses at 1 HP per phase), off unless GAME_DEBUG_MODE=1.
-        mainGameController.debugMode = System.Environment.GetEnvironmentVariable("GAME_DEBUG_MODE") == "1";
-        Transform root = mainGameController.transform;
+        Transform root = Ui.Add<MainGameController>("MainGameController").transform;
         Persistent.BuildCore(root);
         Persistent.BuildMenus(root);
         Persistent.BuildDialogue(root);
