@@ -53,8 +53,6 @@ public static partial class BossBuilder
                 Transform high = Ui.Obj("Camera Focus High", cameraController.transform).transform;
                 high.position = new Vector3(0f, 8f, 0f);
                 cameraController.otherTargets = new[] { cameraController.otherTargets[0], high };
-                // A giant spear (AngelPattern4) is a hit zone (EnemyAttackCollider), as the front spears are.
-                PoolLike("Giant Spear", "Holy Spear Front");
             }
         };
     }
@@ -129,12 +127,7 @@ public static partial class BossBuilder
             name = "Mage Enemy", type = EnemyBase.BOSSENEMIES.Mage, phases = 1, roundRobin = 23,
             effectsParticleSystems = 19, otherParticleSystems = 9, otherGameObjects = 4, projectilePositions = 2,
             otherAnimators = 1, loopingSources = 1, bodySize = new Vector2(1f, 2f),
-            extras = enemy =>
-            {
-                Body(enemy);
-                // Its rock drop falls on the hero as a shot (EnemyBase.SpawnProjectile reads EnemyProjectile), as the rain does.
-                PoolLike("Rock Drop (enemy)", Pool.RainProjectile);
-            }
+            extras = Body
         };
     }
 
@@ -216,20 +209,5 @@ public static partial class BossBuilder
             point.localPosition = new Vector3(x, 0f, 0f);
             return point;
         }).ToArray());
-    }
-
-    /// <summary>
-    /// The level's pooled object of that name, made like another pooled kind (the pool's template for it lacks the
-    /// component the boss's code reads).
-    /// </summary>
-    static void PoolLike(string pooledName, string likeName)
-    {
-        var pooler = Object.FindObjectOfType<ObjectPooler>();
-        int index = System.Array.FindIndex(pooler.pooledPrefabs, p => p.name == pooledName);
-        GameObject like = System.Array.Find(pooler.pooledPrefabs, p => p.name == likeName);
-        GameObject copy = Object.Instantiate(like, like.transform.parent);
-        copy.name = pooledName;
-        Object.Destroy(pooler.pooledPrefabs[index]);
-        pooler.pooledPrefabs[index] = copy;
     }
 }

@@ -58,7 +58,7 @@ public static class Pool
         ("Eye Projectile Curve Down", Kind.EnemyShot), ("Eye Projectile Curve Down 2", Kind.EnemyShot),
         ("Eye Drop Projectile Large", Kind.EnemyShot), ("Eye Drop Projectile Large 2", Kind.EnemyShot),
         ("Eye Drop Projectile Giant", Kind.EnemyShot), ("Overlord Far Projectile", Kind.EnemyShot),
-        ("Eye Sides L", Kind.EnemyShot), ("Eye Sides R", Kind.EnemyShot), ("Giant Spear", Kind.EnemyShot),
+        ("Eye Sides L", Kind.EnemyShot), ("Eye Sides R", Kind.EnemyShot),
         ("Archer Enemy Charged Attack", Kind.EnemyShot), ("Bubble Shot (enemy)", Kind.EnemyShot),
         ("Creator Function", Kind.EnemyShot), ("Creator Hadouken Projectile", Kind.EnemyShot),
         ("Creator Protocol 1", Kind.EnemyShot), ("Creator Protocol 2", Kind.EnemyShot), ("Creator Protocol 3", Kind.EnemyShot),
@@ -66,11 +66,11 @@ public static class Pool
         ("Lightning Strike", Kind.EnemyShot), ("Mushroom Spore", Kind.EnemyShot), ("PoisonSpit 2", Kind.EnemyShot),
         ("PoisonSpit- Physics", Kind.EnemyShot), ("PoisonSpit- Physics 2", Kind.EnemyShot), ("PoisonSpit- Physics 3", Kind.EnemyShot),
         ("Worm Tail Projectile", Kind.EnemyShot), ("Spinning Scythe", Kind.EnemyShot),
-        ("Archer_Arrow(Enemy)", Kind.EnemyShot),
+        ("Archer_Arrow(Enemy)", Kind.EnemyShot), ("Rock Drop (enemy)", Kind.EnemyShot),
 
         // Boss hit zones (EnemyAttackCollider)
         ("Holy Spear Front", Kind.EnemyHit), ("Explosion(enemy)", Kind.EnemyHit), ("Ice Geyser(enemy)", Kind.EnemyHit),
-        ("Rock Drop (enemy)", Kind.EnemyHit), ("Earth Spike(enemy)", Kind.EnemyHit), ("Creator Beam", Kind.Laser),
+        ("Giant Spear", Kind.EnemyHit), ("Earth Spike(enemy)", Kind.EnemyHit), ("Creator Beam", Kind.Laser),
         ("Rock Shield(enemy)", Kind.EnemyShield),
 
         // Hero and ally projectiles (PlayerProjectile)
@@ -132,8 +132,8 @@ public static class Pool
         {
             case Kind.EnemyShot:
             {
-                // Rain falls (physics, gravity); the others fly straight on, moved each physics step.
-                bool rain = go.name == RainProjectile;
+                // Rain and the Mage's rock drop fall (physics, gravity); the others fly straight on, moved each physics step.
+                bool rain = go.name == RainProjectile || go.name == "Rock Drop (enemy)";
                 Body(go, rain ? 2f : 0f, true);
                 go.AddComponent<SpriteRenderer>().sprite = Ui.Sprite();
                 var shot = go.AddComponent<global::EnemyProjectile>();
