@@ -402,23 +402,4 @@ public class MenuTests : World
         data.currentSaveSlot = slot;
         data.SaveGame();
     }
-
-    /// <summary>
-    /// What the game prints to standard output while the action runs.
-    /// </summary>
-    static string Output(Action action)
-    {
-        TextWriter console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return output.ToString();
-    }
 }

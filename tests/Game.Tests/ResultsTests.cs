@@ -11,13 +11,8 @@ using Object = UnityEngine.Object;
 /// Results and runs: victory (16), defeat (17), the arcade run (18), the boss rush run (19),
 /// achievements and notices (27), the leaderboards view (28), then the rules they rest on.
 /// </summary>
-public class ResultsTests : World, IDisposable
+public class ResultsTests : World
 {
-    void IDisposable.Dispose()
-    {
-        Dialoguer.DataPath = null;
-        Dispose();
-    }
 
     // ---- one test per job ----
 
@@ -432,25 +427,6 @@ public class ResultsTests : World, IDisposable
     {
         foreach (KeyCode key in keys)
             Press(key);
-    }
-
-    /// <summary>
-    /// What the game prints while the action runs.
-    /// </summary>
-    static string Output(Action action)
-    {
-        TextWriter console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return output.ToString();
     }
 
     /// <summary>

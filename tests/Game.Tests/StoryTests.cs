@@ -12,13 +12,8 @@ using Object = UnityEngine.Object;
 /// Story: dialogue (22), story events and the hub (23), the intro and cutscenes (24), the tutorial
 /// (25), screen looks (30) and loading tips (32), then the rules they rest on.
 /// </summary>
-public class StoryTests : World, IDisposable
+public class StoryTests : World
 {
-    void IDisposable.Dispose()
-    {
-        Dialoguer.DataPath = null;
-        Dispose();
-    }
 
     // ---- helpers ----
 

@@ -48,9 +48,29 @@ public abstract class World : IDisposable
         Engine.Step();
     }
 
+    /// <summary>
+    /// What the game prints to standard output while the action runs.
+    /// </summary>
+    protected static string Output(Action action)
+    {
+        TextWriter console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
     public void Dispose()
     {
         Engine.Reset();
+        Dialoguer.DataPath = null;
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
         try { Directory.Delete(folder, true); } catch (IOException) { }
     }
