@@ -52,6 +52,17 @@ public static class Ui
         return image;
     }
 
+    /// <summary>
+    /// A trigger box of that size on the object: a hitbox, a hit spot or a zone.
+    /// </summary>
+    public static BoxCollider2D TriggerBox(GameObject go, Vector2 size)
+    {
+        var box = go.AddComponent<BoxCollider2D>();
+        box.size = size;
+        box.isTrigger = true;
+        return box;
+    }
+
     public static CanvasGroup Group(string name, Transform parent, float alpha = 1f, bool active = true)
     {
         var group = Add<CanvasGroup>(name, parent, active);

@@ -266,10 +266,7 @@ public static partial class BossBuilder
     {
         GameObject hitbox = Ui.Obj(name, parent);
         hitbox.tag = "EnemyAttackCollider";
-        var box = hitbox.AddComponent<BoxCollider2D>();
-        box.isTrigger = true;
-        box.size = new Vector2(3f, 2f);
-        box.offset = new Vector2(1.5f, 1f);
+        Ui.TriggerBox(hitbox, new Vector2(3f, 2f)).offset = new Vector2(1.5f, 1f);
         var hit = hitbox.AddComponent<EnemyAttackCollider>();
         hit.hitEffectObject = Pool.HitEffect;
         hit.audioClips = new AudioClip[0];
@@ -280,10 +277,7 @@ public static partial class BossBuilder
     static GameObject AllyHitbox(string name, Transform parent, EnemyBase ally)
     {
         GameObject hitbox = Ui.Obj(name, parent);
-        var box = hitbox.AddComponent<BoxCollider2D>();
-        box.isTrigger = true;
-        box.size = new Vector2(3f, 2f);
-        box.offset = new Vector2(1.5f, 1f);
+        Ui.TriggerBox(hitbox, new Vector2(3f, 2f)).offset = new Vector2(1.5f, 1f);
         var hit = hitbox.AddComponent<AttackCollider>();
         hit.isParentPlayer = false;
         hit.isFromPlayerAlly = true;
@@ -313,9 +307,7 @@ public static partial class BossBuilder
     {
         GameObject spot = Ui.Obj(name, parent);
         spot.tag = "EnemyHitSpot";
-        var box = spot.AddComponent<BoxCollider2D>();
-        box.isTrigger = true;
-        box.size = new Vector2(1f, 1f);
+        Ui.TriggerBox(spot, new Vector2(1f, 1f));
         var hitSpot = spot.AddComponent<EnemyHitSpot>();
         hitSpot.enemyBase = enemy;
         hitSpot.spriteRenderers = new[] { Sprite("Sprite", spot.transform) };

@@ -143,10 +143,7 @@ public static class HeroScene
     static GameObject Hitbox(string name, Transform parent)
     {
         GameObject hitbox = Ui.Obj(name, parent);
-        var box = hitbox.AddComponent<BoxCollider2D>();
-        box.isTrigger = true;
-        box.size = new Vector2(2.5f, 2f);
-        box.offset = new Vector2(1.25f, 1f);
+        Ui.TriggerBox(hitbox, new Vector2(2.5f, 2f)).offset = new Vector2(1.25f, 1f);
         var hit = hitbox.AddComponent<AttackCollider>();
         hit.isParentPlayer = true;
         hit.hitInterval = 0.2f;

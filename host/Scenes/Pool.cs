@@ -176,7 +176,7 @@ public static class Pool
                     go.AddComponent<LineRenderer>().positionCount = 2;
                     go.AddComponent<LaserObjectScript>().laserEnd = Ui.Obj("Laser End", go.transform).transform;
                 }
-                Trigger(go, new Vector2(2f, 2f));
+                Ui.TriggerBox(go, new Vector2(2f, 2f));
                 go.tag = "EnemyAttackCollider";
                 go.AddComponent<Animator>().Play("Idle");
                 go.AddComponent<SpriteRenderer>().sprite = Ui.Sprite();
@@ -350,17 +350,9 @@ public static class Pool
         circle.isTrigger = trigger;
     }
 
-    static BoxCollider2D Trigger(GameObject go, Vector2 size)
-    {
-        var box = go.AddComponent<BoxCollider2D>();
-        box.size = size;
-        box.isTrigger = true;
-        return box;
-    }
-
     static AttackCollider PlayerHitbox(GameObject go)
     {
-        Trigger(go, new Vector2(2f, 2f));
+        Ui.TriggerBox(go, new Vector2(2f, 2f));
         var hit = go.AddComponent<AttackCollider>();
         hit.isParentPlayer = false;
         hit.disableGameObjectOnStart = false;

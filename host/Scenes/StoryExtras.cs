@@ -113,8 +113,6 @@ public static class StoryExtras
     /// </summary>
     static void Zone(GameObject go, float width)
     {
-        var box = go.AddComponent<BoxCollider2D>();
-        box.isTrigger = true;
-        box.size = new Vector2(width, 40f);
+        Ui.TriggerBox(go, new Vector2(width, 40f));
     }
 }
