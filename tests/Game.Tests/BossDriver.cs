@@ -83,6 +83,12 @@ public class BossDriver
         return new Ev { time = time, call = call };
     }
 
+    /// <summary>An attack clip's hitbox: switched on at one time and off at another.</summary>
+    public static Ev[] Hitbox(float on, float off, int index = 0)
+    {
+        return new[] { At(on, b => b.EnableAttackColliderObject(index)), At(off, b => b.DisableAttackColliderObject(index)) };
+    }
+
     /// <summary>One state of the boss's controller, as the driver plays it.</summary>
     public class AnimState
     {

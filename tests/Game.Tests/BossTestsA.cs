@@ -5,6 +5,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Xunit.Abstractions;
 using Object = UnityEngine.Object;
+using static BossDriver;
 
 /// <summary>
 /// Boss fights of levels 0–6 (job 13): each from its level's start through every pattern to the victory screen, the
@@ -114,11 +115,6 @@ public class BossTestsA : World
         return true;
     }
 
-    static BossDriver.Ev At(float time, Action<EnemyBase> call)
-    {
-        return BossDriver.At(time, call);
-    }
-
     const BossDriver.Beh Attack = BossDriver.Beh.Attack;
 
     // ---- the bosses ----
@@ -221,15 +217,12 @@ public class BossTestsA : World
     /// </summary>
     static void MinotaurClips(BossDriver d)
     {
-        d.OnTrigger("Smash1", 0.9f, Attack,
-            At(0.35f, b => b.EnableAttackColliderObject(0)), At(0.6f, b => b.DisableAttackColliderObject(0)));
-        d.OnTrigger("Smash2", 1.1f, Attack,
-            At(0.45f, b => b.EnableAttackColliderObject(1)), At(0.75f, b => b.DisableAttackColliderObject(1)));
+        d.OnTrigger("Smash1", 0.9f, Attack, Hitbox(0.35f, 0.6f));
+        d.OnTrigger("Smash2", 1.1f, Attack, Hitbox(0.45f, 0.75f, 1));
         d.OnTrigger("Can Summon Rock", 1f, Attack, At(0.5f, b => b.CustomEventTrigger(0)));
         d.OnBool("IsJump", 0.3f, BossDriver.Beh.JumpStart, At(0.2f, b => b.Jump())).Then("Airborne");
         d.Define("Airborne", 0.2f, BossDriver.Beh.None).Until(b => b.grounded).Then("Land");
-        d.Define("Land", 0.5f, BossDriver.Beh.JumpEnd,
-            At(0f, b => b.EnableAttackColliderObject(2)), At(0.3f, b => b.DisableAttackColliderObject(2)));
+        d.Define("Land", 0.5f, BossDriver.Beh.JumpEnd, Hitbox(0f, 0.3f, 2));
         d.OnTrigger("Charge", 0.3f, BossDriver.Beh.Charging, At(0.1f, b => b.EnableAttackColliderObject(3)))
             .Until(b => !b.MyAnim.GetBool("IsCharging"));
         d.OnTrigger("Flinch", 1f, BossDriver.Beh.Flinch).FromAny();
@@ -254,10 +247,8 @@ public class BossTestsA : World
         d.OnTrigger("Slash1", 0.9f, Attack,
             At(0.3f, b => b.CustomEventTrigger(2)), At(0.35f, b => b.EnableAttackColliderObject(0)),
             At(0.6f, b => b.DisableAttackColliderObject(0)));
-        d.OnTrigger("SlashDown", 0.9f, Attack,
-            At(0.35f, b => b.EnableAttackColliderObject(1)), At(0.6f, b => b.DisableAttackColliderObject(1)));
-        d.OnTrigger("SpinSlash", 1.2f, Attack,
-            At(0.3f, b => b.EnableAttackColliderObject(0)), At(0.9f, b => b.DisableAttackColliderObject(0)));
+        d.OnTrigger("SlashDown", 0.9f, Attack, Hitbox(0.35f, 0.6f, 1));
+        d.OnTrigger("SpinSlash", 1.2f, Attack, Hitbox(0.3f, 0.9f));
         d.OnTrigger("Casting1", 1f, Attack, At(0.5f, b => b.CustomEventTrigger(1)));
         d.OnTrigger("SpawnScythes", 1f, Attack, At(0.5f, b => b.CustomEventTrigger(0)));
         d.OnBool("Fall", 0.2f, BossDriver.Beh.None).Until(b => b.grounded).Then("Grounded");
@@ -291,7 +282,7 @@ public class BossTestsA : World
         d.OnTrigger("SmashLeft", 1.2f, Attack,
             At(0.5f, b => b.EnableAttackColliderObject(1)), At(0.55f, b => b.CustomEventTrigger(6)),
             At(0.8f, b => b.DisableAttackColliderObject(1))).Then("Sweep");
-        d.Define("Sweep", 1f, Attack, At(0.2f, b => b.EnableAttackColliderObject(1)), At(0.7f, b => b.DisableAttackColliderObject(1)));
+        d.Define("Sweep", 1f, Attack, Hitbox(0.2f, 0.7f, 1));
         d.OnTrigger("SmashBoth", 1.4f, Attack,
             At(0.6f, b => b.EnableAttackColliderObject(0)), At(0.6f, b => b.EnableAttackColliderObject(1)),
             At(0.65f, b => b.CustomEventTrigger(5)), At(0.65f, b => b.CustomEventTrigger(6)),
@@ -340,8 +331,7 @@ public class BossTestsA : World
         d.OnTrigger("Body Slam", 1f, Attack,
             At(0.4f, b => b.EnableAttackColliderObject(0)), At(0.45f, b => b.CustomEventTrigger(9)),
             At(0.7f, b => b.DisableAttackColliderObject(0)));
-        d.OnTrigger("Body Slam Sideways", 1.2f, Attack,
-            At(0.4f, b => b.EnableAttackColliderObject(1)), At(0.9f, b => b.DisableAttackColliderObject(1)));
+        d.OnTrigger("Body Slam Sideways", 1.2f, Attack, Hitbox(0.4f, 0.9f, 1));
         d.OnTrigger("Poison Spit Horizontal", 0.8f, Attack, At(0.3f, b => b.CustomEventTrigger(12)), At(0.3f, b => b.SpawnProj(0)));
         d.OnTrigger("Poison Spit Vertical", 0.9f, Attack, At(0.4f, b => b.CustomEventTrigger(0)));
         Burrowing(d, "BurrowIn", "BurrowOut");
@@ -409,16 +399,14 @@ public class BossTestsA : World
     /// </summary>
     static void GoblinClips(BossDriver d)
     {
-        d.OnTrigger("Trident Thrust", 0.8f, Attack,
-            At(0.3f, b => b.EnableAttackColliderObject(0)), At(0.55f, b => b.DisableAttackColliderObject(0)));
+        d.OnTrigger("Trident Thrust", 0.8f, Attack, Hitbox(0.3f, 0.55f));
         d.OnTrigger("Trident Throw", 0.9f, Attack, At(0.45f, b => b.CustomEventTrigger(2)));
         d.OnTrigger("Jump Back", 0.8f, Attack, At(0.1f, b => b.PushForward(-8f)));
         d.OnTrigger("Back Flip", 0.8f, Attack, At(0.1f, b => b.PushForward(-8f)));
         d.OnTrigger("Achilles Stab", 0.9f, Attack,
             At(0.2f, b => b.PushForward(12f)), At(0.3f, b => b.EnableAttackColliderObject(0)),
             At(0.6f, b => b.DisableAttackColliderObject(0)));
-        d.OnTrigger("Trident Fury", 1.5f, Attack,
-            At(0.3f, b => b.EnableAttackColliderObject(0)), At(1.2f, b => b.DisableAttackColliderObject(0)));
+        d.OnTrigger("Trident Fury", 1.5f, Attack, Hitbox(0.3f, 1.2f));
         d.OnTrigger("Jump Stab", 1.2f, Attack,
             At(0.2f, b => b.PushForward(12f)), At(0.6f, b => b.EnableAttackColliderObject(1)),
             At(0.9f, b => b.DisableAttackColliderObject(1)));

@@ -6,6 +6,7 @@ using Xunit;
 using Xunit.Abstractions;
 using Beh = BossDriver.Beh;
 using DIFFICULTY = GameDataManager.DIFFICULTY;
+using static BossDriver;
 
 /// <summary>
 /// Boss fights of levels 7–12 and the story bosses (jobs.md 13). Each test plays the boss's animator (BossDriver)
@@ -18,11 +19,6 @@ public class BossTestsB : World
     public BossTestsB(ITestOutputHelper output)
     {
         this.output = output;
-    }
-
-    static BossDriver.Ev At(float time, Action<EnemyBase> call)
-    {
-        return BossDriver.At(time, call);
     }
 
     static BossDriver.Ev[] Join(params BossDriver.Ev[][] parts)
@@ -95,7 +91,7 @@ public class BossTestsB : World
         var drive = FreeFight(9, difficulty);
         // The Angel's attacks play on its two body animators (otherAnimators 0 and 1), which take turns being shown.
         AnimatorPart body = AnimatorPart.On(drive.Boss.otherAnimators[0], drive);
-        body.OnTrigger("Slash Right", 0.8f, Beh.Attack, At(0.3f, b => b.EnableAttackColliderObject(0)), At(0.5f, b => b.DisableAttackColliderObject(0)));
+        body.OnTrigger("Slash Right", 0.8f, Beh.Attack, Hitbox(0.3f, 0.5f));
         body.OnTrigger("Spear Rain", 1f, Beh.Attack, At(0.5f, b => b.CustomEventTrigger(0)));
         body.OnTrigger("Spear Spread", 1f, Beh.Attack, At(0.5f, b => b.CustomEventTrigger(1)));
         body.OnTrigger("Front Spears", 1f, Beh.Attack, At(0.5f, b => b.CustomEventTrigger(2)));
@@ -105,7 +101,7 @@ public class BossTestsB : World
         body.OnTrigger("Flinch", 0.5f, Beh.None).FromAny();
         AnimatorPart spear = AnimatorPart.On(drive.Boss.otherAnimators[1], drive);
         spear.OnTrigger("Spear Thrust", 0.1f, Beh.Attack, At(0f, b => b.EnableAttackColliderObject(1))).Until(b => false);
-        spear.OnTrigger("Spear Thrust 2", 0.8f, Beh.Attack, At(0.3f, b => b.EnableAttackColliderObject(1)), At(0.5f, b => b.DisableAttackColliderObject(1)));
+        spear.OnTrigger("Spear Thrust 2", 0.8f, Beh.Attack, Hitbox(0.3f, 0.5f, 1));
         spear.OnTrigger("Summon Giant Spear", 1f, Beh.Attack, At(0.5f, b => b.CustomEventTrigger(3)));
         Play(drive, new[] { "AngelPattern1", "AngelPattern2", "AngelPattern3", "AngelPattern4" },
             new[] { "Slash Right", "Spear Thrust", "Thrust Land" },
@@ -203,7 +199,7 @@ public class BossTestsB : World
         body.OnTrigger("Kick", 0.8f, Beh.Attack, melee(1));
         body.OnTrigger("Headbutt", 0.8f, Beh.Attack, melee(2));
         body.OnTrigger("Smack", 0.8f, Beh.Attack, melee(3));
-        body.OnTrigger("Dive", 1f, Beh.Attack, At(0.2f, b => b.PushTowardEnemyPosition(20f)), At(0.3f, b => b.EnableAttackColliderObject(1)), At(0.8f, b => b.DisableAttackColliderObject(1)), At(0.8f, b => b.ZeroVelocity()));
+        body.OnTrigger("Dive", 1f, Beh.Attack, Join(new[] { At(0.2f, b => b.PushTowardEnemyPosition(20f)) }, Hitbox(0.3f, 0.8f, 1), new[] { At(0.8f, b => b.ZeroVelocity()) }));
         body.OnTrigger("StartWalkingHeadbutt", 0.5f, Beh.Attack, custom(2, 0.4f), At(0.4f, b => b.EnableAttackColliderObject(4))).Then("Headbutt Walk");
         body.Define("Headbutt Walk", 0.1f, Beh.Attack).Until(b => false);
         body.OnTrigger("EndWalkingHeadButt", 0.5f, Beh.Attack).FromAny();
@@ -266,11 +262,10 @@ public class BossTestsB : World
         EnemyBase boss = StoryFight(GameDataManager.CHARACTERS.Archer, difficulty, 99, "Level_9");
         Assert.Equal(EnemyBase.BOSSENEMIES.Paladin, boss.BossType);
         var drive = new BossDriver(boss) { FramesPerBlow = 20 };
-        Func<float, float, BossDriver.Ev[]> slash = (on, off) => new[] { At(on, b => b.EnableAttackColliderObject(0)), At(off, b => b.DisableAttackColliderObject(0)) };
-        drive.OnTrigger("IsAttack1", 0.8f, Beh.Attack, slash(0.2f, 0.6f));
-        drive.OnTrigger("IsAttack2", 0.8f, Beh.Attack, slash(0.3f, 0.6f));
-        drive.OnTrigger("IsCrouchAttack2", 0.9f, Beh.Attack, Join(new[] { At(0.2f, b => b.JumpVertical()) }, slash(0.3f, 0.7f)));
-        drive.OnTrigger("IsAttack2Air", 0.6f, Beh.Attack, slash(0.1f, 0.5f)).FromAny();
+        drive.OnTrigger("IsAttack1", 0.8f, Beh.Attack, Hitbox(0.2f, 0.6f));
+        drive.OnTrigger("IsAttack2", 0.8f, Beh.Attack, Hitbox(0.3f, 0.6f));
+        drive.OnTrigger("IsCrouchAttack2", 0.9f, Beh.Attack, Join(new[] { At(0.2f, b => b.JumpVertical()) }, Hitbox(0.3f, 0.7f)));
+        drive.OnTrigger("IsAttack2Air", 0.6f, Beh.Attack, Hitbox(0.1f, 0.5f)).FromAny();
         drive.OnTrigger("IsAttack3", 1f, Beh.Attack, At(0.5f, b => b.CustomEventTrigger(0)));
         Play(drive, new[] { "PaladinEnemyPattern1" },
             new[] { "IsAttack1", "IsAttack2", "IsAttack3" });
@@ -304,12 +299,11 @@ public class BossTestsB : World
         EnemyBase boss = StoryFight(GameDataManager.CHARACTERS.Mage, difficulty, 128, "Level_7");
         Assert.Equal(EnemyBase.BOSSENEMIES.Assassin, boss.BossType);
         var drive = new BossDriver(boss) { FramesPerBlow = 20 };
-        Func<float, float, BossDriver.Ev[]> slash = (on, off) => new[] { At(on, b => b.EnableAttackColliderObject(0)), At(off, b => b.DisableAttackColliderObject(0)) };
-        drive.OnTrigger("IsAttack1", 0.5f, Beh.Attack, slash(0.1f, 0.4f));
-        drive.OnTrigger("Chain2", 0.5f, Beh.Attack, slash(0.1f, 0.4f));
-        drive.OnTrigger("IsAttack2", 0.8f, Beh.Attack, Join(new[] { At(0.1f, b => b.PushForward(25f)), At(0.5f, b => b.ZeroVelocity()) }, slash(0.2f, 0.6f)));
+        drive.OnTrigger("IsAttack1", 0.5f, Beh.Attack, Hitbox(0.1f, 0.4f));
+        drive.OnTrigger("Chain2", 0.5f, Beh.Attack, Hitbox(0.1f, 0.4f));
+        drive.OnTrigger("IsAttack2", 0.8f, Beh.Attack, Join(new[] { At(0.1f, b => b.PushForward(25f)), At(0.5f, b => b.ZeroVelocity()) }, Hitbox(0.2f, 0.6f)));
         drive.OnTrigger("Backstep", 0.5f, Beh.Attack, At(0.1f, b => b.PushForward(-20f)), At(0.4f, b => b.ZeroVelocity()));
-        drive.OnTrigger("Spin", 1f, Beh.Attack, Join(new[] { At(0.1f, b => b.PushForward(25f)), At(0.6f, b => b.ZeroVelocity()) }, slash(0.2f, 0.9f)));
+        drive.OnTrigger("Spin", 1f, Beh.Attack, Join(new[] { At(0.1f, b => b.PushForward(25f)), At(0.6f, b => b.ZeroVelocity()) }, Hitbox(0.2f, 0.9f)));
         Play(drive, new[] { "AssassinEnemyPattern1" },
             new[] { "IsAttack1", "Chain2", "IsAttack2" });
     }
@@ -322,11 +316,10 @@ public class BossTestsB : World
         EnemyBase boss = StoryFight(GameDataManager.CHARACTERS.Assassin, difficulty, 157, "Level_5");
         Assert.Equal(EnemyBase.BOSSENEMIES.Merchant, boss.BossType);
         var drive = new BossDriver(boss) { FramesPerBlow = 20 };
-        Func<float, float, BossDriver.Ev[]> hit = (on, off) => new[] { At(on, b => b.EnableAttackColliderObject(0)), At(off, b => b.DisableAttackColliderObject(0)) };
-        drive.OnTrigger("Stab", 0.8f, Beh.Attack, hit(0.3f, 0.6f));
-        drive.OnTrigger("Slam", 1f, Beh.Attack, hit(0.5f, 0.8f));
-        drive.OnTrigger("TripleSlam", 1.5f, Beh.Attack, hit(0.3f, 1.3f));
-        drive.OnTrigger("Stomp", 1f, Beh.Attack, hit(0.5f, 0.8f));
+        drive.OnTrigger("Stab", 0.8f, Beh.Attack, Hitbox(0.3f, 0.6f));
+        drive.OnTrigger("Slam", 1f, Beh.Attack, Hitbox(0.5f, 0.8f));
+        drive.OnTrigger("TripleSlam", 1.5f, Beh.Attack, Hitbox(0.3f, 1.3f));
+        drive.OnTrigger("Stomp", 1f, Beh.Attack, Hitbox(0.5f, 0.8f));
         drive.OnTrigger("ChargeAttack", 0.5f, Beh.Attack, At(0.4f, b => b.CustomEventTrigger(0)), At(0.4f, b => b.EnableAttackColliderObject(1))).Then("Charging");
         drive.Define("Charging", 0.1f, Beh.Attack).Until(b => false);
         drive.OnTrigger("ChargingEnd", 0.6f, Beh.Attack, At(0f, b => b.DisableAttackColliderObject(1))).FromAny();
