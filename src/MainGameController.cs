@@ -1,4 +1,3 @@
-using System.Collections;
 using UnityEngine;
 using UnityEngine.PostProcessing;
 using UnityEngine.SceneManagement;
@@ -77,16 +76,7 @@ public class MainGameController : MonoBehaviour
 
     void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
-        if (this == instance)
-        {
-            StartCoroutine(CorApplyPostprocessingAfterLoad());
-        }
-    }
-
-    IEnumerator CorApplyPostprocessingAfterLoad()
-    {
-        // Waits one frame so the cameras of the new scene exist.
-        yield return null;
+        // The new scene's cameras are awake by now.
         ApplyPostprocessing();
     }
 
