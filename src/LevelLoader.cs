@@ -11,11 +11,6 @@ public class LevelLoader : MonoBehaviour
 {
     public static LevelLoader instance { get; private set; }
 
-    /// <summary>
-    /// Name of the hero scene loaded additively, or empty when none is loaded.
-    /// </summary>
-    private string additiveSceneName = string.Empty;
-
     void Awake()
     {
         if (instance == null)
@@ -39,14 +34,11 @@ public class LevelLoader : MonoBehaviour
     }
 
     /// <summary>
-    /// Loads a scene by name, replacing every loaded scene. For example "MainMenu", "Level Select"
-    /// or "Level_3".
+    /// Loads a scene by name, replacing every loaded scene, the hero scene added to the level
+    /// included. For example "MainMenu", "Level Select" or "Level_3".
     /// </summary>
     public void LoadLevel(string sceneName)
     {
-        // The hero scene goes with the level it was added to.
-        UnloadAdditiveScene();
-
         Debug.Log("Loading level: " + sceneName);
         SceneManager.LoadScene(sceneName, LoadSceneMode.Single);
     }
@@ -66,7 +58,6 @@ public class LevelLoader : MonoBehaviour
     public void LoadSceneAdditive(string sceneName)
     {
         Debug.Log("Loading additive scene: " + sceneName);
-        additiveSceneName = sceneName;
         SceneManager.LoadScene(sceneName, LoadSceneMode.Additive);
     }
 
@@ -86,29 +77,10 @@ public class LevelLoader : MonoBehaviour
             return;
         }
 
-        // The hero scene of the previous level is gone with it; the new level adds its own.
-        additiveSceneName = string.Empty;
-
         // The pause menu sets this before changing scene; the new scene takes input again.
         if (InputControlManager.instance)
         {
             InputControlManager.instance.isLoadingLevel = false;
         }
-    }
-
-    private void UnloadAdditiveScene()
-    {
-        if (string.IsNullOrEmpty(additiveSceneName))
-        {
-            return;
-        }
-
-        Scene additiveScene = SceneManager.GetSceneByName(additiveSceneName);
-        if (additiveScene.IsValid() && additiveScene.isLoaded)
-        {
-            SceneManager.UnloadSceneAsync(additiveScene);
-        }
-
-        additiveSceneName = string.Empty;
     }
 }

@@ -30,16 +30,6 @@ namespace UnityEngine.SceneManagement
             get { SceneManager.SceneData d = Data; return d != null ? d.name : null; }
         }
 
-        public bool isLoaded
-        {
-            get { SceneManager.SceneData d = Data; return d != null && d.loaded; }
-        }
-
-        public bool IsValid()
-        {
-            return Data != null;
-        }
-
         public GameObject[] GetRootGameObjects()
         {
             if (Data == null)
@@ -87,17 +77,14 @@ namespace UnityEngine.SceneManagement
             public int handle;
             public string name;
             public int buildIndex;
-            public bool loaded;
         }
 
         sealed class PendingOp
         {
             public AsyncOperation op;
-            public bool unload;
             public string name;
             public int buildIndex;
             public LoadSceneMode mode;
-            public int handle;
         }
 
         static readonly List<SceneData> s_Scenes = new List<SceneData>();
@@ -111,7 +98,6 @@ namespace UnityEngine.SceneManagement
         public static List<string> buildScenes { get; set; } = new List<string>();
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
 
         static SceneManager()
         {
@@ -133,7 +119,6 @@ namespace UnityEngine.SceneManagement
             d.handle = s_NextHandle++;
             d.name = name;
             d.buildIndex = buildIndex;
-            d.loaded = true;
             s_Scenes.Add(d);
             return d;
         }
@@ -168,7 +153,6 @@ namespace UnityEngine.SceneManagement
                 s_DontDestroy.handle = s_NextHandle++;
                 s_DontDestroy.name = "DontDestroyOnLoad";
                 s_DontDestroy.buildIndex = -1;
-                s_DontDestroy.loaded = true;
             }
             return new Scene(s_DontDestroy.handle);
         }
@@ -188,18 +172,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneAt(int index)
         {
             return new Scene(s_Scenes[index].handle);
-        }
-
-        public static Scene GetSceneByName(string name)
-        {
-            foreach (SceneData d in s_Scenes)
-            {
-                if (d.name == name)
-                {
-                    return new Scene(d.handle);
-                }
-            }
-            return new Scene(0);
         }
 
         // ---------------------------------------------------------------- loading
@@ -251,23 +223,7 @@ namespace UnityEngine.SceneManagement
             return p.op;
         }
 
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            SceneData d = FindData(scene.m_Handle);
-            if (d == null || !d.loaded || d == s_DontDestroy)
-            {
-                Debug.LogError("Scene to unload is invalid");
-                return null;
-            }
-            PendingOp p = new PendingOp();
-            p.op = new AsyncOperation();
-            p.unload = true;
-            p.handle = d.handle;
-            s_Pending.Add(p);
-            return p.op;
-        }
-
-        // End of frame: the loads and unloads asked for so far.
+        // End of frame: the loads asked for so far.
         internal static void ProcessPending()
         {
             int guard = 0;
@@ -276,7 +232,7 @@ namespace UnityEngine.SceneManagement
                 PendingOp next = null;
                 foreach (PendingOp p in s_Pending)
                 {
-                    if (p.unload || p.op.allowSceneActivation)
+                    if (p.op.allowSceneActivation)
                     {
                         next = p;
                         break;
@@ -287,14 +243,7 @@ namespace UnityEngine.SceneManagement
                     return;
                 }
                 s_Pending.Remove(next);
-                if (next.unload)
-                {
-                    DoUnload(next);
-                }
-                else
-                {
-                    DoLoad(next);
-                }
+                DoLoad(next);
             }
         }
 
@@ -307,35 +256,7 @@ namespace UnityEngine.SceneManagement
                     Engine.DestroyGameObjectNow(go);
                 }
             }
-            d.loaded = false;
             s_Scenes.Remove(d);
-            UnityAction<Scene> handler = sceneUnloaded;
-            if (handler != null)
-            {
-                Scene s = new Scene(d.handle);
-                Raise(() => handler(s));
-            }
-        }
-
-        static void DoUnload(PendingOp p)
-        {
-            SceneData d = FindData(p.handle);
-            if (d != null && d.loaded)
-            {
-                if (s_Scenes.Count <= 1)
-                {
-                    Debug.LogError("Unloading the last loaded scene " + d.name + " is not supported.");
-                }
-                else
-                {
-                    UnloadData(d);
-                    if (s_Active == d)
-                    {
-                        s_Active = s_Scenes.Count > 0 ? s_Scenes[0] : null;
-                    }
-                }
-            }
-            p.op.Complete();
         }
 
         static void DoLoad(PendingOp p)
@@ -403,18 +324,6 @@ namespace UnityEngine.SceneManagement
                 s_Building = previousBuilding;
             }
             p.op.Complete();
-        }
-
-        static void Raise(Action a)
-        {
-            try
-            {
-                a();
-            }
-            catch (Exception e)
-            {
-                Engine.ReportException(e);
-            }
         }
     }
 }
