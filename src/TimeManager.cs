@@ -37,11 +37,7 @@ public class TimeManager : MonoBehaviour
     /// </summary>
     public void SlowDownTime(float duration, float timeScale)
     {
-        if (slowDownRoutine != null)
-        {
-            StopCoroutine(slowDownRoutine);
-            slowDownRoutine = null;
-        }
+        StopSlowDown();
 
         isSlowedDown = true;
         slowDownScale = timeScale;
