@@ -61,8 +61,8 @@ public class BattleManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Hands each side its opponent and lets the boss leave its waiting state. The battle HUD then
-    /// plays its intro and releases both sides.
+    /// Hands each side its opponent and lets the boss leave its waiting state. The battle HUD shows
+    /// both icons and the boss's name, then plays its intro and releases both sides.
     /// </summary>
     public void StartFight()
     {
@@ -90,6 +90,9 @@ public class BattleManager : MonoBehaviour
             }
 
             battleUIHandler.playerControl = playerControl;
+            battleUIHandler.UpdatePlayerIcon(GameDataManager.instance.currentCharacter.ToString());
+            battleUIHandler.UpdateEnemyIcon((int)GameDataManager.instance.currentBoss);
+            battleUIHandler.UpdateEnemyName();
             battleUIHandler.battleStart = true;
         }
 

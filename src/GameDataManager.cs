@@ -229,7 +229,9 @@ public class GameDataManager : MonoBehaviour
         AudioManager.instance.SetVoiceVolume(voiceValue / 100);
 
         OptionsManager.instance.SetLocalAudioValues(musicValue, sfxValue, ambientValue, voiceValue);
+        OptionsManager.instance.Initialize();
         OptionsManager.instance.RefreshAudioMenu();
+        MainGameController.instance.SetPostprocessing(postProcessingEnabled);
 
 
         AchievementManager.instance.ReconcileWithGameDataManager();

@@ -364,6 +364,7 @@ public class MainMenuController : MonoBehaviour
             // Arcade always starts at the first boss and on Level_0.
             GameDataManager.instance.currentBoss = GameDataManager.BOSSES.Wolf;
             StartCoroutine(CorStartGame("Level_0"));
+            AssistManager.instance.ResetAssistValues();
         }
     }
 

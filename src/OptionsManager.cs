@@ -156,6 +156,8 @@ public class OptionsManager : MonoBehaviour {
     /// Reads the saved settings from GameDataManager into the local fields and applies the frame
     /// cap and vsync. It must run after GameDataManager.instance and MainGameController.instance
     /// exist.
+    /// GameDataManager.Initialize runs it again once the system file is loaded. It also shows the
+    /// FPS display when that setting is on.
     /// </summary>
     public void Initialize() {
         // Resolutions are skipped in the editor, so gameResolutions stays null there. Every other
@@ -201,6 +203,12 @@ public class OptionsManager : MonoBehaviour {
         is60FPS = GameDataManager.instance.is60FPS;
         isPostprocessingEnabled = GameDataManager.instance.postProcessingEnabled;
         isVsyncEnabled = GameDataManager.instance.vsyncEnabled;
+        isScreenShakeEnabled = GameDataManager.instance.isScreenShakeEnabled;
+        isBattleUIEnabled = GameDataManager.instance.isBattleUIEnabled;
+        isShowFPSEnabled = GameDataManager.instance.isShowFPSEnabled;
+        damageTextEnabled = GameDataManager.instance.damageTextEnabled;
+        controllerVibrationsEnabled = GameDataManager.instance.controllerVibrationsEnabled;
+        screenFPSDisplay.gameObject.SetActive(isShowFPSEnabled);
 
         // Only the 60 FPS case is passed on to MainGameController. The 30 FPS case relies on
         // targetFrameRate alone.

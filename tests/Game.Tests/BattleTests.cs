@@ -114,6 +114,18 @@ public class BattleTests : World
         Assert.Empty(Engine.Errors);
     }
 
+    [Fact]
+    public void TheHudShowsBothIconsAndTheBossNamedByDifficulty()
+    {
+        BattleSetup.Enter(1, GameDataManager.CHARACTERS.Archer, GameDataManager.GAMEMODES.FREE, GameDataManager.DIFFICULTY.Nightmare);
+        BattleUIHandler hud = BattleSetup.Hud;
+        Assert.True(RunUntil(() => BattleSetup.Manager.isInBattle, 5f));
+        Assert.Equal("Nightmare Slime King", hud.enemyNameText.text);
+        Assert.Same(hud.playerIconSprites[1], hud.playerIcon.sprite);
+        Assert.Same(hud.enemyIconSprites[0], hud.enemyIcon.sprite);
+        Assert.Empty(Engine.Errors);
+    }
+
     static int ActiveInPool(string name)
     {
         return Object.FindObjectOfType<ObjectPooler>().transform.Cast<Transform>().Count(t => t.name == name && t.gameObject.activeSelf);

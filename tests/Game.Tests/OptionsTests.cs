@@ -232,6 +232,41 @@ public class OptionsTests : World
     }
 
     [Fact]
+    public void SavedSettingsAreAppliedAfterARelaunchAndTheFirstPressChangesAToggle()
+    {
+        OpenOptionsFromTitle();
+        Choose("Video");
+        MoveTo("Framerate");
+        Press(KeyCode.RightArrow);
+        MoveTo("Postprocessing");
+        Press(KeyCode.RightArrow);
+        Choose("Apply");
+        Choose("Back");
+        Choose("Game");
+        MoveTo("Show FPS");
+        Press(KeyCode.RightArrow);
+        MoveTo("Screen Shake");
+        Press(KeyCode.RightArrow);
+
+        ToBattle();
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.Equal("FPS: 30", OptionsManager.instance.screenFPSDisplay.text);
+        Assert.False(Object.FindObjectOfType<UnityEngine.PostProcessing.PostProcessingBehaviour>().enabled);
+
+        Press(KeyCode.Escape);
+        Choose("Options");
+        Choose("Video");
+        Choose("Apply");
+        Assert.False(SaveLoadManager.LoadSystemData(GameDataManager.instance).is60FPS);
+        Choose("Back");
+        Choose("Game");
+        MoveTo("Screen Shake");
+        Press(KeyCode.RightArrow);
+        Assert.Equal("Enabled", OptionsManager.instance.screenShakeValue.text);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void OptionsFromTheBattlePauseMenuHideTheHudAndTheMenuKeyStillResumes()
     {
         ToBattle();
@@ -369,6 +404,32 @@ public class OptionsTests : World
         AssistManager.instance.AssistMenuItem("+");
         Assert.Equal(1f, GameDataManager.instance.playerHPMultiplier);
         Assert.Equal("100%", AssistManager.instance.playerHPMultiplierValueText.text);
+    }
+
+    [Fact]
+    public void AnArcadeRunStartsWithoutTheAssistsSetInFreeMode()
+    {
+        ToBattle();
+        Press(KeyCode.Escape);
+        Choose("Assist");
+        MoveTo("Player HP");
+        Press(KeyCode.RightArrow);
+        Press(KeyCode.RightArrow);
+        MoveTo("Enemy HP");
+        Press(KeyCode.LeftArrow);
+        Choose("Back");
+        Press(KeyCode.Escape);
+        LevelLoader.instance.LoadLevel("MainMenu");
+        Assert.True(RunUntil(TitleTakesKeys, 10f));
+
+        foreach (KeyCode key in new[] { KeyCode.Return, KeyCode.DownArrow, KeyCode.Return, KeyCode.Return, KeyCode.Return })
+            Press(key);
+        Assert.True(RunUntil(() => BattleSetup.Hero && !BattleSetup.Hero.isOnHold && !BattleSetup.Boss.isOnHold, 30f));
+        Engine.Run(0.5f);
+        Assert.Equal(GameDataManager.GAMEMODES.ARCADE, GameDataManager.instance.currentGameMode);
+        Assert.Equal(100f, BattleSetup.Hero.maxHealth);
+        Assert.Equal(480f, BattleSetup.Boss.maxHealth, 3);
+        Assert.Empty(Engine.Errors);
     }
 
     // ------------------------------------------------------------------ audio and tips
