@@ -46,6 +46,13 @@ public class BossSpec
     /// <summary>Other spawner IDs its states look up by name (EnemyBase.GetMakeRainSpawner); these shoot from the side.</summary>
     public string[] otherSpawnerIDs = new string[0];
 
+    /// <summary>
+    /// Its animator's controller (the states its code triggers, their behaviours and animation events), and those of
+    /// its body parts' animators (otherAnimators), whose events go through an EnemyBaseHelper.
+    /// </summary>
+    public RuntimeAnimatorController controller = new RuntimeAnimatorController();
+    public RuntimeAnimatorController[] otherControllers = new RuntimeAnimatorController[0];
+
     /// <summary>Anything else on the built boss.</summary>
     public Action<EnemyBase> extras;
 }
@@ -110,8 +117,7 @@ public static partial class BossBuilder
         Transform t = root.transform;
         t.position = position;
 
-        var animator = root.AddComponent<Animator>();
-        animator.Play("Idle");
+        root.AddComponent<Animator>().runtimeAnimatorController = spec.controller;
         var body = root.AddComponent<Rigidbody2D>();
         body.gravityScale = spec.flying ? 0f : 3f;
         body.freezeRotation = true;
@@ -181,7 +187,8 @@ public static partial class BossBuilder
         enemy.otherAnimators = Ui.Many(spec.otherAnimators, i =>
         {
             var other = Ui.Add<Animator>("Other Animator " + i, t);
-            other.Play("Idle");
+            other.runtimeAnimatorController = i < spec.otherControllers.Length ? spec.otherControllers[i] : new RuntimeAnimatorController();
+            other.gameObject.AddComponent<EnemyBaseHelper>();
             return other;
         });
         enemy.customForces = Ui.Many(spec.customForces, i => new Vector2(300f, 300f));
@@ -287,6 +294,54 @@ public static partial class BossBuilder
         hit.audioClips = new AudioClip[0];
         hit.roundRobinAudioClips = new RoundRobinAudio[0];
         return hitbox;
+    }
+
+    // ---- controllers: the states a boss's code triggers, as its animator controller asset holds them ----
+
+    /// <summary>A state entered from Idle when its trigger is set, back to Idle at its clip's end.</summary>
+    static AnimatorState OnTrigger(RuntimeAnimatorController c, string trigger, float length)
+    {
+        c.State("Idle").To(trigger).When(trigger);
+        return c.State(trigger, length).Then("Idle");
+    }
+
+    /// <summary>An attack (EnemyAttackBehaviour: Attack while it plays, the pattern told when it ends) on a trigger.</summary>
+    static AnimatorState Attack(RuntimeAnimatorController c, string trigger, float length)
+    {
+        return OnTrigger(c, trigger, length).Behaviour<EnemyAttackBehaviour>();
+    }
+
+    /// <summary>A state entered from Idle while the bool is true, back to Idle at its clip's end.</summary>
+    static AnimatorState OnBool(RuntimeAnimatorController c, string boolName, float length)
+    {
+        c.State("Idle").To(boolName).When(boolName);
+        return c.State(boolName, length).Then("Idle");
+    }
+
+    /// <summary>A state entered from any other state when its trigger is set, back to Idle at its clip's end.</summary>
+    static AnimatorState FromAny(RuntimeAnimatorController c, string trigger, float length)
+    {
+        c.AnyState(trigger).When(trigger);
+        return c.State(trigger, length).Then("Idle");
+    }
+
+    /// <summary>A state that plays until the bool has that value, then goes on to the next state.</summary>
+    static AnimatorState Until(this AnimatorState state, string boolName, bool value, string next)
+    {
+        state.To(next).AtEnd().When(boolName, value);
+        return state.Then(null);
+    }
+
+    /// <summary>An attack clip's hitbox: switched on at one time and off at another (as the boss's events name them).</summary>
+    static AnimatorState Hitbox(this AnimatorState state, float on, float off, int index = 0)
+    {
+        return state.Event(on, "EnableAttackColliderObject", index).Event(off, "DisableAttackColliderObject", index);
+    }
+
+    /// <summary>The same on a body part's animator, whose events go through its EnemyBaseHelper.</summary>
+    static AnimatorState PartHitbox(this AnimatorState state, float on, float off, int index = 0)
+    {
+        return state.Event(on, "EnableAttackCollider", index).Event(off, "DisableAttackCollider", index);
     }
 
     static Transform Point(string name, Transform parent, Vector3 localPosition)

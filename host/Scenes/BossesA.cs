@@ -12,9 +12,25 @@ public static partial class BossBuilder
         {
             name = "Wolf", type = EnemyBase.BOSSENEMIES.Wolf, phases = 2, roundRobin = 6,
             attackColliders = 2, customForces = 1, loopingSources = 1, otherParticleSystems = 3,
+            controller = WolfController(),
             // Its pounce's impulse (customForces[0], 400 with the pattern's addition) lunges it a few units.
             extras = enemy => enemy.GetComponent<Rigidbody2D>().mass = 50f
         };
+    }
+
+    /// <summary>
+    /// Wolf: pounce (its hitbox 0 with the lunge, custom force 0), frost breath (custom events 0 and 1 toggle the
+    /// breath), the howl, and the charge run that lasts while IsCharging (its hitbox 1 is set by the pattern).
+    /// </summary>
+    static RuntimeAnimatorController WolfController()
+    {
+        var c = new RuntimeAnimatorController();
+        Attack(c, "Pounce", 0.8f).Event(0.1f, "PushUsingCustomForce", 0).Hitbox(0.1f, 0.6f);
+        Attack(c, "Breath", 1.5f).Event(0.3f, "CustomEventTrigger", 0).Event(0.3f, "CustomEventTrigger", 1).Event(1.3f, "CustomEventTrigger", 1);
+        Attack(c, "Howl", 1f);
+        OnTrigger(c, "StartRun", 0.1f).Until("IsCharging", false, "Idle");
+        FromAny(c, "Flinch", 0.5f).Behaviour<EnemyFlinchBehaviour>();
+        return c;
     }
 
     static BossSpec SlimeKing()
@@ -23,6 +39,7 @@ public static partial class BossBuilder
         {
             name = "Slime King", type = EnemyBase.BOSSENEMIES.SlimeKing, phases = 2, roundRobin = 10,
             customForces = 2,
+            controller = SlimeKingController(),
             extras = enemy =>
             {
                 // Its jump (custom event 0) pushes by customForces[0] to the right or [1] to the left, across the arena.
@@ -40,6 +57,7 @@ public static partial class BossBuilder
             name = "Minotaur", type = EnemyBase.BOSSENEMIES.Minotaur, phases = 3, roundRobin = 18,
             attackColliders = 4, projectilePositions = 3, loopingSources = 1, spawnerID = "Minotaur Rain",
             rainProjectile = Pool.FallingRock, rainIsDebris = true,
+            controller = MinotaurController(),
             // The charge's hitbox (3) stays on through the hero until it reaches a side wall.
             extras = enemy => enemy.attackColliders[3].GetComponent<EnemyAttackCollider>().disableOnHit = false
         };
@@ -51,6 +69,7 @@ public static partial class BossBuilder
         {
             name = "Reaper", type = EnemyBase.BOSSENEMIES.Reaper, phases = 3, roundRobin = 15,
             loopingSources = 1, flying = true, spawnerID = "Reaper Rain", spriteMeshInstances = 2,
+            controller = ReaperController(),
             extras = enemy =>
             {
                 // Its scythe slash pushes it forward (PushForward(1000) and more); it hovers, slowing down in the air.
@@ -71,6 +90,7 @@ public static partial class BossBuilder
             otherParticleSystems = 14, otherColliders = 6, projectilePositions = 7, otherGameObjects = 4,
             customBools = 2, enemyHitSpots = 2, myColors = 2, otherPositions = 2, spriteMeshInstances = 2,
             bodySize = new Vector2(5f, 6f),
+            controller = GolemController(),
             extras = GolemScene
         };
     }
@@ -82,6 +102,7 @@ public static partial class BossBuilder
         {
             name = "Sand Worm", type = EnemyBase.BOSSENEMIES.SandWorm, phases = 3, roundRobin = 23,
             customProjectileSpeeds = 21, projectilePositions = 11, otherAnimators = 2, otherGameObjects = 2,
+            otherControllers = SandWormControllers(),
             extras = SandWormScene
         };
     }
@@ -93,6 +114,7 @@ public static partial class BossBuilder
             name = "Goblin", type = EnemyBase.BOSSENEMIES.Goblin, phases = 3, roundRobin = 19,
             attackColliders = 2, otherParticleSystems = 2, loopingSources = 1, projectilePositions = 1,
             spawnerID = "Goblin Rain", rainProjectile = "Trident Projectile",
+            controller = GoblinController(),
             extras = enemy =>
             {
                 // Powered up, its hitboxes goldify the hero, which ends the power-up (custom event 0).
@@ -104,6 +126,160 @@ public static partial class BossBuilder
                 }
             }
         };
+    }
+
+    /// <summary>
+    /// Slime King: shots (projectile 0), the jump across the arena after its shots (custom event 0 pushes it; the
+    /// jump-start and jump-end behaviours around the flight), and in pattern 2 the shot upward that rains.
+    /// </summary>
+    static RuntimeAnimatorController SlimeKingController()
+    {
+        var c = new RuntimeAnimatorController();
+        Attack(c, "Shoot", 0.6f).Event(0.3f, "ShootRangedAttack", 0);
+        Attack(c, "ShootUp", 0.8f).Behaviour<EnemyMakeRainBehaviour>().Event(0.4f, "ShootRangedAttack", 1);
+        Jump(c, 0.3f).Event(0.25f, "CustomEventTrigger", 0);
+        c.State("Land", 0.3f).Behaviour<EnemyJumpEndBehavior>().Then("Idle");
+        return c;
+    }
+
+    /// <summary>A jump on IsJump (the jump-start behaviour), in the air until grounded, then "Land".</summary>
+    static AnimatorState Jump(RuntimeAnimatorController c, float length)
+    {
+        c.State("Airborne", 0.2f).Until("IsGrounded", true, "Land");
+        return OnBool(c, "IsJump", length).Behaviour<EnemyJumpStartBehavior>().Then("Airborne");
+    }
+
+    /// <summary>
+    /// Minotaur: two smashes (hitboxes 0 and 1), from pattern 2 the leap (Jump as the clip's event, the jump-start
+    /// and jump-end behaviours, hitbox 2 on landing) and the summoned rock (custom event 0 shoots projectile 2), and
+    /// in pattern 3 the charge (charging behaviour, hitbox 3) that ends against a side wall in a flinch and rain.
+    /// </summary>
+    static RuntimeAnimatorController MinotaurController()
+    {
+        var c = new RuntimeAnimatorController();
+        Attack(c, "Smash1", 0.9f).Hitbox(0.35f, 0.6f);
+        Attack(c, "Smash2", 1.1f).Hitbox(0.45f, 0.75f, 1);
+        Attack(c, "Can Summon Rock", 1f).Event(0.5f, "CustomEventTrigger", 0);
+        Jump(c, 0.3f).Event(0.2f, "Jump");
+        c.State("Land", 0.5f).Behaviour<EnemyJumpEndBehavior>().Hitbox(0f, 0.3f, 2).Then("Idle");
+        OnTrigger(c, "Charge", 0.3f).Behaviour<EnemyChargingBehaviour>().Event(0.1f, "EnableAttackColliderObject", 3).Until("IsCharging", false, "Idle");
+        FromAny(c, "Flinch", 1f).Behaviour<EnemyFlinchBehaviour>();
+        return c;
+    }
+
+    /// <summary>
+    /// Reaper: scythe slashes (hitboxes 0 and 1, custom event 2 pushes it forward), the skull cast (custom event 1
+    /// sends every projectile), the scythes (custom event 0), the ground cast that lasts while CastingGround, and the
+    /// fall that blows bring it to (the grounded-end behaviour once it lands).
+    /// </summary>
+    static RuntimeAnimatorController ReaperController()
+    {
+        var c = new RuntimeAnimatorController();
+        Attack(c, "Slash1", 0.9f).Event(0.3f, "CustomEventTrigger", 2).Hitbox(0.35f, 0.6f);
+        Attack(c, "SlashDown", 0.9f).Hitbox(0.35f, 0.6f, 1);
+        Attack(c, "SpinSlash", 1.2f).Hitbox(0.3f, 0.9f);
+        Attack(c, "Casting1", 1f).Event(0.5f, "CustomEventTrigger", 1);
+        Attack(c, "SpawnScythes", 1f).Event(0.5f, "CustomEventTrigger", 0);
+        OnBool(c, "Fall", 0.2f).Until("IsGrounded", true, "Grounded");
+        OnBool(c, "CastingGround", 0.1f).Until("CastingGround", false, "Idle").To("Fall").AtEnd().When("Fall");
+        c.State("Grounded", 1f).Behaviour<EnemyGroundedEnd>().Then("Idle");
+        return c;
+    }
+
+    /// <summary>
+    /// Golem: smashes on the hero's side (right hand, or left hand and its sweep; custom events 5 and 6 send
+    /// shockwaves along the ground), both hands, shrugs, the rock throw, and from pattern 2 the chest laser (aim, beam
+    /// while FireLaser, end) and the shoulder lasers (custom event 4 in the looping clip, while ShootShoulder).
+    /// </summary>
+    static RuntimeAnimatorController GolemController()
+    {
+        var c = new RuntimeAnimatorController();
+        Attack(c, "SmashRight", 1.2f).Event(0.55f, "CustomEventTrigger", 5).Hitbox(0.5f, 0.8f);
+        Attack(c, "SmashLeft", 1.2f).Event(0.55f, "CustomEventTrigger", 6).Hitbox(0.5f, 0.8f, 1).Then("Sweep");
+        c.State("Sweep", 1f).Behaviour<EnemyAttackBehaviour>().Hitbox(0.2f, 0.7f, 1).Then("Idle");
+        Attack(c, "SmashBoth", 1.4f).Hitbox(0.6f, 0.9f).Hitbox(0.6f, 0.9f, 1).Event(0.65f, "CustomEventTrigger", 5).Event(0.65f, "CustomEventTrigger", 6);
+        Attack(c, "ShrugRight", 1f);
+        Attack(c, "ShrugLeft", 1f);
+        OnBool(c, "ThrowProjectile", 1f).Behaviour<EnemyAttackBehaviour>().Event(0.6f, "ShootRangedAttack", 0).Then("Throw End");
+        c.State("Throw End", 0.5f).Behaviour<EnemyAttackBehaviour>().Then("Idle");
+        OnBool(c, "FireLaser", 0.8f).Behaviour<EnemyAttackBehaviour>().Then("Laser");
+        c.State("Laser", 0.5f).Behaviour<EnemyAttackBehaviour>().Event(0.4f, "CustomEventTrigger", 3).Until("FireLaser", false, "Laser End");
+        c.State("Laser End", 0.5f).Behaviour<EnemyAttackBehaviour>().Then("Idle");
+        OnBool(c, "ShootShoulder", 0.5f).Behaviour<EnemyAttackBehaviour>().Then("Shoulders");
+        c.State("Shoulders", 1.2f, true).Behaviour<EnemyAttackBehaviour>().Event(0.5f, "CustomEventTrigger", 4).Until("ShootShoulder", false, "Shoulders End");
+        c.State("Shoulders End", 0.5f).Behaviour<EnemyAttackBehaviour>().Then("Idle");
+        FromAny(c, "Flinch", 1f).Behaviour<EnemyFlinchBehaviour>();
+        return c;
+    }
+
+    /// <summary>
+    /// The Sand Worm's two bodies' animators (its events go through EnemyBaseHelper). It is invincible from each
+    /// pattern's start (and while burrowed or diving) until the clip that brings it up lifts it with SetInvincible(0).
+    /// The first body: its intro, body slams (hitboxes, sand crack), spits (forward: projectile 0; up: custom event
+    /// 0), burrowing. The second starts with its rise (phase 2): tail from below, spits (custom events 1 and 2); then
+    /// its phase 3 intro, head and body slams (custom event 10: shockwaves), the downward spits (custom events 3–7)
+    /// and the dive (marker, moving to the hero, spit: custom events 13, 8, 14).
+    /// </summary>
+    static RuntimeAnimatorController[] SandWormControllers()
+    {
+        var first = new RuntimeAnimatorController();
+        OnTrigger(first, "Intro", 2f).Event(1.9f, "SetInvincible", 0);
+        Attack(first, "Body Slam", 1f).Event(0.4f, "EnableAttackCollider", 0).Event(0.45f, "TriggerCustomEvent", 9).Event(0.7f, "DisableAttackCollider", 0);
+        Attack(first, "Body Slam Sideways", 1.2f).Event(0.4f, "EnableAttackCollider", 1).Event(0.9f, "DisableAttackCollider", 1);
+        Attack(first, "Poison Spit Horizontal", 0.8f).Event(0.3f, "TriggerCustomEvent", 12).Event(0.3f, "SpawnProjectile", 0);
+        Attack(first, "Poison Spit Vertical", 0.9f).Event(0.4f, "TriggerCustomEvent", 0);
+        Burrowing(first);
+
+        var second = new RuntimeAnimatorController { defaultState = "P2 Intro" };
+        second.State("P2 Intro", 1.5f).Event(1.4f, "SetInvincible", 0).Then("Idle");
+        Attack(second, "P2 Spawn Tail", 1f);
+        Attack(second, "P2 Spit Vertical", 0.9f).Event(0.4f, "TriggerCustomEvent", 1);
+        Attack(second, "P2 Spit Forward", 0.8f).Event(0.3f, "TriggerCustomEvent", 12).Event(0.3f, "TriggerCustomEvent", 2);
+        Burrowing(second);
+        OnTrigger(second, "P3 Intro", 1.5f).Event(1.4f, "SetInvincible", 0);
+        Attack(second, "P3 Head Slam", 1f).Event(0.4f, "EnableAttackCollider", 0).Event(0.45f, "TriggerCustomEvent", 10).Event(0.7f, "DisableAttackCollider", 0);
+        Attack(second, "P3 Body Slam", 1.2f).Event(0.4f, "EnableAttackCollider", 1).Event(0.45f, "TriggerCustomEvent", 9).Event(0.9f, "DisableAttackCollider", 1);
+        AnimatorState spits = Attack(second, "P3 Poison Spit Down", 1.2f);
+        for (int i = 0; i < 5; i++)
+            spits.Event(0.3f + 0.1f * i, "TriggerCustomEvent", 3 + i);
+        Dive(Attack(second, "P3 Dive Attack", 1.2f));
+        Dive(OnBool(second, "IsDivingAttack", 1.2f).Behaviour<EnemyAttackBehaviour>());
+        OnTrigger(second, "P3 BurrowOut", 1f).Event(0.2f, "TriggerCustomEvent", 9).Event(0.9f, "SetInvincible", 0);
+        return new[] { first, second };
+    }
+
+    /// <summary>Going under (invincible, arrows shaken off) and coming up again (hit again).</summary>
+    static void Burrowing(RuntimeAnimatorController c)
+    {
+        OnTrigger(c, "BurrowIn", 1f).Event(0.2f, "SetInvincible", 1).Event(0.3f, "TriggerCustomEvent", 11);
+        OnTrigger(c, "BurrowOut", 1f).Event(0.9f, "SetInvincible", 0);
+    }
+
+    static void Dive(AnimatorState dive)
+    {
+        dive.Event(0.1f, "SetInvincible", 1).Event(0.3f, "TriggerCustomEvent", 13).Event(0.6f, "TriggerCustomEvent", 8)
+            .Event(0.8f, "TriggerCustomEvent", 14).Event(0.8f, "EnableAttackCollider", 0).Event(1.1f, "DisableAttackCollider", 0);
+    }
+
+    /// <summary>
+    /// Goblin: trident thrusts (hitbox 0) and throws (custom event 2), the jump back; the back flip into the Achilles
+    /// stab (hitbox 0), the trident fury and the jump stab; the power-up (custom event 1: its hitboxes and tridents
+    /// goldify) and the trident rain (custom event 3).
+    /// </summary>
+    static RuntimeAnimatorController GoblinController()
+    {
+        var c = new RuntimeAnimatorController();
+        Attack(c, "Trident Thrust", 0.8f).Hitbox(0.3f, 0.55f);
+        Attack(c, "Trident Throw", 0.9f).Event(0.45f, "CustomEventTrigger", 2);
+        Attack(c, "Jump Back", 0.8f).Event(0.1f, "PushForward", -8f);
+        Attack(c, "Back Flip", 0.8f).Event(0.1f, "PushForward", -8f);
+        Attack(c, "Achilles Stab", 0.9f).Event(0.2f, "PushForward", 12f).Hitbox(0.3f, 0.6f);
+        Attack(c, "Trident Fury", 1.5f).Hitbox(0.3f, 1.2f);
+        Attack(c, "Jump Stab", 1.2f).Event(0.2f, "PushForward", 12f).Hitbox(0.6f, 0.9f, 1);
+        Attack(c, "Powering Up", 1f).Event(0.7f, "CustomEventTrigger", 1);
+        Attack(c, "Coin Rain Gesture", 1f).Event(0.5f, "CustomEventTrigger", 3);
+        FromAny(c, "Flinch", 1f).Behaviour<EnemyFlinchBehaviour>();
+        return c;
     }
 
     /// <summary>

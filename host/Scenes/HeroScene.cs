@@ -34,9 +34,7 @@ public static class HeroScene
         var box = root.AddComponent<BoxCollider2D>();
         box.size = new Vector2(1f, 2f);
         box.offset = new Vector2(0f, 1f);
-        var animator = root.AddComponent<Animator>();
-        DefineStates(animator);
-        animator.Play("Idle");
+        root.AddComponent<Animator>().runtimeAnimatorController = Controller(heroClass);
         root.AddComponent<AudioSource>().playOnAwake = false;
         Ui.Add<SpriteRenderer>("Body", Ui.Obj("Sprites", t).transform).sprite = Ui.Sprite();
 
@@ -110,19 +108,119 @@ public static class HeroScene
     }
 
     /// <summary>
-    /// The animator's states whose names and tags the code checks (the controller asset is missing).
+    /// The hero's animator controller: the states PlayerControl's triggers and bools lead to, with the player
+    /// behaviours that clear its flags, and each class's attack clips with their hitbox, arrow, spell and teleport
+    /// events. Shared: Walking, Falling and Crouching (tag "Crouching", StartCrouch) while their bools hold; Panting
+    /// (EndAction ends it); from any state Dead, Flinch (tag "Flinch"), Jump and DoubleJump (EndJump), the attacks
+    /// (EndAction) and the class's dodge (EndRoll). The heavy air attack lands in Recovery, which holds the hero still.
     /// </summary>
-    static void DefineStates(Animator animator)
+    static RuntimeAnimatorController Controller(PlayerControl.CHARACTERCLASS heroClass)
     {
-        animator.DefineState("Idle", "", 1f, true);
-        animator.DefineState("Walking", "", 1f, true);
-        animator.DefineState("Falling", "", 1f, true);
-        animator.DefineState("Crouching", "Crouching", 1f, true);
-        animator.DefineState("Roll", "", 0.5f, false);
-        animator.DefineState("Recovery", "", 0.5f, false);
-        animator.DefineState("Flinch", "Flinch", 0.4f, false);
-        animator.DefineState("ShootInAir", "ShootInAir", 0.5f, false);
-        animator.DefineState("Cast", "magic", 0.6f, false);
+        var c = new RuntimeAnimatorController();
+        c.AnyState("Dead").When("IsDead");
+        c.State("Dead", 1f);
+        c.AnyState("Flinch").When("IsFlinch");
+        c.State("Flinch", 0.4f, false, "Flinch").Behaviour<PlayerFlinchBehaviour>().Then("Idle");
+        c.State("Idle").To("Panting").When("IsPanting");
+        c.State("Panting", 1f).Behaviour<PlayerActionBehaviour>().Then("Idle");
+        c.State("Walking", 1f, true);
+        While(c, "Crouching", "IsCrouching", "Crouching").Behaviour<PlayerCrouchBehaviour>();
+        While(c, "Falling", "IsFalling");
+        While(c, "Walking", "IsWalking");
+        Airborne(c, "IsJump", "Jump");
+        Airborne(c, "IsDoubleJump", "DoubleJump").Behaviour<PlayerDoubleJumpBehaviour>();
+        c.State("Recovery", 0.3f).Then("Idle");
+
+        switch (heroClass)
+        {
+            case PlayerControl.CHARACTERCLASS.Paladin:
+                Action(c, "IsAttack1", "Attack1").Hitbox(0);
+                Action(c, "IsAttack2", "Attack2").Hitbox(1);
+                Action(c, "IsAttack3", "Attack3").Event(0.15f, "ShootProjectile", 0);
+                Action(c, "IsCrouchAttack", "CrouchAttack").Hitbox(2);
+                Action(c, "IsCrouchAttack2", "CrouchAttack2").Hitbox(3);
+                Action(c, "IsAirAttack", "AirAttack").Hitbox(0);
+                Action(c, "IsAttack2Air", "Attack2Air").Hitbox(4).Then("Recovery");
+                Dodge(c, "ShieldDash", "ShieldDash");
+                break;
+            case PlayerControl.CHARACTERCLASS.Archer:
+                Action(c, "IsAttack1", "Attack1").Event(0.1f, "ShootArrow", 0);
+                Action(c, "IsAttack2", "Attack2").Event(0.1f, "ShootArrow", 1);
+                Action(c, "IsAttack3", "Attack3").Event(0.15f, "ShootProjectile", 0);
+                Action(c, "IsCrouchAttack", "CrouchAttack").Event(0.1f, "ShootArrow", 3);
+                Action(c, "IsCrouchAttack2", "CrouchAttack2").Event(0.1f, "ShootArrow", 2);
+                Action(c, "IsAirAttack", "AirAttack", "ShootInAir").Event(0.1f, "ShootArrow", 4);
+                Action(c, "IsAttack2Air", "Attack2Air", "ShootInAir").Event(0.1f, "ShootArrow", 5).Then("Recovery");
+                Dodge(c, "IsRoll", "Roll");
+                break;
+            case PlayerControl.CHARACTERCLASS.Mage:
+                // Charging while the button is held (HasFinishedCharging cleared); the release casts one of three
+                // tiers (tag "magic", so a new charge does not cut it), the minor one with its burst's hitbox.
+                c.AnyState("Charging").When("StartCharging");
+                c.State("Charging", 0.5f, true).Behaviour<PlayerCustomBehaviour>().To("Idle").When("ChargingSpell", false);
+                Action(c, "MinorMagic", "MinorMagic", "magic").Hitbox(0).Event(0f, "PlayCastingCircle", 0).Event(0.15f, "CastMageSpell");
+                Action(c, "CastMagic", "CastMagic", "magic").Event(0f, "PlayCastingCircle", 1).Event(0.15f, "CastMageSpell");
+                Action(c, "CastMagic2", "CastMagic2", "magic").Event(0f, "PlayCastingCircle", 2).Event(0.15f, "CastMageSpell");
+                Action(c, "IsCrouchAttack", "CrouchAttack").Hitbox(2);
+                Action(c, "IsCrouchAttack2", "CrouchAttack2").Hitbox(3);
+                Dodge(c, "IsTeleport", "Teleport").Event(0.1f, "TeleportForward", 5f);
+                break;
+            case PlayerControl.CHARACTERCLASS.Assassin:
+                // The combo: each press after the last swing has ended chains the next one.
+                Action(c, "IsAttack1", "Attack1").Hitbox(0);
+                Action(c, "Chain2", "Chain2").Hitbox(1);
+                Action(c, "Chain3", "Chain3").Hitbox(2);
+                Action(c, "IsAttack2", "Attack2").Event(0.1f, "ShootProjectile", 0);
+                Action(c, "IsAttack3", "Attack3").Hitbox(3);
+                Action(c, "IsCrouchAttack", "CrouchAttack").Hitbox(4);
+                Action(c, "IsCrouchAttack2", "CrouchAttack2").Hitbox(5);
+                Action(c, "IsAirAttack", "AirAttack").Hitbox(0);
+                Action(c, "IsAttack2Air", "Attack2Air").Hitbox(4).Then("Recovery");
+                Dodge(c, "Backstep", "Backstep");
+                break;
+        }
+        return c;
+    }
+
+    /// <summary>A looping state played from Idle and Walking while the bool holds, back to Idle when it does not.</summary>
+    static AnimatorState While(RuntimeAnimatorController c, string state, string boolName, string tag = "")
+    {
+        c.State("Idle").To(state).When(boolName);
+        if (state != "Walking")
+            c.State("Walking").To(state).When(boolName);
+        AnimatorState playing = c.State(state, 1f, true, tag);
+        playing.To("Idle").When(boolName, false);
+        return playing;
+    }
+
+    /// <summary>A jump from any state on its trigger (EndJump as it ends): falling once IsFalling, or landed at the clip's end.</summary>
+    static AnimatorState Airborne(RuntimeAnimatorController c, string trigger, string state)
+    {
+        c.AnyState(state).When(trigger);
+        AnimatorState jump = c.State(state, 0.4f).Behaviour<PlayerJumpBehaviour>();
+        jump.To("Falling").When("IsFalling");
+        jump.To("Idle").AtEnd().When("IsGrounded");
+        return jump;
+    }
+
+    /// <summary>An attack or cast from any state on its trigger (PlayerActionBehaviour: EndAction as it ends), back to Idle.</summary>
+    static AnimatorState Action(RuntimeAnimatorController c, string trigger, string state, string tag = "")
+    {
+        c.AnyState(state).When(trigger);
+        return c.State(state, 0.35f, false, tag).Behaviour<PlayerActionBehaviour>().Then("Idle");
+    }
+
+    /// <summary>The class's dodge from any state on its trigger (PlayerRollBehaviour: EndRoll as it ends), back to Idle.</summary>
+    static AnimatorState Dodge(RuntimeAnimatorController c, string trigger, string state)
+    {
+        c.AnyState(state).When(trigger);
+        return c.State(state, 0.2f).Behaviour<PlayerRollBehaviour>().Then("Idle");
+    }
+
+    /// <summary>A melee swing's hitbox (EnableAttackColliderObject), on at 0.08 s and off at 0.25 s.</summary>
+    static AnimatorState Hitbox(this AnimatorState state, int index)
+    {
+        return state.Event(0.08f, "EnableAttackColliderObject", index).Event(0.25f, "DisableAttackColliderObject", index);
     }
 
     static string[] ProjectileNames(PlayerControl.CHARACTERCLASS heroClass)

@@ -38,6 +38,16 @@ public static class BattleSetup
         Engine.Run(0.1f);
     }
 
+    /// <summary>
+    /// The fight's last blow: the boss's last phase's HP taken at once (EnemyBase.DealDamage, as a hit does), so it
+    /// dies and the battle ends as a victory.
+    /// </summary>
+    public static void Win()
+    {
+        Boss.currentPhase = 0;
+        Boss.DealDamage((int)Mathf.Ceil(Boss.currentHealth), 1, false, false);
+    }
+
     public static PlayerControl Hero { get { return Object.FindObjectOfType<PlayerControl>(); } }
     public static EnemyBase Boss { get { return Object.FindObjectOfType<BattleManager>()?.enemyBase; } }
     public static BattleManager Manager { get { return Object.FindObjectOfType<BattleManager>(); } }
@@ -234,14 +244,9 @@ public class BattleTests : World
         Engine.Run(2f);
         Assert.NotEqual(start, allies[0].transform.position);
 
-        // An ally's swing (animation event) hurts the boss.
-        EnemyBase paladin = allies[0];
-        paladin.transform.position = boss.transform.position - new Vector3(2f, 0f, 0f);
-        Engine.Step();
+        // The allies' attacks (their controllers' hitbox and projectile events) hurt the boss.
         float health = boss.currentHealth;
-        paladin.EnableAttackColliderObject(0);
-        Engine.Run(0.1f);
-        Assert.True(boss.currentHealth < health);
+        Assert.True(RunUntil(() => boss.currentHealth < health, 15f));
         Assert.Empty(Engine.Errors);
     }
 
@@ -255,6 +260,8 @@ public class BattleTests : World
         Transform camera = cameraController.gameCamera.transform;
         Transform cloud = Object.FindObjectOfType<ScrollBgObjects>().scrollableObjects[0];
         float cloudX = cloud.position.x;
+        // The Samurai waits (on hold) but for its hit, so its own moves stay out of these checks.
+        boss.isOnHold = true;
 
         // The camera follows the hero's anchor, within the level's bounds, and zooms on request.
         Assert.Contains(cameraController.targetTransofrm, new[] { hero.cameraTransformPosition, hero.transform });
@@ -266,6 +273,7 @@ public class BattleTests : World
         cameraController.StartChangeFOV(78f, 60f, 0.3f);
         Engine.Run(0.5f);
         Assert.Equal(60f, cameraController.gameCamera.fieldOfView, 1);
+        boss.isOnHold = false;
 
         // A hit shakes the camera and pops a damage number, which goes back to the pool.
         boss.transform.position = hero.transform.position - (Vector3)boss.GetDirection();
@@ -277,6 +285,7 @@ public class BattleTests : World
         Assert.Equal(0, ActiveInPool("Damage Text"));
 
         // The boss's shadow stays on the floor under it and shrinks as it rises.
+        boss.isOnHold = true;
         ShadowObject shadow = boss.shadowObjects[0];
         boss.transform.position = new Vector3(-10f, 8f, 0f);
         boss.GetComponent<Rigidbody2D>().gravityScale = 0f;
@@ -296,10 +305,11 @@ public class BattleTests : World
         Assert.True(RunUntil(() => ActiveInPool(Pool.BossDecal) == 0, 2f));
 
         // The hero's swing sparks where it lands; a thrown scythe spins; the floor glow follows the hero.
+        boss.isOnHold = false;
         boss.transform.position = hero.transform.position + new Vector3(hero.GetDirection() * 2f, 0f, 0f);
         Engine.Step();
-        hero.EnableAttackColliderObject(0);
-        Engine.Run(0.1f);
+        Press(KeyCode.J);
+        Engine.Run(0.2f);
         ParticleSystem sparks = Object.FindObjectsOfType<SpawnedDecal>().First(d => d.name == Pool.HitEffect || d.name == Pool.CriticalEffect).GetComponent<ParticleSystem>();
         Assert.True(sparks.emittedCount > 0);
         boss.SpawnMirroredProjectile("Spinning Scythe", 5, 6, 3f);

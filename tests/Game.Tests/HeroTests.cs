@@ -5,8 +5,8 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Job 12 (playing the hero) and the rules it rests on. Where the animator would call a state behaviour or an
-/// animation event, the test makes that call.
+/// Job 12 (playing the hero) and the rules it rests on. The hero's animator plays its controller (host's HeroScene):
+/// its states' behaviours and its clips' hitbox, arrow and spell events come from running frames.
 /// </summary>
 public class HeroTests : World
 {
@@ -18,15 +18,15 @@ public class HeroTests : World
         Engine.Step();
     }
 
-    /// <summary>The animator leaving a state whose behaviour is T (EndAction, EndRoll, EndFlinch, EndJump).</summary>
-    static void ExitState<T>(PlayerControl hero) where T : StateMachineBehaviour
+    /// <summary>
+    /// The battle of that level with its boss standing by (its patterns and animator stopped): the hero's moves are
+    /// the subject, and the boss's hitbox hurts the hero only when the test switches it on.
+    /// </summary>
+    static void Fight(int level, GameDataManager.CHARACTERS heroKind)
     {
-        ScriptableObject.CreateInstance<T>().OnStateExit(hero.myAnimator, default(AnimatorStateInfo), 0);
-    }
-
-    static void EnterState<T>(PlayerControl hero) where T : StateMachineBehaviour
-    {
-        ScriptableObject.CreateInstance<T>().OnStateEnter(hero.myAnimator, default(AnimatorStateInfo), 0);
+        BattleSetup.Fight(level, heroKind);
+        BattleSetup.Boss.enabled = false;
+        BattleSetup.Boss.GetComponent<Animator>().enabled = false;
     }
 
     static bool ActiveInPool(string name)
@@ -41,7 +41,7 @@ public class HeroTests : World
     [InlineData(GameDataManager.CHARACTERS.Assassin)]
     public void PlayingTheHero(GameDataManager.CHARACTERS heroKind)
     {
-        BattleSetup.Fight(1, heroKind);
+        Fight(1, heroKind);
         PlayerControl hero = BattleSetup.Hero;
         EnemyBase boss = BattleSetup.Boss;
         BattleManager battle = BattleSetup.Manager;
@@ -55,24 +55,20 @@ public class HeroTests : World
         Assert.True(hero.myRigidbody2D.velocity.y > 0f && hero.transform.position.y > 0f);
         Press(KeyCode.Space);
         Assert.Contains("IsDoubleJump", hero.myAnimator.triggerHistory);
-        ExitState<PlayerJumpBehaviour>(hero);
         Assert.True(RunUntil(() => hero.grounded && hero.transform.position.y > 3f && hero.myRigidbody2D.velocity.y == 0f, 3f));
 
         // Crouch (the animator then plays "Crouching") and jump: down through the platform.
         Input.Hold(KeyCode.DownArrow);
-        Engine.Step();
-        hero.myAnimator.Play("Crouching");
+        Engine.Run(0.1f);
         Press(KeyCode.Space);
         Input.Release(KeyCode.DownArrow);
         Assert.True(RunUntil(() => hero.grounded && hero.transform.position.y < 0.5f, 3f));
-        hero.myAnimator.Play("Idle");
 
         // The class's dodge costs stamina; the animator's end of it hands control back.
         Press(KeyCode.LeftShift);
         Assert.True(hero.currentEnergy < 95f);
         Assert.True(hero.rolling || hero.shieldDashing || hero.backstepping);
-        ExitState<PlayerRollBehaviour>(hero);
-        ExitState<PlayerActionBehaviour>(hero);
+        Engine.Run(0.2f);
         Assert.False(hero.rolling || hero.shieldDashing || hero.backstepping);
 
         // Crouching refills stamina fast and shows "Stamina+".
@@ -91,10 +87,8 @@ public class HeroTests : World
         float bossHealth = boss.currentHealth;
         Press(KeyCode.J);
         Assert.Contains(heroKind == GameDataManager.CHARACTERS.Mage ? "MinorMagic" : "IsAttack1", hero.myAnimator.triggerHistory);
-        hero.EnableAttackColliderObject(0);
-        Engine.Run(0.1f);
+        Engine.Run(0.4f);
         Assert.True(boss.currentHealth < bossHealth);
-        ExitState<PlayerActionBehaviour>(hero);
         Assert.False(hero.attacking);
 
         // Being hit: the boss's hitbox (an animation event) hurts the hero and locks its input until the flinch ends.
@@ -103,8 +97,7 @@ public class HeroTests : World
         Engine.Run(0.1f);
         Assert.True(hero.currentHealth < health);
         Assert.True(hero.isTakingDamage);
-        EnterState<PlayerFlinchBehaviour>(hero);
-        ExitState<PlayerFlinchBehaviour>(hero);
+        Engine.Run(0.4f);
         Assert.False(hero.isTakingDamage);
 
         // Death ends the battle as a defeat.
@@ -126,7 +119,7 @@ public class HeroTests : World
     [InlineData(GameDataManager.CHARACTERS.Assassin, "combo")]
     public void ClassSpecials(GameDataManager.CHARACTERS heroKind, string special)
     {
-        BattleSetup.Fight(1, heroKind);
+        Fight(1, heroKind);
         PlayerControl hero = BattleSetup.Hero;
         EnemyBase boss = BattleSetup.Boss;
         float bossHealth = boss.currentHealth;
@@ -134,7 +127,7 @@ public class HeroTests : World
         {
             case "arrow":
                 Press(KeyCode.J);
-                hero.ShootArrow(0);
+                Engine.Run(0.1f);
                 Assert.True(ActiveInPool("Archer_Arrow"));
                 Assert.True(RunUntil(() => boss.currentHealth < bossHealth, 3f));
                 break;
@@ -142,7 +135,7 @@ public class HeroTests : World
                 // Held for a second: the medium fire spell, a fireball (cast by the animation event).
                 Hold(KeyCode.J, 1f);
                 Assert.Contains("CastMagic", hero.myAnimator.triggerHistory);
-                hero.CastMageSpell();
+                Engine.Run(0.2f);
                 Assert.True(ActiveInPool("Fireball"));
                 Assert.True(RunUntil(() => boss.currentHealth < bossHealth, 3f));
                 break;
@@ -153,7 +146,7 @@ public class HeroTests : World
                 Assert.Equal(PlayerControl.MAGE_ELEMENTS.Earth, hero.currentElement);
                 Assert.True(hero.mageInsignias[2].activeSelf && !hero.mageInsignias[0].activeSelf);
                 Hold(KeyCode.J, 1f);
-                hero.CastMageSpell();
+                Engine.Run(0.2f);
                 RockShield shield = Object.FindObjectsOfType<RockShield>().Single();
                 Hold(KeyCode.LeftArrow, 0.3f);
                 Assert.InRange(shield.transform.position.x - hero.transform.position.x, -0.5f, 0.5f);
@@ -164,8 +157,7 @@ public class HeroTests : World
                 RunUntil(() => boss.transform.position.x - hero.transform.position.x < 2.5f, 5f);
                 Input.Release(KeyCode.RightArrow);
                 Input.Hold(KeyCode.DownArrow);
-                Engine.Step();
-                hero.myAnimator.Play("Crouching");
+                Engine.Run(0.1f);
                 float health = hero.currentHealth;
                 boss.minDamage = boss.maxDamage = 20f;
                 boss.EnableAttackColliderObject(0);
@@ -179,7 +171,7 @@ public class HeroTests : World
                 {
                     Press(KeyCode.J);
                     Assert.Equal(swing, hero.myAnimator.triggerHistory.Last());
-                    ExitState<PlayerActionBehaviour>(hero);
+                    Engine.Run(0.4f);
                 }
                 break;
         }
@@ -194,7 +186,7 @@ public class HeroTests : World
     [InlineData("gold")]
     public void StatusEffects(string effect)
     {
-        BattleSetup.Fight(4, GameDataManager.CHARACTERS.Paladin);
+        Fight(4, GameDataManager.CHARACTERS.Paladin);
         PlayerControl hero = BattleSetup.Hero;
         float health = hero.currentHealth;
         float x = hero.transform.position.x;
@@ -250,7 +242,7 @@ public class HeroTests : World
     [Fact]
     public void TouchControlsDropThroughMoveAndAttack()
     {
-        BattleSetup.Fight(1, GameDataManager.CHARACTERS.Archer);
+        Fight(1, GameDataManager.CHARACTERS.Archer);
         PlayerControl hero = BattleSetup.Hero;
         // Up on the platform (keyboard), then the on-screen buttons, as a mobile build shows them.
         Hold(KeyCode.RightArrow, 0.9f);
@@ -261,8 +253,7 @@ public class HeroTests : World
 
         // Crouch + jump drops through the platform to the floor.
         Touch(touch.pl_crouch, true);
-        Engine.Step();
-        hero.myAnimator.Play("Crouching");
+        Engine.Run(0.1f);
         Touch(touch.pl_jump, true);
         Engine.Step();
         Touch(touch.pl_jump, false);

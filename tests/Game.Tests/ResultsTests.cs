@@ -22,7 +22,7 @@ public class ResultsTests : World
         BattleSetup.Fight(0);
         var victory = VictoryScreenManager.instance;
         float bossScore = BattleSetup.Boss.enemyData.bossScore;
-        BattleSetup.Manager.BattleEnd(true);
+        BattleSetup.Win();
 
         Assert.True(RunUntil(() => victory.victoryScreenPanelObject.activeSelf, 5f));
         Assert.True(RunUntil(() => victory.bossScoreText.text != "" && victory.bossScoreText.text != bossScore.ToString(), 3f));
@@ -77,7 +77,7 @@ public class ResultsTests : World
             Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "Level_" + level, 10f));
             Assert.Equal(LevelScene.LevelBosses[level], data.currentBoss);
             Assert.True(RunUntil(() => BattleSetup.Boss != null && !BattleSetup.Boss.isOnHold, 30f));
-            BattleSetup.Manager.BattleEnd(true);
+            BattleSetup.Win();
             Assert.True(RunUntil(() => victory.victoryConfirmUI.activeSelf, 20f));
             Engine.Run(1f);
             Press(KeyCode.Return);
@@ -119,7 +119,7 @@ public class ResultsTests : World
         Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "Level_" + levels[0], 10f));
         Assert.Equal(LevelScene.LevelBosses[levels[0]], data.currentBoss);
         Assert.True(RunUntil(() => BattleSetup.Boss != null && !BattleSetup.Boss.isOnHold, 30f));
-        BattleSetup.Manager.BattleEnd(true);
+        BattleSetup.Win();
         Assert.True(RunUntil(() => victory.victoryConfirmUI.activeSelf, 20f));
         Engine.Run(1f);
         Press(KeyCode.Return);
@@ -207,7 +207,7 @@ public class ResultsTests : World
         typeof(GameDataManager).GetField(field).SetValue(data, saved);
         data.SaveHighscores();
         var victory = VictoryScreenManager.instance;
-        BattleSetup.Manager.BattleEnd(true);
+        BattleSetup.Win();
         Assert.True(RunUntil(() => victory.victoryConfirmUI.activeSelf, 20f));
 
         int total = (int)(1200f * 2f * 2f);
@@ -277,7 +277,7 @@ public class ResultsTests : World
         while (dialogue.isDialogueActive)
             NextLine();
         Assert.True(RunUntil(() => BattleSetup.Manager.isInBattle && !BattleSetup.Boss.isOnHold, 30f));
-        BattleSetup.Manager.BattleEnd(true);
+        BattleSetup.Win();
         var victory = VictoryScreenManager.instance;
         Assert.True(RunUntil(() => victory.victoryConfirmUI.activeSelf, 20f));
         string save = Application.persistentDataPath + "TTSav" + GameDataManager.instance.currentSaveSlot + ".boi";
@@ -309,7 +309,7 @@ public class ResultsTests : World
         GameDataManager data = GameDataManager.instance;
         data.bossRushEnabled = bossRushWasOpen;
         Assert.True(RunUntil(() => !BattleSetup.Boss.isOnHold, 30f));
-        BattleSetup.Manager.BattleEnd(true);
+        BattleSetup.Win();
         Assert.True(RunUntil(() => VictoryScreenManager.instance.victoryConfirmUI.activeSelf, 20f));
         Engine.Run(1f);
         Press(KeyCode.Return);

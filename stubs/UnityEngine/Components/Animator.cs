@@ -1,12 +1,13 @@
-// Stand-in for UnityEngine's Animator (engine not available here): parameters and a current state, no controller.
+// Stand-in for UnityEngine's Animator (engine not available here): parameters, and the controller it plays each frame.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    // No animation asset drives this animator. It keeps its parameters (bool, trigger),
-    // its speed and a current state. Whoever plays the controller's part (host, tests) calls
-    // Play(stateName) to change the state, reads and consumes the triggers the game sets, and
-    // may describe states (tag, length, loop) with DefineState.
+    // Plays its controller (RuntimeAnimatorController) once a frame after Update, while enabled and active: the
+    // default state first, then transitions on triggers (consumed), bools, from any state, or at a clip's end (else to its
+    // next state); each state's own behaviour instances (enter, update, exit); animation events as clip time (scaled time x speed) passes
+    // them. Without a controller it keeps its parameters and the state that Play names.
     public class Animator : Behaviour
     {
         private enum ParameterKind
@@ -21,21 +22,17 @@ namespace UnityEngine
             public float value;
         }
 
-        private struct StateDefinition
-        {
-            public string tag;
-            public float length;
-            public bool loop;
-        }
-
         private float m_Speed = 1f;
+        private RuntimeAnimatorController m_Controller;
 
         // Per-instance state, rebuilt when this component turns out to be a copy (Instantiate).
         private int m_StateOwner;
         private Dictionary<string, Parameter> m_Parameters;
-        private Dictionary<string, StateDefinition> m_States;
+        private Dictionary<AnimatorState, StateMachineBehaviour[]> m_Behaviours;
         private List<string> m_TriggerHistory;
         private string m_StateName = "";
+        private AnimatorState m_State;
+        private bool m_Playing;
         private float m_StateTime;
 
         public float speed
@@ -43,6 +40,15 @@ namespace UnityEngine
             get { return m_Speed; }
             set { m_Speed = value; }
         }
+
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get { return m_Controller; }
+            set { m_Controller = value; m_Playing = false; m_State = null; }
+        }
+
+        // Not Unity API: raised with a state's name once it has been entered (after its behaviours' OnStateEnter).
+        public event Action<string> stateEntered;
 
         // Not Unity API: every trigger name passed to SetTrigger, oldest first (capped at 256).
         public IList<string> triggerHistory
@@ -56,16 +62,14 @@ namespace UnityEngine
             {
                 return;
             }
-            // First use, or a copy made by Instantiate: parameters start afresh as on a new
-            // instance; the state descriptions (the controller's part) and state name carry over.
-            Dictionary<string, StateDefinition> states = m_States != null
-                ? new Dictionary<string, StateDefinition>(m_States)
-                : new Dictionary<string, StateDefinition>();
+            // First use, or a copy made by Instantiate: parameters and behaviours start afresh as on a new instance.
             m_StateOwner = GetInstanceID();
             m_Parameters = new Dictionary<string, Parameter>();
-            m_States = states;
+            m_Behaviours = new Dictionary<AnimatorState, StateMachineBehaviour[]>();
             m_TriggerHistory = new List<string>();
             m_StateName = m_StateName ?? "";
+            m_State = null;
+            m_Playing = false;
             m_StateTime = 0f;
         }
 
@@ -81,7 +85,7 @@ namespace UnityEngine
             return Get(name) != 0f;
         }
 
-        // A trigger stays set until ResetTrigger, or until the controller's part consumes it.
+        // A trigger stays set until ResetTrigger, or until a transition consumes it.
         public void SetTrigger(string name)
         {
             Set(name, ParameterKind.Trigger, 1f);
@@ -95,25 +99,6 @@ namespace UnityEngine
         public void ResetTrigger(string name)
         {
             Set(name, ParameterKind.Trigger, 0f);
-        }
-
-        // Not Unity API: is the trigger set now?
-        public bool IsTriggerSet(string name)
-        {
-            EnsureOwnState();
-            Parameter p;
-            return m_Parameters.TryGetValue(name, out p) && p.kind == ParameterKind.Trigger && p.value != 0f;
-        }
-
-        // Not Unity API: what a transition does with a trigger: answers whether it was set and clears it.
-        public bool ConsumeTrigger(string name)
-        {
-            bool set = IsTriggerSet(name);
-            if (set)
-            {
-                ResetTrigger(name);
-            }
-            return set;
         }
 
         private void Set(string name, ParameterKind kind, float value)
@@ -150,50 +135,33 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             EnsureOwnState();
-            m_StateName = StripLayer(stateName ?? "");
+            stateName = StripLayer(stateName ?? "");
             float start = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
-            m_StateTime = start * StateLength(m_StateName);
-        }
-
-        // Not Unity API: describes a state as a controller would (tag, clip length, looping).
-        public void DefineState(string stateName, string tag = "", float length = 1f, bool loop = true)
-        {
-            EnsureOwnState();
-            StateDefinition d;
-            d.tag = tag ?? "";
-            d.length = length > 0f ? length : 1f;
-            d.loop = loop;
-            m_States[StripLayer(stateName ?? "")] = d;
+            AnimatorState state = m_Controller != null ? m_Controller.Find(stateName) : null;
+            if (state != null)
+            {
+                m_Playing = true;
+                Enter(state, start * state.length);
+                return;
+            }
+            m_State = null;
+            m_StateName = stateName;
+            m_StateTime = start;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             EnsureOwnState();
-            StateDefinition d = Definition(m_StateName);
-            return new AnimatorStateInfo(m_StateName, d.tag, d.length, m_StateTime / d.length, m_Speed, d.loop);
+            if (m_State == null)
+            {
+                return new AnimatorStateInfo(m_StateName, "", 1f, m_StateTime, m_Speed, true);
+            }
+            return new AnimatorStateInfo(m_State.name, m_State.tag, m_State.length, m_StateTime / m_State.length, m_Speed, m_State.loop);
         }
 
         public bool IsInTransition(int layerIndex)
         {
             return false;
-        }
-
-        private StateDefinition Definition(string stateName)
-        {
-            StateDefinition d;
-            if (m_States.TryGetValue(stateName, out d))
-            {
-                return d;
-            }
-            d.tag = "";
-            d.length = 1f;
-            d.loop = true;
-            return d;
-        }
-
-        private float StateLength(string stateName)
-        {
-            return Definition(stateName).length;
         }
 
         private static string StripLayer(string stateName)
@@ -202,11 +170,178 @@ namespace UnityEngine
             return stateName.StartsWith(baseLayer) ? stateName.Substring(baseLayer.Length) : stateName;
         }
 
-        // The current state's clock runs while the animator is enabled, at speed.
-        private void Update()
+        // ------------------------------------------------------------ the controller
+
+        // Switching the object off drops the state (no exit callbacks): it starts again from the default state.
+        // Switching only this component off freezes it where it is.
+        private void OnDisable()
+        {
+            if (!gameObject.activeInHierarchy)
+            {
+                m_Playing = false;
+            }
+        }
+
+        // The engine calls this once a frame, after Update.
+        private void Evaluate()
         {
             EnsureOwnState();
+            float before = m_StateTime;
             m_StateTime += Time.deltaTime * m_Speed;
+            if (m_Controller == null)
+            {
+                return;
+            }
+            if (!m_Playing)
+            {
+                m_Playing = true;
+                Enter(m_Controller.Find(m_Controller.defaultState), 0f);
+                return;
+            }
+            if (m_State == null)
+            {
+                return;
+            }
+            AnimatorState state = m_State;
+            FireEvents(before, m_StateTime);
+            if (state != m_State)
+            {
+                return;
+            }
+            foreach (StateMachineBehaviour b in BehavioursOf(state))
+            {
+                b.OnStateUpdate(this, GetCurrentAnimatorStateInfo(0), 0);
+            }
+            if (state != m_State)
+            {
+                return;
+            }
+            AnimatorTransition taken = null;
+            foreach (AnimatorTransition t in m_Controller.anyStateTransitions)
+            {
+                if (t.destination != state.name && Holds(t))
+                {
+                    taken = t;
+                    break;
+                }
+            }
+            if (taken == null)
+            {
+                taken = state.transitions.Find(Holds);
+            }
+            if (taken == null && state.next != null && m_StateTime >= state.length)
+            {
+                Enter(m_Controller.Find(state.next), 0f);
+            }
+            else if (taken != null)
+            {
+                foreach (KeyValuePair<string, bool> c in taken.conditions)
+                {
+                    Parameter p;
+                    if (m_Parameters.TryGetValue(c.Key, out p) && p.kind == ParameterKind.Trigger)
+                    {
+                        ResetTrigger(c.Key);
+                    }
+                }
+                Enter(m_Controller.Find(taken.destination), 0f);
+            }
+        }
+
+        private bool Holds(AnimatorTransition t)
+        {
+            if (t.hasExitTime && m_StateTime < m_State.length)
+            {
+                return false;
+            }
+            foreach (KeyValuePair<string, bool> c in t.conditions)
+            {
+                if (GetBool(c.Key) != c.Value)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        private void Enter(AnimatorState state, float time)
+        {
+            if (state == null)
+            {
+                throw new InvalidOperationException("The controller of " + name + " has no such state");
+            }
+            AnimatorState old = m_State;
+            if (old != null)
+            {
+                AnimatorStateInfo info = GetCurrentAnimatorStateInfo(0);
+                foreach (StateMachineBehaviour b in BehavioursOf(old))
+                {
+                    b.OnStateExit(this, info, 0);
+                }
+            }
+            m_State = state;
+            m_StateName = state.name;
+            m_StateTime = time;
+            foreach (StateMachineBehaviour b in BehavioursOf(state))
+            {
+                b.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0);
+            }
+            if (stateEntered != null)
+            {
+                stateEntered(state.name);
+            }
+            if (m_State == state)
+            {
+                FireEvents(time - 1e-6f, time);
+            }
+        }
+
+        private StateMachineBehaviour[] BehavioursOf(AnimatorState state)
+        {
+            StateMachineBehaviour[] behaviours;
+            if (!m_Behaviours.TryGetValue(state, out behaviours))
+            {
+                behaviours = state.behaviours.ConvertAll(t => (StateMachineBehaviour)ScriptableObject.CreateInstance(t)).ToArray();
+                m_Behaviours[state] = behaviours;
+            }
+            return behaviours;
+        }
+
+        // The events whose clip time lies in (from, to]; a looping clip passes them again on each round.
+        private void FireEvents(float from, float to)
+        {
+            AnimatorState state = m_State;
+            float length = state.length;
+            int firstRound = state.loop ? (int)Math.Floor(from / length) : 0;
+            int lastRound = state.loop ? (int)Math.Floor(to / length) : 0;
+            for (int round = firstRound; round <= lastRound; round++)
+            {
+                foreach (AnimationEvent e in state.events)
+                {
+                    float at = round * length + e.time;
+                    if (at > from && at <= to && (state.loop || e.time <= length))
+                    {
+                        Fire(e);
+                        if (m_State != state)
+                        {
+                            return;
+                        }
+                    }
+                }
+            }
+        }
+
+        // As the engine does: the named method on every script of this object, with the event's parameter if it takes one.
+        private void Fire(AnimationEvent e)
+        {
+            bool received = false;
+            foreach (MonoBehaviour script in GetComponents<MonoBehaviour>())
+            {
+                received |= Messages.Send(script, e.functionName, e.parameter);
+            }
+            if (!received)
+            {
+                Engine.ReportException(new MissingMethodException("AnimationEvent '" + e.functionName + "' on " + name + " has no receiver"));
+            }
         }
     }
 }

@@ -27,6 +27,7 @@ namespace UnityEngine
         static readonly List<Component> s_UpdateList = new List<Component>();
         static readonly List<Component> s_FixedUpdateList = new List<Component>();
         static readonly List<Component> s_LateUpdateList = new List<Component>();
+        static readonly List<Component> s_AnimatorList = new List<Component>();
         static readonly List<Component> s_StartQueue = new List<Component>();
         static readonly List<Component> s_BuildQueue = new List<Component>();
         static readonly List<Object> s_PendingDestroy = new List<Object>();
@@ -88,6 +89,7 @@ namespace UnityEngine
             RunLoop(s_UpdateList, "Update");
             Coroutines.ResumeAfterUpdate();
             Invokes.Run();
+            RunLoop(s_AnimatorList, "Evaluate");
             RunLoop(s_LateUpdateList, "LateUpdate");
             Coroutines.ResumeEndOfFrame();
             SceneManager.ProcessPending();
@@ -141,12 +143,14 @@ namespace UnityEngine
             s_UpdateList.Clear();
             s_FixedUpdateList.Clear();
             s_LateUpdateList.Clear();
+            s_AnimatorList.Clear();
             s_StartQueue.Clear();
             s_PendingDestroy.Clear();
             s_TimedDestroy.Clear();
             Coroutines.Clear();
             Invokes.Clear();
             Time.ResetState();
+            Random.ResetState();
             s_FixedStepCount = 0;
             Input.ResetState();
             Screen.ResetState();
@@ -271,6 +275,10 @@ namespace UnityEngine
             if (loops[2])
             {
                 s_LateUpdateList.Add(c);
+            }
+            if (c is Animator)
+            {
+                s_AnimatorList.Add(c);
             }
         }
 
@@ -728,6 +736,7 @@ namespace UnityEngine
             s_UpdateList.RemoveAll(c => c.m_Destroyed);
             s_FixedUpdateList.RemoveAll(c => c.m_Destroyed);
             s_LateUpdateList.RemoveAll(c => c.m_Destroyed);
+            s_AnimatorList.RemoveAll(c => c.m_Destroyed);
             s_Roots.RemoveAll(t => t.m_Destroyed);
             foreach (List<Component> list in s_ByType.Values)
             {

@@ -3,10 +3,15 @@ using System;
 
 namespace UnityEngine
 {
-    // One shared pseudo-random stream.
+    // One shared pseudo-random stream; a new world (Engine.Reset) starts it from the same seed, so runs repeat.
     public static class Random
     {
         private static System.Random generator = new System.Random();
+
+        internal static void ResetState()
+        {
+            generator = new System.Random(1);
+        }
 
         // In [0, 1], both ends included.
         public static float value
