@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.PostProcessing;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
@@ -68,7 +69,8 @@ public static class Program
     }
 
     /// <summary>
-    /// Prints the loaded scenes, the selected UI object and every active text, each with its place in the hierarchy.
+    /// Prints the loaded scenes, the selected UI object and every active text, each with its place in the hierarchy, then
+    /// the main camera's post-processing look and the fighters.
     /// </summary>
     public static void Show()
     {
@@ -80,7 +82,11 @@ public static class Program
             Console.WriteLine("  " + PathOf(text.transform) + ": " + text.text.Replace("\n", " / "));
         foreach (var text in Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => !string.IsNullOrEmpty(t.text)))
             Console.WriteLine("  " + PathOf(text.transform) + ": " + text.text.Replace("\n", " / "));
-        // No picture: the fighters' places and health stand in for what the screen would show.
+        // No picture: the main camera's post-processing look and the fighters' places and health stand in for what the
+        // screen would show.
+        var look = Camera.main != null ? Camera.main.GetComponent<PostProcessingBehaviour>() : null;
+        if (look != null)
+            Console.WriteLine("Camera look: " + (look.profile != null ? look.profile.name : "none") + (look.enabled ? " (on)" : " (off)"));
         foreach (var hero in Object.FindObjectsOfType<PlayerControl>())
             Console.WriteLine("Hero " + hero.currentClass + " at " + hero.transform.position + ", HP " + hero.currentHealth + "/" + hero.maxHealth);
         foreach (var boss in Object.FindObjectsOfType<EnemyBase>())

@@ -162,7 +162,7 @@ public static class StoryScenes
 
     /// <summary>
     /// What every cutscene scene holds: the camera with its post-processing and shaker under a
-    /// CameraController rig, the timeline, the movie and the CGSceneManager.
+    /// CameraController rig, the timeline, the movie, the ambient and voice audio and the CGSceneManager.
     /// </summary>
     static void BuildCutsceneStage(int dialogueIndex)
     {
@@ -179,6 +179,10 @@ public static class StoryScenes
         movie.videoPlayer.clip = new VideoClip("Movie", 20.0);
         movie.videoAudioSource = Ui.Source("MovieAudio", movie.transform);
         movie.videoAudioSource.clip = Ui.Clip("Movie audio", 20f);
+
+        // The scene's own ambient and voice sources take their volumes from the options.
+        Ui.Source("Ambient Audio", null).gameObject.AddComponent<CutsceneAmbientAudio>();
+        Ui.Source("Voice Audio", null).gameObject.AddComponent<CutsceneVoiceAudio>();
 
         var manager = Ui.Add<CGSceneManager>("CGSceneManager");
         manager.playDialogueOnStart = true;

@@ -56,11 +56,12 @@ public class StoryTests : World
     }
 
     /// <summary>
-    /// Waits for the current line to be shown, then presses a key to go on.
+    /// Waits for the current line to be shown (or for the choices, one of them selected), then presses a key to go on.
     /// </summary>
     static void NextLine()
     {
-        Assert.True(RunUntil(() => Dialogue.textHasBeenDisplayed || !Dialogue.isDialogueActive, 5f));
+        Assert.True(RunUntil(() => Dialogue.textHasBeenDisplayed || !Dialogue.isDialogueActive
+            || Dialogue.isChoiceOpen && UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject != null, 5f));
         Press(KeyCode.Return);
     }
 
@@ -454,6 +455,103 @@ dialogue 1
         Assert.True(RunUntil(() => Object.FindObjectOfType<LevelManager>().startedLevelBattle, 4f));
         Assert.True(Object.FindObjectOfType<BattleManager>().isInBattle);
         Assert.Empty(Engine.Errors);
+    }
+
+    /// <summary>
+    /// The hub NPC's dialogue offers two choices; each leads to its own line (told apart by the speaker's face).
+    /// </summary>
+    [Theory]
+    [InlineData(0, DialogueActor.ACTOREXPRESSIONS.HAPPY)]
+    [InlineData(1, DialogueActor.ACTOREXPRESSIONS.FROWN)]
+    public void HubNpcOffersTwoChoicesEachLeadingToItsOwnLine(int choice, DialogueActor.ACTOREXPRESSIONS face)
+    {
+        StartStory(GameDataManager.CHARACTERS.Paladin, "Level_0_HUB");
+        PlayerControl hero = Hero();
+        Assert.True(RunUntil(() => Dialogue.isDialogueActive, 5f));
+        PlayToEnd();
+        Assert.True(RunUntil(() => !hero.isOnHold, 3f));
+        StepInto(hero, Object.FindObjectOfType<Interactable>());
+        Press(KeyCode.UpArrow);
+        NextLine();
+        NextLine();
+
+        Assert.True(Dialogue.isChoiceOpen);
+        Assert.Equal(new[] { true, true, false }, Dialogue.choicesButtons.Select(b => b.gameObject.activeSelf));
+        Assert.True(RunUntil(() => UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject == Dialogue.choicesButtons[0].gameObject, 2f));
+        for (int i = 0; i < choice; i++)
+            Press(KeyCode.DownArrow);
+        Press(KeyCode.Return);
+        Assert.True(RunUntil(() => Dialogue.textHasBeenDisplayed, 3f));
+        Assert.Equal(face, Dialogue.activeActorsList.Single().currentExpression);
+        PlayToEnd();
+        Assert.Empty(Engine.Errors);
+    }
+
+    /// <summary>
+    /// The Assassin's story: the Darkest Echo's level (reached by dialogue 168) opens with the "malice" look, which
+    /// `show` prints; the dialogue after its victory (189) turns it back to normal.
+    /// </summary>
+    [Fact]
+    public void DarkestEchoFightHasTheMaliceLookUntilItsVictoryDialogue()
+    {
+        StartStory(GameDataManager.CHARACTERS.Assassin, "Tutorial");
+        Dialogue.StartDialogue(168);
+        PlayToEnd();
+        Assert.True(RunUntil(() => SceneIs("Level_11"), 5f));
+        Hero();
+        Assert.True(RunUntil(() => Dialogue.isDialogueActive, 5f));
+        var looks = Object.FindObjectOfType<PostProcessManager>();
+        Assert.Equal(PostProcessManager.POSTPROCESS_PROFILES.MALICE, looks.currentProfile);
+        Assert.Contains("Camera look: Malice (on)", Output(Program.Show));
+        PlayToEnd();
+        Assert.True(RunUntil(() => Object.FindObjectOfType<BattleManager>().isInBattle, 4f));
+
+        Dialogue.StartDialogue(189);
+        Assert.Equal(PostProcessManager.POSTPROCESS_PROFILES.NORMAL, looks.currentProfile);
+        Assert.Empty(Engine.Errors);
+    }
+
+    /// <summary>
+    /// The Assassin's story: the Creator's level (reached by dialogue 189) is fought with the Paladin, Archer and
+    /// Mage beside the hero, released with the battle; the dialogue after its victory (223) ends the allies.
+    /// </summary>
+    [Fact]
+    public void CreatorFightStartsWithTheThreeAlliesUntilItsVictoryDialogue()
+    {
+        StartStory(GameDataManager.CHARACTERS.Assassin, "Tutorial");
+        Dialogue.StartDialogue(189);
+        PlayToEnd();
+        Assert.True(RunUntil(() => SceneIs("Level_12"), 5f));
+        Hero();
+        Assert.True(RunUntil(() => Dialogue.isDialogueActive, 5f));
+        PlayToEnd();
+        var battle = Object.FindObjectOfType<BattleManager>();
+        Assert.True(RunUntil(() => battle.isInBattle && !battle.enemyBase.isOnHold, 10f));
+        EnemyBase[] allies = { battle.enemyBaseAlly1, battle.enemyBaseAlly2, battle.enemyBaseAlly3 };
+        Assert.Equal(new[] { EnemyBase.BOSSENEMIES.Paladin, EnemyBase.BOSSENEMIES.Archer, EnemyBase.BOSSENEMIES.Mage }, allies.Select(a => a.BossType));
+        Assert.All(allies, ally => Assert.True(ally.gameObject.activeSelf && !ally.isOnHold));
+        Assert.All(allies, ally => Assert.Same(battle.enemyBase.transform, ally.Target));
+
+        Dialogue.StartDialogue(223);
+        Assert.False(GameDataManager.instance.isWithAllies);
+        Assert.Empty(Engine.Errors);
+    }
+
+    /// <summary>
+    /// A cutscene scene's ambient and voice sources take the volumes set in the options.
+    /// </summary>
+    [Fact]
+    public void CutsceneAudioTakesTheAmbientAndVoiceVolumes()
+    {
+        StartStory(GameDataManager.CHARACTERS.Mage, "Tutorial");
+        OptionsManager.instance.SetAmbientVolume("-");
+        OptionsManager.instance.SetVoiceVolume("-");
+        OptionsManager.instance.SetVoiceVolume("-");
+        LevelLoader.instance.LoadLevel("Fritz_CG_Scene1");
+        Assert.True(RunUntil(() => SceneIs("Fritz_CG_Scene1"), 5f));
+        Engine.Step();
+        Assert.Equal(0.9f, Object.FindObjectOfType<CutsceneAmbientAudio>().GetComponent<AudioSource>().volume, 3);
+        Assert.Equal(0.8f, Object.FindObjectOfType<CutsceneVoiceAudio>().GetComponent<AudioSource>().volume, 3);
     }
 
     /// <summary>
