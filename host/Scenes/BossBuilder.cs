@@ -58,10 +58,10 @@ public class BossSpec
 }
 
 /// <summary>
-/// Builds a boss as the level scene holds it: EnemyBase on a root object tagged "Enemy" with Animator (idle state),
+/// Builds a boss as the level scene holds it: EnemyBase on a root object tagged "Enemy" with Animator (its controller),
 /// Rigidbody2D, a solid collider, AudioSource with the round-robin clips, an EnemyData asset, ground points, a
 /// Detection trigger at grandchild depth, hitbox children (EnemyAttackCollider), projectile positions, the arrays its
-/// states index, phases and phase health. The per-boss settings are in BossesA.cs and BossesB.cs.
+/// states index, phases and phase health. The per-boss settings and controllers are in BossesA.cs and BossesB.cs.
 /// </summary>
 public static partial class BossBuilder
 {
