@@ -14,7 +14,8 @@ using Object = UnityEngine.Object;
 ///                                      swing's hitbox lands the blow, then it is back where it stood; false when the boss can't be hit now (on
 ///                                      hold, invincible, far, dead, phase change) or the hero is busy.
 ///   drive.Strike()                     the same blow, whatever the boss's state (to show it has no effect).
-///   drive.DepletePhase(seconds)        blows until the current phase's HP is 0 (or the boss dies).
+///   drive.DepletePhase(seconds, each)  blows until the current phase's HP is 0 (or the boss dies), calling each
+///                                      (if given) every frame before its blow.
 ///   drive.RunUntilPhase(n, seconds)    frames until the boss is in its phase n (1 = first pattern) and released.
 ///   drive.RunUntilVictory(seconds)     DepletePhase through every phase, until BattleManager.hasConcluded.
 ///   drive.Pattern / PatternsSeen       the boss's state class ("WolfPattern1" ...), and every one it has been in.
@@ -242,14 +243,19 @@ public class BossDriver
         Input.Press(KeyCode.J);
     }
 
-    /// <summary>Blows until the current phase's HP is 0 (or the boss is dead); false if the time ran out.</summary>
-    public bool DepletePhase(float seconds = 30f)
+    /// <summary>
+    /// Blows until the current phase's HP is 0 (or the boss is dead), calling eachFrame before each frame's blow; false
+    /// if the time ran out.
+    /// </summary>
+    public bool DepletePhase(float seconds = 30f, Action eachFrame = null)
     {
         float end = Time.unscaledTime + seconds;
         while (!(Boss.isDead || Boss.currentHealth <= 0f))
         {
             if (Time.unscaledTime > end)
                 return false;
+            if (eachFrame != null)
+                eachFrame();
             float before = Boss.currentHealth;
             HitBoss();
             Step();

@@ -219,26 +219,6 @@ public class BossTestsB : World
     }
 
     /// <summary>
-    /// The hero's blows until the phase's HP is 0 (BossDriver.DepletePhase, with the lines of a
-    /// mid-battle dialogue going on meanwhile).
-    /// </summary>
-    static bool Deplete(BossDriver drive, Func<bool> watch)
-    {
-        float health = drive.Boss.currentHealth;
-        return drive.RunUntil(() =>
-        {
-            watch();
-            if (drive.Boss.currentHealth < health)
-                drive.BlowsLanded++;
-            health = drive.Boss.currentHealth;
-            if (drive.Boss.isDead || drive.Boss.currentHealth <= 0f)
-                return true;
-            drive.HitBoss();
-            return false;
-        }, 40f);
-    }
-
-    /// <summary>
     /// The fight from the intro's release to the victory. In each phase n the pattern must start the attacks listed in
     /// moves[n - 1] (a name listed twice must start twice), then the hero's blows take the phase's HP to 0 and the
     /// next pattern takes over; after the last phase the boss dies and the battle ends as a victory. Along the way
@@ -276,7 +256,8 @@ public class BossTestsB : World
             Func<bool> done = () => wanted.GroupBy(m => m).All(g => drive.Entered.Skip(from).Count(e => e == g.Key) >= g.Count());
             bool acted = drive.RunUntil(() => watch() || done(), 40f);
             Assert.True(acted, $"phase {n} ({drive.Pattern}) starts {string.Join(", ", wanted)}; it started {string.Join(", ", drive.Entered.Skip(from))}");
-            Assert.True(Deplete(drive, watch), $"phase {n} HP to 0");
+            // The hero's blows, with the lines of a mid-battle dialogue going on meanwhile.
+            Assert.True(drive.DepletePhase(40f, () => watch()), $"phase {n} HP to 0");
         }
 
         Assert.True(drive.RunUntil(() => watch() || VictoryScreenManager.instance.victoryScreenOpen, 10f), "victory screen");
