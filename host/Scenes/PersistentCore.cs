@@ -75,13 +75,17 @@ public static partial class Persistent
     }
 
     /// <summary>
-    /// The notice box, hidden until a message is queued; its animation calls NotifierHelper's events.
+    /// The notice box, hidden until a message is queued; its animation, played each time it is switched on, calls
+    /// NotifierHelper's events: the achievement sound at its start, EndNotify (hidden two seconds later) at its end.
     /// </summary>
     static void BuildNotifier(Transform root)
     {
         var notifier = Ui.Add<EventNotifierManager>("EventNotifierManager", root);
         notifier.notifierObject = Ui.Obj("Notifier", notifier.transform, false);
         notifier.notifierObject.AddComponent<NotifierHelper>();
+        var controller = new RuntimeAnimatorController { defaultState = "Notify" };
+        controller.State("Notify", 3f).Event(0f, "PlayAchievementSound").Event(3f, "EndNotify");
+        notifier.notifierObject.AddComponent<Animator>().runtimeAnimatorController = controller;
         Ui.Image("NotifierBox", notifier.notifierObject.transform);
         notifier.notifierText = Ui.Tmp("NotifierText", notifier.notifierObject.transform);
     }

@@ -168,8 +168,9 @@ public class ResultsTests : World
         Assert.Equal("Boss Rush Mode Unlocked!", notifier.notifierText.text);
         Engine.Run(1f);
         Assert.Equal("Boss Rush Mode Unlocked!", notifier.notifierText.text);
-        notifier.notifierObject.GetComponent<NotifierHelper>().EndNotify(); // the notice animation's last event
-        Assert.True(RunUntil(() => notifier.notifierText.text == "Second notice", 3f));
+        Assert.True(RunUntil(() => !notifier.notifierObject.activeSelf, 5f));
+        Assert.True(RunUntil(() => notifier.notifierText.text == "Second notice", 1f));
+        Assert.Contains(AudioManager.instance.sfxSource.oneShotsPlayed.Last(), AudioManager.instance.roundRobinSFX[22].audioClips);
         Assert.True(notifier.notifierObject.activeSelf);
         Assert.Empty(Engine.Errors);
     }
