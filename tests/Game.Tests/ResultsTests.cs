@@ -297,6 +297,39 @@ public class ResultsTests : World
     }
 
     /// <summary>
+    /// The Assassin's last victory plays the story's ending: boss rush opens, its notice shows and hides by itself,
+    /// and the hero's achievement unlocks, with the story's last (19) only when no assist was used.
+    /// </summary>
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void StoryEndingUnlocksBossRushAndTheHerosAchievements(bool assistUsed)
+    {
+        BattleSetup.Enter(12, GameDataManager.CHARACTERS.Assassin, GameDataManager.GAMEMODES.STORY);
+        GameDataManager.instance.assistUsed = assistUsed;
+        var dialogue = DialogueManager.instance;
+        Assert.True(RunUntil(() => dialogue.isDialogueActive, 10f));
+        while (dialogue.isDialogueActive)
+            NextLine();
+        Assert.True(RunUntil(() => BattleSetup.Manager.isInBattle && !BattleSetup.Boss.isOnHold, 30f));
+        BattleSetup.Win();
+        Assert.True(RunUntil(() => VictoryScreenManager.instance.victoryConfirmUI.activeSelf, 20f));
+        Engine.Run(1f);
+        Press(KeyCode.Return);
+        Assert.Equal(223, dialogue.currentlyPlayingDialogue);
+        NextLine();
+
+        var notifier = EventNotifierManager.instance;
+        Assert.True(RunUntil(() => notifier.notifierObject.activeSelf, 1f));
+        Assert.Equal("Boss Rush Mode Unlocked!", notifier.notifierText.text);
+        Assert.True(RunUntil(() => !notifier.notifierObject.activeSelf, 6f));
+        Assert.True(GameDataManager.instance.bossRushEnabled);
+        Assert.Equal(assistUsed ? new[] { "ACH_3" } : new[] { "ACH_3", "ACH_19" }, PlatformServices.ListAchievements());
+        Assert.Equal("Credits", SceneManager.GetActiveScene().name);
+        Assert.Empty(Engine.Errors);
+    }
+
+    /// <summary>
     /// The arcade's last boss unlocks the hero's arcade achievement and boss rush; the notice shows
     /// only on the first unlock.
     /// </summary>
