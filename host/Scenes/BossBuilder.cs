@@ -21,6 +21,12 @@ public class BossSpec
     public bool isInversedSprite;
 
     public int attackColliders = 2;
+    /// <summary>
+    /// How far each hitbox (by index; the last value for the rest) reaches in front of the boss's centre: the distance
+    /// from which its code starts the attack that swings it, less the hero's half width and the ground the attack
+    /// itself covers.
+    /// </summary>
+    public float[] reach = { 3f };
     public int projectilePositions = 2;
     public int customForces = 1;
     public int loopingSources = 1;
@@ -165,6 +171,8 @@ public static partial class BossBuilder
         // Hitboxes that animation events switch on (EnableAttackColliderObject); each switches itself off in Start.
         Transform hitboxes = Ui.Obj("Hitboxes", t).transform;
         enemy.attackColliders = Ui.Many(spec.attackColliders, i => ally ? AllyHitbox("Hitbox " + i, hitboxes, enemy) : Hitbox("Hitbox " + i, hitboxes));
+        for (int i = 0; i < enemy.attackColliders.Length; i++)
+            Reach(enemy.attackColliders[i], spec.reach[Math.Min(i, spec.reach.Length - 1)]);
 
         enemy.projectileNames = Ui.Many(Math.Max(spec.projectilePositions, 1), i => Pool.EnemyProjectile);
         enemy.projectilePositions = Ui.Many(spec.projectilePositions, i => Point("Projectile Position " + i, t, new Vector3(1.5f, 1f + 0.2f * i, 0f)));
@@ -279,6 +287,14 @@ public static partial class BossBuilder
         hit.audioClips = new AudioClip[0];
         hit.roundRobinAudioClips = new RoundRobinAudio[0];
         return hitbox;
+    }
+
+    /// <summary>A hitbox reaching that far in front of the boss (its slash or thrust).</summary>
+    static void Reach(GameObject hitbox, float length)
+    {
+        var box = hitbox.GetComponent<BoxCollider2D>();
+        box.size = new Vector2(length, box.size.y);
+        box.offset = new Vector2(length / 2f, box.offset.y);
     }
 
     static GameObject AllyHitbox(string name, Transform parent, EnemyBase ally)

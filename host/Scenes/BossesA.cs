@@ -11,6 +11,7 @@ public static partial class BossBuilder
         return new BossSpec
         {
             name = "Wolf", type = EnemyBase.BOSSENEMIES.Wolf, phases = 2, roundRobin = 6,
+            reach = new[] { 4.5f, 3f },
             attackColliders = 2, customForces = 1, loopingSources = 1, otherParticleSystems = 3,
             controller = WolfController(),
             // Its pounce's impulse (customForces[0], 400 with the pattern's addition) lunges it a few units.
@@ -55,6 +56,7 @@ public static partial class BossBuilder
         return new BossSpec
         {
             name = "Minotaur", type = EnemyBase.BOSSENEMIES.Minotaur, phases = 3, roundRobin = 18,
+            reach = new[] { 3.5f, 5.5f, 3f },
             attackColliders = 4, projectilePositions = 3, loopingSources = 1, spawnerID = "Minotaur Rain",
             rainProjectile = Pool.FallingRock, rainIsDebris = true,
             controller = MinotaurController(),
@@ -68,6 +70,7 @@ public static partial class BossBuilder
         return new BossSpec
         {
             name = "Reaper", type = EnemyBase.BOSSENEMIES.Reaper, phases = 3, roundRobin = 15,
+            reach = new[] { 3.5f },
             loopingSources = 1, flying = true, spawnerID = "Reaper Rain", spriteMeshInstances = 2,
             controller = ReaperController(),
             extras = enemy =>
@@ -101,6 +104,7 @@ public static partial class BossBuilder
         return new BossSpec
         {
             name = "Sand Worm", type = EnemyBase.BOSSENEMIES.SandWorm, phases = 3, roundRobin = 23,
+            reach = new[] { 3.5f },
             customProjectileSpeeds = 21, projectilePositions = 11, otherAnimators = 2, otherGameObjects = 2,
             otherControllers = SandWormControllers(),
             extras = SandWormScene
@@ -112,6 +116,7 @@ public static partial class BossBuilder
         return new BossSpec
         {
             name = "Goblin", type = EnemyBase.BOSSENEMIES.Goblin, phases = 3, roundRobin = 19,
+            reach = new[] { 7.5f, 8f },
             attackColliders = 2, otherParticleSystems = 2, loopingSources = 1, projectilePositions = 1,
             spawnerID = "Goblin Rain", rainProjectile = "Trident Projectile",
             controller = GoblinController(),

@@ -30,6 +30,7 @@ public static partial class BossBuilder
         return new BossSpec
         {
             name = "Samurai", type = EnemyBase.BOSSENEMIES.Samurai, phases = 4, roundRobin = 15,
+            reach = new[] { 5.5f },
             controller = SamuraiController(),
             extras = enemy =>
             {
@@ -46,11 +47,10 @@ public static partial class BossBuilder
         {
             name = "Angel", type = EnemyBase.BOSSENEMIES.Angel, phases = 4, roundRobin = 21,
             otherControllers = AngelControllers(),
-            projectilePositions = 12, otherAnimators = 2, otherColliders = 2, attackColliders = 2, flying = true,
+            projectilePositions = 12, otherAnimators = 2, otherColliders = 2, attackColliders = 2, reach = new[] { 6f, 6.5f }, flying = true,
             extras = enemy =>
             {
                 Body(enemy);
-                Reach(enemy.attackColliders[0], 6f);
                 // The spear patterns turn the camera to a second extra target (CameraController.otherTargets[1]).
                 var cameraController = Object.FindObjectOfType<CameraController>();
                 Transform high = Ui.Obj("Camera Focus High", cameraController.transform).transform;
@@ -77,6 +77,7 @@ public static partial class BossBuilder
         return new BossSpec
         {
             name = "Darkest Echo", type = EnemyBase.BOSSENEMIES.DarkestEcho, phases = 5, roundRobin = 29,
+            reach = new[] { 6.5f },
             controller = DarkestEchoController(),
             otherParticleSystems = 5, customBools = 1, projectilePositions = 1,
             extras = enemy =>
@@ -93,6 +94,7 @@ public static partial class BossBuilder
         return new BossSpec
         {
             name = "Creator", type = EnemyBase.BOSSENEMIES.Creator, phases = 5, roundRobin = 27,
+            reach = new[] { 4.5f, 4.5f, 4.5f, 5.5f, 3f },
             otherControllers = CreatorControllers(),
             attackColliders = 5, otherSpriteRenderers = 4, otherAnimators = 3, customBools = 1,
             otherParticleSystems = 1, spawnerID = "Creator Rain", otherSpawnerIDs = new[] { "Creator Slant Projectile" },
@@ -122,6 +124,7 @@ public static partial class BossBuilder
         return new BossSpec
         {
             name = "Paladin Enemy", type = EnemyBase.BOSSENEMIES.Paladin, phases = 1, roundRobin = 14,
+            reach = new[] { 4.5f, 11.5f },
             controller = PaladinEnemyController(),
             otherAnimators = 1, projectilePositions = 1, bodySize = new Vector2(1f, 2f),
             extras = Body
@@ -145,6 +148,7 @@ public static partial class BossBuilder
         return new BossSpec
         {
             name = "Assassin Enemy", type = EnemyBase.BOSSENEMIES.Assassin, phases = 1, roundRobin = 11,
+            reach = new[] { 3.2f },
             controller = AssassinEnemyController(),
             bodySize = new Vector2(1f, 2f), extras = Body
         };
@@ -155,6 +159,7 @@ public static partial class BossBuilder
         return new BossSpec
         {
             name = "Merchant Enemy", type = EnemyBase.BOSSENEMIES.Merchant, phases = 1, roundRobin = 15,
+            reach = new[] { 7.5f, 3f },
             controller = MerchantEnemyController(),
             loopingSources = 1, bodySize = new Vector2(1.5f, 2f),
             extras = enemy =>
@@ -178,14 +183,6 @@ public static partial class BossBuilder
             enemy.enemyData.jumpForce = mass * jumpSpeed;
             enemy.enemyData.forwardJumpForce = mass * forwardJumpSpeed;
         };
-    }
-
-    /// <summary>A hitbox reaching that far in front of the boss (its slash or thrust).</summary>
-    static void Reach(GameObject hitbox, float length)
-    {
-        var box = hitbox.GetComponent<BoxCollider2D>();
-        box.size = new Vector2(length, box.size.y);
-        box.offset = new Vector2(length / 2f, box.offset.y);
     }
 
     /// <summary>
@@ -400,7 +397,7 @@ public static partial class BossBuilder
     {
         var c = new RuntimeAnimatorController();
         Attack(c, "IsAttack1", 0.8f).Hitbox(0.2f, 0.6f);
-        Attack(c, "IsAttack2", 0.8f).Hitbox(0.3f, 0.6f);
+        Attack(c, "IsAttack2", 0.8f).Hitbox(0.3f, 0.6f, 1);
         Attack(c, "IsCrouchAttack2", 0.9f).Event(0.2f, "JumpVertical").Hitbox(0.3f, 0.7f);
         FromAny(c, "IsAttack2Air", 0.6f).Behaviour<EnemyAttackBehaviour>().Hitbox(0.1f, 0.5f);
         Attack(c, "IsAttack3", 1f).Event(0.5f, "CustomEventTrigger", 0);

@@ -236,7 +236,7 @@ public class BossTestsA : World
     public void Goblin()
     {
         BossDriver drive = Enter(6, GameDataManager.DIFFICULTY.Novice);
-        FightThrough(drive, "GoblinPattern1: Trident Thrust, Trident Throw", "GoblinPattern2: Back Flip, Achilles Stab, Trident Fury",
+        FightThrough(drive, "GoblinPattern1: Trident Thrust, Trident Throw", "GoblinPattern2: Back Flip@near, Achilles Stab, Trident Fury",
             "GoblinPattern3: Powering Up, Coin Rain Gesture");
     }
 }

@@ -9,6 +9,9 @@ namespace UnityEngine
         /// <summary>Solid colliders closer than this count as touching for collision messages.</summary>
         const float ContactSkin = 0.01f;
 
+        /// <summary>Friction of the default physics material, which every pair of colliders here has.</summary>
+        const float Friction = 0.4f;
+
         // Pairs touching at the end of the last step, in the order they were found.
         static readonly List<Contact> s_Contacts = new List<Contact>();
         static readonly Dictionary<ColliderPair, Contact> s_ContactIndex = new Dictionary<ColliderPair, Contact>();
@@ -116,6 +119,24 @@ namespace UnityEngine
 
             Transform t = body.transform;
             Vector3 start = t.position;
+            if (dynamic)
+            {
+                Vector2 push = PushOut(own, entries, body);
+                if (push.x != 0f || push.y != 0f)
+                {
+                    t.position = start = start + (Vector3)push;
+                    foreach (Entry e in own)
+                    {
+                        e.Offset(push.x, push.y);
+                    }
+                    // It no longer moves on into what it was pushed out of.
+                    float into = v.x * push.x + v.y * push.y;
+                    if (into < 0f)
+                    {
+                        v -= push * (into / (push.x * push.x + push.y * push.y));
+                    }
+                }
+            }
             float dx = v.x * dt;
             float dy = v.y * dt;
 
@@ -134,7 +155,9 @@ namespace UnityEngine
                 dy = Sweep(own, entries, body, 1, dy, out blocked);
                 if (blocked)
                 {
-                    v = new Vector2(v.x, 0f);
+                    // Resting on something, the body's weight presses on it: friction slows its sliding.
+                    float slowing = v.y < 0f ? Friction * -v.y : 0f;
+                    v = new Vector2(Math.Sign(v.x) * Math.Max(Math.Abs(v.x) - slowing, 0f), 0f);
                 }
                 body.velocity = v;
             }
@@ -152,6 +175,46 @@ namespace UnityEngine
             {
                 e.Refresh();
             }
+        }
+
+        /// <summary>
+        /// How far up the body must move to stand on the solid that does not move (the floor, a platform) it has sunk
+        /// deepest into, when its shortest way out is up; zero when there is none. Other overlaps are left to separate
+        /// by themselves, as the bosses' code walks them under the platform and past the walls.
+        /// </summary>
+        static Vector2 PushOut(List<Entry> own, List<Entry> entries, Rigidbody2D body)
+        {
+            Vector2 push = Vector2.zero;
+            float deepest = -Geometry2D.Epsilon;
+            foreach (Entry mine in own)
+            {
+                if (mine.isTrigger)
+                {
+                    continue;
+                }
+                foreach (Entry other in entries)
+                {
+                    if (other.isTrigger || other.moves || other.maxX < mine.minX
+                        || other.minX > mine.maxX || other.maxY < mine.minY || other.minY > mine.maxY || Ignored(mine, other))
+                    {
+                        continue;
+                    }
+                    foreach (Shape2D a in mine.shapes)
+                    {
+                        foreach (Shape2D b in other.shapes)
+                        {
+                            float nx, ny, px, py;
+                            float d = Geometry2D.Distance(a, b, out nx, out ny, out px, out py);
+                            if (d < deepest && ny > 0f)
+                            {
+                                deepest = d;
+                                push = new Vector2(-d * nx, -d * ny);
+                            }
+                        }
+                    }
+                }
+            }
+            return push;
         }
 
         /// <summary>
