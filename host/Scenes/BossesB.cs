@@ -166,6 +166,18 @@ public static partial class BossBuilder
             {
                 Body(enemy);
                 Mass(50f, 30f, 6f)(enemy);
+                // What its side wall's script (SideWallMerchant) takes to be the Merchant: an "Enemy"-tagged collider
+                // around its body that carries an EnemyAttackCollider. Its layer meets the walls' triggers only: the
+                // hero's hitboxes and shots take an "Enemy" collider for a boss's body, and it hurts no one.
+                GameObject sensor = Hitbox("Wall Sensor", enemy.transform);
+                sensor.tag = "Enemy";
+                sensor.layer = LayerMask.NameToLayer("EnemyAttack");
+                Physics2D.IgnoreLayerCollision(sensor.layer, 0);
+                Physics2D.IgnoreLayerCollision(sensor.layer, LevelScene.Layers.Player);
+                sensor.GetComponent<EnemyAttackCollider>().disableOnStart = false;
+                var box = sensor.GetComponent<BoxCollider2D>();
+                box.size = enemy.GetComponent<BoxCollider2D>().size;
+                box.offset = enemy.GetComponent<BoxCollider2D>().offset;
             }
         };
     }

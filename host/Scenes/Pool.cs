@@ -132,13 +132,35 @@ public static class Pool
         {
             case Kind.EnemyShot:
             {
-                // Rain and the Mage's rock drop fall (physics, gravity); the others fly straight on, moved each physics step.
-                bool rain = go.name == RainProjectile || go.name == "Rock Drop (enemy)";
-                Body(go, rain ? 2f : 0f, true);
+                // Each moves as its name and its spawning code show. Rain, the Mage's rock drop and the Overlord's eye
+                // drops fall from where they are spawned; its curves fly sideways (the second of a pair and the
+                // "Left" one to the left) and bend down; the shots its code pushes (PushTowardPosition,
+                // PushUsingForce) or leaves in place (its pillars) move only as pushed, its far eyes fly at the hero
+                // once released, its side eyes fly in from their side; the others fly straight on, moved each
+                // physics step.
+                string name = go.name;
+                bool falls = name == RainProjectile || name == "Rock Drop (enemy)" || name.StartsWith("Eye Drop Projectile");
+                bool curves = name.StartsWith("Eye Projectile Curve");
+                bool pushed = name == "Eye Projectile Small" || name == "Eyeball Rain Small" || name == "Overlord Pillar";
+                Body(go, falls || name == "Eyeball Rain Small" ? 2f : curves ? 0.5f : 0f, true);
                 go.AddComponent<SpriteRenderer>().sprite = Ui.Sprite();
                 var shot = go.AddComponent<global::EnemyProjectile>();
-                shot.isPhysicsBased = rain;
-                shot.projectileSpeed = rain ? Vector2.zero : new Vector2(0.25f, 0f);
+                shot.isPhysicsBased = falls || curves || pushed;
+                shot.useAddForce = pushed;
+                shot.projectileSpeed = falls || pushed ? Vector2.zero : new Vector2(curves ? 6f : 0.25f, 0f);
+                if (curves || name.StartsWith("Eye Sides"))
+                {
+                    bool left = name.EndsWith("Left") || name.EndsWith(" 2") || name.EndsWith(" R");
+                    shot.dontInitializeDirection = true;
+                    shot.direction = new Vector2(left ? -1f : 1f, 0f);
+                    // The side waves' curves start where the prefab stands (their code places them nowhere).
+                    go.transform.localPosition = new Vector3(left ? 20f : -20f, 10f, 0f);
+                }
+                if (name == "Overlord Far Projectile")
+                {
+                    shot.moveTowardsPlayerPosition = true;
+                    shot.projectileSpeed = new Vector2(20f, 0f);
+                }
                 if (go.name == "Spinning Scythe")
                 {
                     shot.hasRotateObjectScript = true;

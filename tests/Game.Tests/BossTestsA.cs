@@ -184,6 +184,16 @@ public class BossTestsA : World
     }
 
 
+    /// <summary>Its smashes start from 4 units (Smash2 from 6) and land on a hero standing still there.</summary>
+    [Fact]
+    public void MinotaurSmashStartedFromItsRangeLands()
+    {
+        BossDriver drive = Enter(2, GameDataManager.DIFFICULTY.Novice);
+        Assert.True(drive.RunUntil(() => drive.HeroHurt, 20f));
+        Assert.StartsWith("Smash", drive.HeroHitLog[0].Split(' ')[1]);
+    }
+
+
     [Fact]
     public void Reaper()
     {

@@ -172,6 +172,68 @@ public class BossTestsB : World
             new[] { "Stab", "ChargeAttack", "ChargingEnd", "StartStabbing" });
     }
 
+    /// <summary>A pushed boss's slide dies out: after its Forward Slash the Samurai attacks a hero standing still again.</summary>
+    [Fact]
+    public void SamuraiAttacksAgainAfterItsSlash()
+    {
+        BattleSetup.Fight(8);
+        var drive = new BossDriver(BattleSetup.Boss);
+        Assert.True(drive.RunUntil(() => drive.Entered.Count(e => e == "Forward Slash") >= 2, 30f));
+    }
+
+    /// <summary>
+    /// In its last phase the Angel lands on the floor from its first teleport and fights from there; sunk into the floor
+    /// (its arena's clamp holds it no lower than y = -1), it is pushed back up onto it.
+    /// </summary>
+    [Fact]
+    public void AngelStandsOnTheFloorInPhase4()
+    {
+        BattleSetup.Fight(9);
+        var drive = new BossDriver(BattleSetup.Boss);
+        for (int n = 2; n <= 4; n++)
+            Assert.True(drive.DepletePhase(40f) && drive.RunUntilPhase(n, 20f), "phase " + n);
+        Rigidbody2D body = drive.Boss.MyRigidbody2D;
+        Assert.True(drive.RunUntil(() => body.gravityScale > 0f && drive.Boss.grounded && body.velocity.y == 0f, 10f));
+        Assert.InRange(drive.Boss.transform.position.y, -0.01f, 0.01f);
+        drive.Boss.transform.position = new Vector3(drive.Boss.transform.position.x, -1f, 0f);
+        drive.Run(0.2f);
+        Assert.InRange(drive.Boss.transform.position.y, -0.01f, 0.01f);
+        int from = drive.Entered.Count;
+        Assert.True(drive.RunUntil(() => drive.Entered.Skip(from).Any(e => e == "Spear Thrust 2" || e == "Summon Giant Spear"), 20f));
+    }
+
+    /// <summary>The Overlord's first-phase shots (its eye drops and downward curves) hurt a hero standing still.</summary>
+    [Fact]
+    public void OverlordPhase1ShotsHurtAHeroStandingStill()
+    {
+        BattleSetup.Fight(10);
+        var drive = new BossDriver(BattleSetup.Boss);
+        Assert.True(drive.RunUntil(() => drive.HeroHurt, 30f));
+        Assert.Equal("OverlordPattern1", drive.Pattern);
+    }
+
+    /// <summary>
+    /// The Merchant's charge against a hero standing near the left wall: it meets the side wall (SideWallMerchant)
+    /// without an error, the wall's custom event 0 (beside the one its charge clip sends) starts its next charge, and
+    /// it goes on attacking.
+    /// </summary>
+    [Fact]
+    public void MerchantChargeTurnsAtTheWall()
+    {
+        EnemyBase boss = StoryFight(GameDataManager.CHARACTERS.Assassin, DIFFICULTY.Novice, 157, "Level_5");
+        var drive = new BossDriver(boss);
+        Assert.True(drive.RunUntil(() => NextLine() || drive.Pattern == "MerchantEnemyPattern1", 60f));
+        Assert.True(drive.RunUntil(() => { Input.Hold(KeyCode.LeftArrow); return drive.Hero.transform.position.x < -16f; }, 10f));
+        Input.ReleaseAll();
+        int chargeEvents = 0;
+        boss.EvCustomEvents[0] += () => chargeEvents++;
+        Assert.True(drive.RunUntil(() => NextLine() || chargeEvents > drive.Entered.Count(e => e == "ChargeAttack"), 60f), "the wall starts a charge");
+        int attacks = drive.AttacksStarted;
+        drive.RunUntil(() => NextLine(), 15f);
+        Assert.True(drive.AttacksStarted > attacks + 2, "it goes on attacking");
+        Assert.Empty(Engine.Errors);
+    }
+
     /// <summary>
     /// Level_n in free mode with the Paladin, as the level select loads it; returns the boss's driver while the
     /// boss waits for the battle.
