@@ -272,15 +272,8 @@ public class ResultsTests : World
     [Fact]
     public void StoryVictoryPlaysThePostBattleDialogueAndSaves()
     {
-        BattleSetup.Enter(1, GameDataManager.CHARACTERS.Paladin, GameDataManager.GAMEMODES.STORY);
+        WinStoryFight(1, GameDataManager.CHARACTERS.Paladin);
         var dialogue = DialogueManager.instance;
-        Assert.True(RunUntil(() => dialogue.isDialogueActive, 10f));
-        while (dialogue.isDialogueActive)
-            NextLine();
-        Assert.True(RunUntil(() => BattleSetup.Manager.isInBattle && !BattleSetup.Boss.isOnHold, 30f));
-        BattleSetup.Win();
-        var victory = VictoryScreenManager.instance;
-        Assert.True(RunUntil(() => victory.victoryConfirmUI.activeSelf, 20f));
         string save = Application.persistentDataPath + "TTSav" + GameDataManager.instance.currentSaveSlot + ".boi";
         File.Delete(save);
         Engine.Run(1f);
@@ -297,6 +290,23 @@ public class ResultsTests : World
     }
 
     /// <summary>
+    /// A story level's fight, as the story plays it: its opening dialogue (after the setup, if any), then the boss's last
+    /// blow; returns once the victory screen asks for confirmation.
+    /// </summary>
+    static void WinStoryFight(int level, GameDataManager.CHARACTERS hero, Action setup = null)
+    {
+        BattleSetup.Enter(level, hero, GameDataManager.GAMEMODES.STORY);
+        setup?.Invoke();
+        var dialogue = DialogueManager.instance;
+        Assert.True(RunUntil(() => dialogue.isDialogueActive, 10f));
+        while (dialogue.isDialogueActive)
+            NextLine();
+        Assert.True(RunUntil(() => BattleSetup.Manager.isInBattle && !BattleSetup.Boss.isOnHold, 30f));
+        BattleSetup.Win();
+        Assert.True(RunUntil(() => VictoryScreenManager.instance.victoryConfirmUI.activeSelf, 20f));
+    }
+
+    /// <summary>
     /// The Assassin's last victory plays the story's ending: boss rush opens, its notice shows and hides by itself,
     /// and the hero's achievement unlocks, with the story's last (19) only when no assist was used.
     /// </summary>
@@ -305,15 +315,8 @@ public class ResultsTests : World
     [InlineData(true)]
     public void StoryEndingUnlocksBossRushAndTheHerosAchievements(bool assistUsed)
     {
-        BattleSetup.Enter(12, GameDataManager.CHARACTERS.Assassin, GameDataManager.GAMEMODES.STORY);
-        GameDataManager.instance.assistUsed = assistUsed;
+        WinStoryFight(12, GameDataManager.CHARACTERS.Assassin, () => GameDataManager.instance.assistUsed = assistUsed);
         var dialogue = DialogueManager.instance;
-        Assert.True(RunUntil(() => dialogue.isDialogueActive, 10f));
-        while (dialogue.isDialogueActive)
-            NextLine();
-        Assert.True(RunUntil(() => BattleSetup.Manager.isInBattle && !BattleSetup.Boss.isOnHold, 30f));
-        BattleSetup.Win();
-        Assert.True(RunUntil(() => VictoryScreenManager.instance.victoryConfirmUI.activeSelf, 20f));
         Engine.Run(1f);
         Press(KeyCode.Return);
         Assert.Equal(223, dialogue.currentlyPlayingDialogue);
