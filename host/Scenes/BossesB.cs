@@ -46,8 +46,9 @@ public static partial class BossBuilder
         return new BossSpec
         {
             name = "Angel", type = EnemyBase.BOSSENEMIES.Angel, phases = 4, roundRobin = 21,
+            reach = new[] { 6f, 6.5f },
             otherControllers = AngelControllers(),
-            projectilePositions = 12, otherAnimators = 2, otherColliders = 2, attackColliders = 2, reach = new[] { 6f, 6.5f }, flying = true,
+            projectilePositions = 12, otherAnimators = 2, otherColliders = 2, attackColliders = 2, flying = true,
             extras = enemy =>
             {
                 Body(enemy);

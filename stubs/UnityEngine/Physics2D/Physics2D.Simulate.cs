@@ -121,7 +121,7 @@ namespace UnityEngine
             Vector3 start = t.position;
             if (dynamic)
             {
-                Vector2 push = PushOut(own, entries, body);
+                Vector2 push = PushOut(own, entries);
                 if (push.x != 0f || push.y != 0f)
                 {
                     t.position = start = start + (Vector3)push;
@@ -182,7 +182,7 @@ namespace UnityEngine
         /// deepest into, when its shortest way out is up; zero when there is none. Other overlaps are left to separate
         /// by themselves, as the bosses' code walks them under the platform and past the walls.
         /// </summary>
-        static Vector2 PushOut(List<Entry> own, List<Entry> entries, Rigidbody2D body)
+        static Vector2 PushOut(List<Entry> own, List<Entry> entries)
         {
             Vector2 push = Vector2.zero;
             float deepest = -Geometry2D.Epsilon;
