@@ -170,9 +170,11 @@ public static partial class BossBuilder
 
         // Hitboxes that animation events switch on (EnableAttackColliderObject); each switches itself off in Start.
         Transform hitboxes = Ui.Obj("Hitboxes", t).transform;
-        enemy.attackColliders = Ui.Many(spec.attackColliders, i => ally ? AllyHitbox("Hitbox " + i, hitboxes, enemy) : Hitbox("Hitbox " + i, hitboxes));
-        for (int i = 0; i < enemy.attackColliders.Length; i++)
-            Reach(enemy.attackColliders[i], spec.reach[Math.Min(i, spec.reach.Length - 1)]);
+        enemy.attackColliders = Ui.Many(spec.attackColliders, i =>
+        {
+            float reach = spec.reach[Math.Min(i, spec.reach.Length - 1)];
+            return ally ? AllyHitbox("Hitbox " + i, hitboxes, enemy, reach) : Hitbox("Hitbox " + i, hitboxes, reach);
+        });
 
         enemy.projectileNames = Ui.Many(Math.Max(spec.projectilePositions, 1), i => Pool.EnemyProjectile);
         enemy.projectilePositions = Ui.Many(spec.projectilePositions, i => Point("Projectile Position " + i, t, new Vector3(1.5f, 1f + 0.2f * i, 0f)));
@@ -277,11 +279,12 @@ public static partial class BossBuilder
         return spawner;
     }
 
-    static GameObject Hitbox(string name, Transform parent)
+    /// <summary>A hitbox reaching that far in front of the boss (its slash or thrust).</summary>
+    static GameObject Hitbox(string name, Transform parent, float reach = 3f)
     {
         GameObject hitbox = Ui.Obj(name, parent);
         hitbox.tag = "EnemyAttackCollider";
-        Ui.TriggerBox(hitbox, new Vector2(3f, 2f)).offset = new Vector2(1.5f, 1f);
+        Ui.TriggerBox(hitbox, new Vector2(reach, 2f)).offset = new Vector2(reach / 2f, 1f);
         var hit = hitbox.AddComponent<EnemyAttackCollider>();
         hit.hitEffectObject = Pool.HitEffect;
         hit.audioClips = new AudioClip[0];
@@ -289,18 +292,10 @@ public static partial class BossBuilder
         return hitbox;
     }
 
-    /// <summary>A hitbox reaching that far in front of the boss (its slash or thrust).</summary>
-    static void Reach(GameObject hitbox, float length)
-    {
-        var box = hitbox.GetComponent<BoxCollider2D>();
-        box.size = new Vector2(length, box.size.y);
-        box.offset = new Vector2(length / 2f, box.offset.y);
-    }
-
-    static GameObject AllyHitbox(string name, Transform parent, EnemyBase ally)
+    static GameObject AllyHitbox(string name, Transform parent, EnemyBase ally, float reach)
     {
         GameObject hitbox = Ui.Obj(name, parent);
-        Ui.TriggerBox(hitbox, new Vector2(3f, 2f)).offset = new Vector2(1.5f, 1f);
+        Ui.TriggerBox(hitbox, new Vector2(reach, 2f)).offset = new Vector2(reach / 2f, 1f);
         var hit = hitbox.AddComponent<AttackCollider>();
         hit.isParentPlayer = false;
         hit.isFromPlayerAlly = true;
