@@ -27,6 +27,11 @@ public class BossSpec
     /// itself covers.
     /// </summary>
     public float[] reach = { 3f };
+    /// <summary>
+    /// How tall its hitboxes are, from a unit below its centre line at y 1: 2 meets a hero level with it, and each unit
+    /// below or above it from which its code starts an attack adds 2.
+    /// </summary>
+    public float height = 2f;
     public int projectilePositions = 2;
     public int customForces = 1;
     public int loopingSources = 1;
@@ -160,7 +165,8 @@ public static partial class BossBuilder
 
         // Ground points at the feet; the Detection trigger two levels down (Detection reads transform.parent.parent).
         LevelScene.SetField(enemy, "groundPoints", new[] { Point("Ground Point", t, new Vector3(0f, 0f, 0f)) });
-        LevelScene.SetField(enemy, "groundMask", LevelScene.Layers.Ground);
+        // It stands on the floor only: the bodies of bosses and allies pass the platforms (LevelScene.Arena).
+        LevelScene.SetField(enemy, "groundMask", (LayerMask)(1 << LevelScene.Layers.Level));
         LevelScene.SetField(enemy, "groundRadius", 0.25f);
         Transform sensors = Ui.Obj("Sensors", t).transform;
         var detection = Ui.Add<CircleCollider2D>("Detection", sensors);
@@ -173,7 +179,7 @@ public static partial class BossBuilder
         enemy.attackColliders = Ui.Many(spec.attackColliders, i =>
         {
             float reach = spec.reach[Math.Min(i, spec.reach.Length - 1)];
-            return ally ? AllyHitbox("Hitbox " + i, hitboxes, enemy, reach) : Hitbox("Hitbox " + i, hitboxes, reach);
+            return ally ? AllyHitbox("Hitbox " + i, hitboxes, enemy, reach) : Hitbox("Hitbox " + i, hitboxes, reach, spec.height);
         });
 
         enemy.projectileNames = Ui.Many(Math.Max(spec.projectilePositions, 1), i => Pool.EnemyProjectile);
@@ -188,7 +194,15 @@ public static partial class BossBuilder
 
         enemy.otherPositions = Ui.Many(spec.otherPositions, i => new Vector3(-10f + 20f * i, 4f, 0f));
         enemy.myColors = Ui.Many(spec.myColors, i => Color.white);
-        enemy.otherColliders = Ui.Many(spec.otherColliders, i => Hitbox("Other Collider " + i, hitboxes).GetComponent<Collider2D>());
+        // Body parts that its code switches on and off by their collider's enabled: their objects stay active.
+        enemy.otherColliders = Ui.Many(spec.otherColliders, i =>
+        {
+            GameObject part = Hitbox("Other Collider " + i, hitboxes);
+            part.GetComponent<EnemyAttackCollider>().disableOnStart = false;
+            var collider = part.GetComponent<Collider2D>();
+            collider.enabled = false;
+            return collider;
+        });
         enemy.otherParticleSystems = Ui.Many(spec.otherParticleSystems, i => LevelScene.Particle("Particle " + i, t));
         enemy.otherSpriteRenderers = Ui.Many(spec.otherSpriteRenderers, i => Sprite("Other Sprite " + i, t));
         enemy.otherSprites = Ui.Sprites(2);
@@ -226,8 +240,9 @@ public static partial class BossBuilder
         data.startWaitTimer = 1f;
         data.bossScore = 1000f;
         data.bossGold = 100f;
-        data.clampMinPosition = new Vector2(-LevelScene.ArenaHalfWidth + 1f, -1f);
-        data.clampMaxPosition = new Vector2(LevelScene.ArenaHalfWidth - 1f, 20f);
+        // The bosses' code keeps them within 16 units of the arena's centre (their charges turn past 15.5).
+        data.clampMinPosition = new Vector2(-16f, -1f);
+        data.clampMaxPosition = new Vector2(16f, 20f);
         data.jumpForce = 1200f;
         data.forwardJumpForce = 400f;
         data.jumpTimer = 3f;
@@ -280,11 +295,11 @@ public static partial class BossBuilder
     }
 
     /// <summary>A hitbox reaching that far in front of the boss (its slash or thrust).</summary>
-    static GameObject Hitbox(string name, Transform parent, float reach = 3f)
+    static GameObject Hitbox(string name, Transform parent, float reach = 3f, float height = 2f)
     {
         GameObject hitbox = Ui.Obj(name, parent);
         hitbox.tag = "EnemyAttackCollider";
-        Ui.TriggerBox(hitbox, new Vector2(reach, 2f)).offset = new Vector2(reach / 2f, 1f);
+        Ui.TriggerBox(hitbox, new Vector2(reach, height)).offset = new Vector2(reach / 2f, 1f);
         var hit = hitbox.AddComponent<EnemyAttackCollider>();
         hit.hitEffectObject = Pool.HitEffect;
         hit.audioClips = new AudioClip[0];

@@ -301,9 +301,6 @@ public static partial class BossBuilder
         Object.FindObjectOfType<BattleManager>().enemyStart.position = middle;
         enemy.otherPositions = new[] { middle, middle + new Vector3(0f, 0f, 25f) };
         enemy.myColors = new[] { Color.white, new Color(0.5f, 0.5f, 0.6f) };
-        // It stands behind the arena's middle platform, which it does not touch.
-        foreach (Collider2D platform in GameObject.Find("Platform").GetComponents<Collider2D>())
-            Physics2D.IgnoreCollision(enemy.GetComponent<Collider2D>(), platform);
         LevelScene.SetField(enemy, "isUsingSpriteMeshInstanceRenderers", true);
 
         var aim = enemy.otherGameObjects[0].AddComponent<ParticleTrigger>();

@@ -46,7 +46,7 @@ public static partial class BossBuilder
         return new BossSpec
         {
             name = "Angel", type = EnemyBase.BOSSENEMIES.Angel, phases = 4, roundRobin = 21,
-            reach = new[] { 6f, 6.5f },
+            reach = new[] { 6f, 6.5f }, height = 12f,
             otherControllers = AngelControllers(),
             projectilePositions = 12, otherAnimators = 2, otherColliders = 2, attackColliders = 2, flying = true,
             extras = enemy =>
@@ -166,10 +166,12 @@ public static partial class BossBuilder
             extras = enemy =>
             {
                 Body(enemy);
-                Mass(50f, 30f, 6f)(enemy);
+                // Its jump reaches y 9, where its bouncing stab starts, at the gravity an earlier stab leaves (5).
+                Mass(50f, 32f, 6f)(enemy);
                 // What its side wall's script (SideWallMerchant) takes to be the Merchant: an "Enemy"-tagged collider
-                // around its body that carries an EnemyAttackCollider. Its layer meets the walls' triggers only: the
-                // hero's hitboxes and shots take an "Enemy" collider for a boss's body, and it hurts no one.
+                // around its body that carries an EnemyAttackCollider, reaching the walls' triggers (x ±19) from the
+                // ±16 its code keeps it within. Its layer meets the walls' triggers only: the hero's hitboxes and
+                // shots take an "Enemy" collider for a boss's body, and it hurts no one.
                 GameObject sensor = Hitbox("Wall Sensor", enemy.transform);
                 sensor.tag = "Enemy";
                 sensor.layer = LayerMask.NameToLayer("EnemyAttack");
@@ -177,7 +179,7 @@ public static partial class BossBuilder
                 Physics2D.IgnoreLayerCollision(sensor.layer, LevelScene.Layers.Player);
                 sensor.GetComponent<EnemyAttackCollider>().disableOnStart = false;
                 var box = sensor.GetComponent<BoxCollider2D>();
-                box.size = enemy.GetComponent<BoxCollider2D>().size;
+                box.size = enemy.GetComponent<BoxCollider2D>().size + new Vector2(6f, 0f);
                 box.offset = enemy.GetComponent<BoxCollider2D>().offset;
             }
         };

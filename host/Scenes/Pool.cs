@@ -172,11 +172,16 @@ public static class Pool
                 {
                     // Fast enough to pass through the hero between two steps: the ray check catches it.
                     shot.projectileSpeed = new Vector2(2f, 0f);
+                    if (go.name == "Holy Spear")
+                    {
+                        // Out of its portal along its length (its up), through the floor it may rise from.
+                        shot.projectileSpeed = new Vector2(0f, 2f);
+                    }
                     go.AddComponent<DontGoThroughThings>().layerMask = (1 << LevelScene.Layers.Player) | (1 << LevelScene.Layers.Level);
                 }
                 shot.lifetime = 4f;
                 shot.destroyOffscreen = false;
-                shot.collidesWithLevel = true;
+                shot.collidesWithLevel = go.name != "Holy Spear";
                 shot.audioClips = new AudioClip[0];
                 shot.roundRobinAudioClips = new RoundRobinAudio[0];
                 shot.loopingSources = new AudioSource[0];

@@ -10,6 +10,7 @@ using Object = UnityEngine.Object;
 ///
 ///   var drive = new BossDriver(BattleSetup.Boss);
 ///   drive.Step() / Run(seconds) / RunUntil(cond, seconds)   frames (Engine.Step), watching the fight.
+///   drive.UseAssists()                 the player's assists (HitBoss chooses them before its first blow).
 ///   drive.HitBoss()                    one blow: the hero beside the boss, facing it, presses its attack key; its
 ///                                      swing's hitbox lands the blow, then it is back where it stood; false when the boss can't be hit now (on
 ///                                      hold, invincible, far, dead, phase change) or the hero is busy.
@@ -80,6 +81,15 @@ public class BossDriver
         AssistManager.instance.AssistSettingSelected(item);
         for (int i = 0; i < Math.Abs(steps); i++)
             AssistManager.instance.AssistMenuItem(steps > 0 ? "+" : "-");
+    }
+
+    public void UseAssists()
+    {
+        if (assisted)
+            return;
+        assisted = true;
+        Assist(2, 8);
+        Assist(4, -3);
     }
 
     public bool HeroHurt { get { return Hero && Hero.currentHealth < HeroStartHealth; } }
@@ -206,12 +216,7 @@ public class BossDriver
     /// <summary>One blow of the hero, when the boss can be hit and the hero is free to swing; false otherwise.</summary>
     public bool HitBoss()
     {
-        if (!assisted)
-        {
-            assisted = true;
-            Assist(2, 8);
-            Assist(4, -3);
-        }
+        UseAssists();
         if (!CanHit || Hero.attacking || Hero.isTakingDamage || Time.frameCount - lastBlowFrame < FramesPerBlow)
             return false;
         Strike();

@@ -234,6 +234,100 @@ public class BossTestsB : World
         Assert.Empty(Engine.Errors);
     }
 
+    /// <summary>The Mushroom's dive collider, which its code switches on for the dive, hurts a hero in its way.</summary>
+    [Fact]
+    public void MushroomDiveColliderMeetsTheHero()
+    {
+        BattleSetup.Fight(7);
+        var drive = new BossDriver(BattleSetup.Boss);
+        Collider2D dive = drive.Boss.otherColliders[0];
+        Assert.True(drive.RunUntil(() => dive.enabled, 30f));
+        Assert.DoesNotContain(drive.Boss.attackColliders, hitbox => hitbox.activeInHierarchy);
+        drive.Hero.transform.position = dive.bounds.center - new Vector3(0f, 1f, 0f);
+        Assert.True(drive.RunUntil(() => drive.HeroHurt, 0.1f));
+    }
+
+    /// <summary>In its second phase the Mushroom dives through the middle platform onto a hero standing still under it.</summary>
+    [Fact]
+    public void MushroomPhase2HurtsAHeroStandingStill()
+    {
+        BattleSetup.Fight(7);
+        var drive = new BossDriver(BattleSetup.Boss);
+        Assert.True(drive.DepletePhase(40f) && drive.RunUntilPhase(2, 20f));
+        drive.Hero.transform.position = Vector3.zero;
+        int from = drive.Entered.Count;
+        Assert.True(drive.RunUntil(() => drive.Entered.Skip(from).Contains("Jump"), 60f));
+        // It jumps from beside the platform.
+        drive.Boss.transform.position = new Vector3(5f, 0f, 0f);
+        int hits = drive.HeroHits;
+        Assert.True(drive.RunUntil(() => drive.HeroHits > hits, 15f));
+    }
+
+    /// <summary>The Angel's spears from the portals on the floor and in the sky fly out along their length, to the hero's height.</summary>
+    [Fact]
+    public void AngelSpearsFromThePortalsReachTheHerosHeight()
+    {
+        var drive = AngelPhase2();
+        float floor = drive.Hero.transform.position.y;
+        Assert.True(drive.RunUntil(() => UnityEngine.Object.FindObjectsOfType<EnemyProjectile>().Any(spear => spear.name == "Holy Spear"
+            && Mathf.Abs(spear.transform.up.x) < 0.01f
+            && spear.transform.position.y >= floor && spear.transform.position.y <= floor + 2f), 60f));
+    }
+
+    /// <summary>The Angel slashes from up to 5 units away in any direction: from above, its slash lands on the hero below.</summary>
+    [Fact]
+    public void AngelSlashFromAboveLands()
+    {
+        var drive = AngelPhase2();
+        int hits = drive.HeroHits;
+        Assert.True(drive.RunUntil(() => drive.HeroHitLog.Skip(hits).Any(hit => hit.Contains("Slash Right")), 60f));
+        Assert.True(drive.Boss.transform.position.y > drive.Hero.transform.position.y + 2f);
+    }
+
+    static BossDriver AngelPhase2()
+    {
+        BattleSetup.Fight(9);
+        var drive = new BossDriver(BattleSetup.Boss);
+        Assert.True(drive.DepletePhase(40f) && drive.RunUntilPhase(2, 20f));
+        return drive;
+    }
+
+    /// <summary>Fought from far off, with the hero standing still, the Merchant goes on landing blows after its first minute.</summary>
+    [Fact]
+    public void MerchantHurtsAnIdleHeroAfterAMinute()
+    {
+        var drive = MerchantFight();
+        drive.Run(60f);
+        int hits = drive.HeroHits;
+        Assert.True(drive.RunUntil(() => drive.HeroHits > hits, 20f));
+    }
+
+    /// <summary>
+    /// The Merchant's bouncing stab starts at y 9: its jump reaches that after an earlier stab left its gravity at 5, and
+    /// under the middle platform, which its body passes.
+    /// </summary>
+    [Fact]
+    public void MerchantBouncingStabStabsAgainFromUnderThePlatform()
+    {
+        var drive = MerchantFight();
+        Assert.True(drive.RunUntil(() => drive.Entered.Contains("StartStabbing") && drive.CurrentState == "Idle", 120f));
+        int from = drive.Entered.Count;
+        Assert.True(drive.RunUntil(() => drive.Entered.Skip(from).Contains("Jump"), 120f));
+        Assert.Equal(5f, drive.Boss.MyRigidbody2D.gravityScale);
+        // It takes off from under the platform.
+        drive.Boss.transform.position = Vector3.zero;
+        Assert.True(drive.RunUntil(() => drive.Entered.Skip(from).Contains("StartStabbing"), 5f));
+    }
+
+    /// <summary>The Merchant's fight (the Assassin's story, Level_5) once it has begun, the player's assists chosen.</summary>
+    static BossDriver MerchantFight()
+    {
+        var drive = new BossDriver(StoryFight(GameDataManager.CHARACTERS.Assassin, DIFFICULTY.Novice, 157, "Level_5"));
+        Assert.True(drive.RunUntil(() => NextLine() || drive.Pattern == "MerchantEnemyPattern1", 60f));
+        drive.UseAssists();
+        return drive;
+    }
+
     /// <summary>
     /// Level_n in free mode with the Paladin, as the level select loads it; returns the boss's driver while the
     /// boss waits for the battle.
