@@ -99,6 +99,8 @@ public class AssistManager : MonoBehaviour
                 SetGameTime(value);
                 break;
         }
+
+        GameDataManager.instance.assistUsed |= GameDataManager.instance.currentGameMode != GameDataManager.GAMEMODES.ARCADE && GameDataManager.instance.currentGameMode != GameDataManager.GAMEMODES.BOSSRUSH;
     }
     #endregion
 

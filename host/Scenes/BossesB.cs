@@ -208,13 +208,14 @@ public static partial class BossBuilder
     }
 
     /// <summary>
-    /// The project's layer collision matrix (its settings file is missing): the hero's and the bosses' bodies pass
-    /// through each other (the bosses dash, roll, teleport and dive through the hero); hitboxes and projectiles on
+    /// The project's layer collision matrix (its settings file is missing): the hero's body and the bosses' and allies'
+    /// pass through each other (the bosses dash, roll, teleport and dive through the hero); hitboxes and projectiles on
     /// other layers still meet both. EnemyBase.InitializeColliders cannot do it: it runs before the hero is loaded.
     /// </summary>
     static void PassThroughHero()
     {
         Physics2D.IgnoreLayerCollision(LevelScene.Layers.Player, LevelScene.Layers.Enemy);
+        Physics2D.IgnoreLayerCollision(LevelScene.Layers.Player, LayerMask.NameToLayer("PlayerAlly"));
     }
 
     /// <summary>

@@ -17,8 +17,9 @@ public static class BattleSetup
     {
         GameHost.Boot();
         GameDataManager data = GameDataManager.instance;
-        // The main menu's start (MainMenuController.Start) reads the save files this way.
+        // The main menu's start (MainMenuController.Start) reads the save files this way and ends the preloader.
         data.Initialize();
+        InputControlManager.instance.isInPreloader = false;
         data.currentGameMode = mode;
         data.SetCurrentBoss(level);
         data.currentCharacter = hero;

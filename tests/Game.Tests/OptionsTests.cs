@@ -404,6 +404,7 @@ public class OptionsTests : World
         AssistManager.instance.AssistMenuItem("+");
         Assert.Equal(1f, GameDataManager.instance.playerHPMultiplier);
         Assert.Equal("100%", AssistManager.instance.playerHPMultiplierValueText.text);
+        Assert.False(GameDataManager.instance.assistUsed);
     }
 
     [Fact]
@@ -578,7 +579,7 @@ public class OptionsTests : World
     /// <summary>
     /// Presses Down, then Up (then Right, then Left, for a row of buttons), until the named item is selected.
     /// </summary>
-    static void MoveTo(string item)
+    internal static void MoveTo(string item)
     {
         foreach (KeyCode key in new[] { KeyCode.DownArrow, KeyCode.UpArrow, KeyCode.RightArrow, KeyCode.LeftArrow })
         {
@@ -588,7 +589,7 @@ public class OptionsTests : World
         Assert.Equal(item, Selected);
     }
 
-    static void Choose(string item)
+    internal static void Choose(string item)
     {
         MoveTo(item);
         Press(KeyCode.Return);

@@ -290,18 +290,18 @@ public class ResultsTests : World
     }
 
     /// <summary>
-    /// A story level's fight, as the story plays it: its opening dialogue (after the setup, if any), then the boss's last
+    /// A story level's fight, as the story plays it: its opening dialogue, then (after the setup, if any) the boss's last
     /// blow; returns once the victory screen asks for confirmation.
     /// </summary>
     static void WinStoryFight(int level, GameDataManager.CHARACTERS hero, Action setup = null)
     {
         BattleSetup.Enter(level, hero, GameDataManager.GAMEMODES.STORY);
-        setup?.Invoke();
         var dialogue = DialogueManager.instance;
         Assert.True(RunUntil(() => dialogue.isDialogueActive, 10f));
         while (dialogue.isDialogueActive)
             NextLine();
         Assert.True(RunUntil(() => BattleSetup.Manager.isInBattle && !BattleSetup.Boss.isOnHold, 30f));
+        setup?.Invoke();
         BattleSetup.Win();
         Assert.True(RunUntil(() => VictoryScreenManager.instance.victoryConfirmUI.activeSelf, 20f));
     }
@@ -315,7 +315,15 @@ public class ResultsTests : World
     [InlineData(true)]
     public void StoryEndingUnlocksBossRushAndTheHerosAchievements(bool assistUsed)
     {
-        WinStoryFight(12, GameDataManager.CHARACTERS.Assassin, () => GameDataManager.instance.assistUsed = assistUsed);
+        WinStoryFight(12, GameDataManager.CHARACTERS.Assassin, assistUsed ? () =>
+        {
+            Press(KeyCode.Escape);
+            OptionsTests.Choose("Assist");
+            OptionsTests.MoveTo("Player HP");
+            Press(KeyCode.RightArrow);
+            OptionsTests.Choose("Back");
+            Press(KeyCode.Escape);
+        } : null);
         var dialogue = DialogueManager.instance;
         Engine.Run(1f);
         Press(KeyCode.Return);

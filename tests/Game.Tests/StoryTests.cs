@@ -94,6 +94,24 @@ public class StoryTests : World
         Engine.Step();
     }
 
+    /// <summary>
+    /// The Assassin's story to the Creator's fight (Level_12, reached by dialogue 189), its opening dialogue played:
+    /// returns once the battle has released the boss.
+    /// </summary>
+    static BattleManager CreatorFight()
+    {
+        StartStory(GameDataManager.CHARACTERS.Assassin, "Tutorial");
+        Dialogue.StartDialogue(189);
+        PlayToEnd();
+        Assert.True(RunUntil(() => SceneIs("Level_12"), 5f));
+        Hero();
+        Assert.True(RunUntil(() => Dialogue.isDialogueActive, 5f));
+        PlayToEnd();
+        var battle = Object.FindObjectOfType<BattleManager>();
+        Assert.True(RunUntil(() => battle.isInBattle && !battle.enemyBase.isOnHold, 10f));
+        return battle;
+    }
+
     // ---- one test per job ----
 
     [Fact]
@@ -518,15 +536,7 @@ dialogue 1
     [Fact]
     public void CreatorFightStartsWithTheThreeAlliesUntilItsVictoryDialogue()
     {
-        StartStory(GameDataManager.CHARACTERS.Assassin, "Tutorial");
-        Dialogue.StartDialogue(189);
-        PlayToEnd();
-        Assert.True(RunUntil(() => SceneIs("Level_12"), 5f));
-        Hero();
-        Assert.True(RunUntil(() => Dialogue.isDialogueActive, 5f));
-        PlayToEnd();
-        var battle = Object.FindObjectOfType<BattleManager>();
-        Assert.True(RunUntil(() => battle.isInBattle && !battle.enemyBase.isOnHold, 10f));
+        BattleManager battle = CreatorFight();
         EnemyBase[] allies = { battle.enemyBaseAlly1, battle.enemyBaseAlly2, battle.enemyBaseAlly3 };
         Assert.Equal(new[] { EnemyBase.BOSSENEMIES.Paladin, EnemyBase.BOSSENEMIES.Archer, EnemyBase.BOSSENEMIES.Mage }, allies.Select(a => a.BossType));
         Assert.All(allies, ally => Assert.True(ally.gameObject.activeSelf && !ally.isOnHold));
@@ -535,6 +545,19 @@ dialogue 1
         Dialogue.StartDialogue(223);
         Assert.False(GameDataManager.instance.isWithAllies);
         Assert.Empty(Engine.Errors);
+    }
+
+    /// <summary>
+    /// The allies' bodies do not block the hero: once the Paladin has gone ahead, the hero walks through it.
+    /// </summary>
+    [Fact]
+    public void TheHeroWalksThroughItsAllies()
+    {
+        EnemyBase paladin = CreatorFight().enemyBaseAlly1;
+        PlayerControl hero = Hero();
+        Assert.True(RunUntil(() => paladin.transform.position.x > hero.transform.position.x + 5f, 3f));
+        Input.Hold(KeyCode.RightArrow);
+        Assert.True(RunUntil(() => hero.transform.position.x > paladin.transform.position.x + 1f, 2f));
     }
 
     /// <summary>
