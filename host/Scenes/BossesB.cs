@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -201,38 +200,14 @@ public static partial class BossBuilder
     }
 
     /// <summary>
-    /// What every boss here needs of its body: the hero passes through it, and it stands on its whole sole.
-    /// </summary>
-    static void Body(EnemyBase enemy)
-    {
-        PassThroughHero();
-        Feet(enemy);
-    }
-
-    /// <summary>
     /// The project's layer collision matrix (its settings file is missing): the hero's body and the bosses' and allies'
     /// pass through each other (the bosses dash, roll, teleport and dive through the hero); hitboxes and projectiles on
     /// other layers still meet both. EnemyBase.InitializeColliders cannot do it: it runs before the hero is loaded.
     /// </summary>
-    static void PassThroughHero()
+    static void Body(EnemyBase enemy)
     {
         Physics2D.IgnoreLayerCollision(LevelScene.Layers.Player, LevelScene.Layers.Enemy);
         Physics2D.IgnoreLayerCollision(LevelScene.Layers.Player, LayerMask.NameToLayer("PlayerAlly"));
-    }
-
-    /// <summary>
-    /// Ground points across the whole sole, not only its middle: a boss standing on a platform's edge is grounded.
-    /// </summary>
-    static void Feet(EnemyBase enemy)
-    {
-        var body = enemy.GetComponent<BoxCollider2D>();
-        float half = body.size.x / 2f - 0.1f;
-        LevelScene.SetField(enemy, "groundPoints", new[] { -half, 0f, half }.Select(x =>
-        {
-            Transform point = Ui.Obj("Ground Point", enemy.transform).transform;
-            point.localPosition = new Vector3(x, 0f, 0f);
-            return point;
-        }).ToArray());
     }
 
     /// <summary>
