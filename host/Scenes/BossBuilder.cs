@@ -124,7 +124,7 @@ public static partial class BossBuilder
         LevelScene.Layers.Register();
         GameObject root = Ui.Obj(spec.name + (ally ? " (Ally)" : ""));
         root.tag = "Enemy";
-        root.layer = ally ? LayerMask.NameToLayer("PlayerAlly") : LevelScene.Layers.Enemy;
+        root.layer = ally ? LevelScene.Layers.PlayerAlly : LevelScene.Layers.Enemy;
         Transform t = root.transform;
         t.position = position;
 

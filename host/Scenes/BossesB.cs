@@ -207,7 +207,7 @@ public static partial class BossBuilder
     static void Body(EnemyBase enemy)
     {
         Physics2D.IgnoreLayerCollision(LevelScene.Layers.Player, LevelScene.Layers.Enemy);
-        Physics2D.IgnoreLayerCollision(LevelScene.Layers.Player, LayerMask.NameToLayer("PlayerAlly"));
+        Physics2D.IgnoreLayerCollision(LevelScene.Layers.Player, LevelScene.Layers.PlayerAlly);
     }
 
     /// <summary>

@@ -170,13 +170,9 @@ public static class Pool
                 }
                 if (Fast(go.name))
                 {
-                    // Fast enough to pass through the hero between two steps: the ray check catches it.
-                    shot.projectileSpeed = new Vector2(2f, 0f);
-                    if (go.name == "Holy Spear")
-                    {
-                        // Out of its portal along its length (its up), through the floor it may rise from.
-                        shot.projectileSpeed = new Vector2(0f, 2f);
-                    }
+                    // Fast enough to pass through the hero between two steps: the ray check catches it. A Holy Spear
+                    // flies out of its portal along its length (its up), through the floor it may rise from.
+                    shot.projectileSpeed = go.name == "Holy Spear" ? new Vector2(0f, 2f) : new Vector2(2f, 0f);
                     go.AddComponent<DontGoThroughThings>().layerMask = (1 << LevelScene.Layers.Player) | (1 << LevelScene.Layers.Level);
                 }
                 shot.lifetime = 4f;
