@@ -3,10 +3,10 @@ using UnityEngine;
 
 /// <summary>
 /// Named pool of projectiles, effects and texts, so a battle does not create and destroy them all
-/// the time. GetObject hands out an inactive copy of the prefab with that name (the caller places
-/// it and activates it), making a new one when every copy is in use; DestroyObject gives one back
-/// by deactivating it under the pooler. A copy that deactivates itself is also free again from the
-/// next frame on.
+/// the time. GetObject hands out an inactive copy of the prefab with that name, placed as the
+/// prefab is (the caller may place it elsewhere, and activates it), making a new one when every
+/// copy is in use; DestroyObject gives one back by deactivating it under the pooler. A copy that
+/// deactivates itself is also free again from the next frame on.
 /// </summary>
 public class ObjectPooler : MonoBehaviour
 {
@@ -50,17 +50,21 @@ public class ObjectPooler : MonoBehaviour
             }
         }
 
+        GameObject prefab;
+        prefabsByName.TryGetValue(objectName, out prefab);
         foreach (GameObject pooledObject in pool)
         {
             if (!pooledObject.activeSelf && !IsHandedOutThisFrame(pooledObject))
             {
+                // Placed as a new copy is, where its prefab stands, not where it was last given back.
+                pooledObject.transform.localPosition = prefab.transform.localPosition;
+                pooledObject.transform.localRotation = prefab.transform.localRotation;
                 MarkHandedOut(pooledObject);
                 return pooledObject;
             }
         }
 
-        GameObject prefab;
-        if (!prefabsByName.TryGetValue(objectName, out prefab) || prefab == null)
+        if (prefab == null)
         {
             Debug.LogError("ObjectPooler: no pooled prefab named \"" + objectName + "\"");
             return null;

@@ -213,6 +213,33 @@ public class BossTestsB : World
     }
 
     /// <summary>
+    /// The Overlord's second side wave flies in from the side as its first does: the pool hands its eyeballs out again
+    /// where their prefab stands, not where they last hit the floor.
+    /// </summary>
+    [Fact]
+    public void OverlordSideWavesComeInFromTheSideAgain()
+    {
+        BattleSetup.Fight(10);
+        var drive = new BossDriver(BattleSetup.Boss);
+        int waves = 0;
+        float secondWave = 0f;
+        drive.Boss.EvCustomEvents[3] += () => { if (++waves == 2) secondWave = Time.time; };
+        var flying = new HashSet<EnemyProjectile>();
+        var starts = new List<Vector3>();
+        Assert.True(drive.RunUntil(() =>
+        {
+            var now = UnityEngine.Object.FindObjectsOfType<EnemyProjectile>().Where(s => s.name == "Eye Projectile Curve" || s.name == "Eye Projectile Curve Left").ToList();
+            if (waves == 2)
+                starts.AddRange(now.Where(s => !flying.Contains(s)).Select(s => s.transform.position));
+            flying = new HashSet<EnemyProjectile>(now);
+            return waves == 2 && Time.time > secondWave + 3f;
+        }, 60f));
+        Assert.Equal("OverlordPattern1", drive.Pattern);
+        Assert.NotEmpty(starts);
+        Assert.All(starts, start => Assert.True(Mathf.Abs(start.x) > 18f && start.y > 9f, start.ToString()));
+    }
+
+    /// <summary>
     /// The Merchant's charge against a hero standing near the left wall: it meets the side wall (SideWallMerchant)
     /// without an error, the wall's custom event 0 (beside the one its charge clip sends) starts its next charge, and
     /// it goes on attacking.
