@@ -95,17 +95,25 @@ public class StoryTests : World
     }
 
     /// <summary>
+    /// The Assassin's story to the level that a post-battle dialogue loads, until that level's opening dialogue is up.
+    /// </summary>
+    static void AssassinStoryTo(int dialogue, string level)
+    {
+        StartStory(GameDataManager.CHARACTERS.Assassin, "Tutorial");
+        Dialogue.StartDialogue(dialogue);
+        PlayToEnd();
+        Assert.True(RunUntil(() => SceneIs(level), 5f));
+        Hero();
+        Assert.True(RunUntil(() => Dialogue.isDialogueActive, 5f));
+    }
+
+    /// <summary>
     /// The Assassin's story to the Creator's fight (Level_12, reached by dialogue 189), its opening dialogue played:
     /// returns once the battle has released the boss.
     /// </summary>
     static BattleManager CreatorFight()
     {
-        StartStory(GameDataManager.CHARACTERS.Assassin, "Tutorial");
-        Dialogue.StartDialogue(189);
-        PlayToEnd();
-        Assert.True(RunUntil(() => SceneIs("Level_12"), 5f));
-        Hero();
-        Assert.True(RunUntil(() => Dialogue.isDialogueActive, 5f));
+        AssassinStoryTo(189, "Level_12");
         PlayToEnd();
         var battle = Object.FindObjectOfType<BattleManager>();
         Assert.True(RunUntil(() => battle.isInBattle && !battle.enemyBase.isOnHold, 10f));
@@ -512,12 +520,7 @@ dialogue 1
     [Fact]
     public void DarkestEchoFightHasTheMaliceLookUntilItsVictoryDialogue()
     {
-        StartStory(GameDataManager.CHARACTERS.Assassin, "Tutorial");
-        Dialogue.StartDialogue(168);
-        PlayToEnd();
-        Assert.True(RunUntil(() => SceneIs("Level_11"), 5f));
-        Hero();
-        Assert.True(RunUntil(() => Dialogue.isDialogueActive, 5f));
+        AssassinStoryTo(168, "Level_11");
         var looks = Object.FindObjectOfType<PostProcessManager>();
         Assert.Equal(PostProcessManager.POSTPROCESS_PROFILES.MALICE, looks.currentProfile);
         Assert.Contains("Camera look: Malice (on)", Output(Program.Show));
