@@ -187,6 +187,7 @@ public class AngelPattern4 : IEnemyState
                 }
                 else {
                     canAttack = false;
+                    attackCancelTimer = 0f;
 
                     enemyBase.otherAnimators[1].SetTrigger("Spear Thrust 2");
                 }
