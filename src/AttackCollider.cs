@@ -114,8 +114,10 @@ public class AttackCollider : MonoBehaviour {
         //If the attack is delayed, set delay timer
         if (delayHit) {
             delayHitTimer = delayAmount;
-            finishedDelay = false;
+            // Off during the delay; Update switches it on, so a target already inside is entered then.
+            GetComponent<Collider2D>().enabled = false;
         }
+        finishedDelay = false;
 
         // A hit spot may be struck again on each new activation.
         canHitEnemyHitSpot = true;
@@ -159,7 +161,7 @@ public class AttackCollider : MonoBehaviour {
     }
 
     private void OnTriggerEnter2D(Collider2D other) {
-        if (delayHit && finishedDelay) { return; }
+        if (delayHit && !finishedDelay) { return; }
 
         //If attack has hit already, return
         if (hitTimer > 0f) { return; }
