@@ -120,6 +120,7 @@ public class AudioManager : MonoBehaviour {
                 if (!doOnceSwitchMusicFadeIn) {
                     doOnceSwitchMusicFadeIn = true;
                     musicSource.clip = musicClips[nextMusicToSwitchTo];
+                    musicSource.loop = true;
                     musicSource.Play();
                     FadeInMusic();
                 }
@@ -309,9 +310,9 @@ public class AudioManager : MonoBehaviour {
         musicSource.Stop();
         musicSource.loop = false;
         musicSource.volume = musicVolume;
-        // PlayPhasedMusic resets the loop-point index to 0 and does not set it to musicIndex, so
-        // the loop points come from phasedMusic[0] until ChangePhasedMusicIndex is called.
-        phasedMusicIndex = 0;
+        // PlayPhasedMusic sets the loop-point index to musicIndex, so the loop points come from
+        // the played track until ChangePhasedMusicIndex is called.
+        phasedMusicIndex = musicIndex;
         musicSource.clip = phasedMusic[musicIndex].track;
         musicSource.Play();
         isPlayingPhasedMusic = true;
@@ -499,6 +500,7 @@ public class AudioManager : MonoBehaviour {
     }
 
     public void PlayNonLoopingMusic(int index) {
+        fadeOutNonLoopingMusic = false;
         nonLoopingMusicSource.volume = musicVolume;
         nonLoopingMusicSource.clip = musicClips[index];
         nonLoopingMusicSource.Play();
