@@ -144,15 +144,13 @@ public class CharacterControl : MonoBehaviour
 
         if (Input.GetKeyDown(KeyCode.LeftShift))
         {
-            if (!isGrounded)
+            if (!isGrounded && !hasAirDash)
             {
                 hasAirDash = true;
                 AirDash();
             }
         }
 
-        // Facing is set through localScale, while attacks, throws and dashes read the sprite's
-        // flipX.
         if (Input.GetAxisRaw("Horizontal") > 0 && !isAirDashing && !isMovementDisabled && !isNormalAttacking)
         {
             myTransform.localScale = new Vector3(1, 1, 1);
@@ -235,18 +233,20 @@ public class CharacterControl : MonoBehaviour
                 {
                     groundCheckTimer -= Time.deltaTime;
                 }
-                   
-                hasJumped = false;
-                isMovementDisabled = true;
-                Invoke("EnableMovement", 0.3f);
+                else
+                {
+                    hasJumped = false;
+                    isMovementDisabled = true;
+                    Invoke("EnableMovement", 0.3f);
+                }
             }
         }
     }
 
     private void WallDetect()
     {
-        // With scale x 1 the box is cast at leftSidePos; facing -1 uses rightSidePos.
-        if (myTransform.localScale.x == 1)
+        // With scale x -1 the box is cast at leftSidePos; facing 1 uses rightSidePos.
+        if (myTransform.localScale.x == -1)
         {
             isWallDetected = Physics2D.BoxCast(new Vector2(leftSidePos.position.x, leftSidePos.position.y), new Vector2(0.2f, 0.8f), 0f, Vector2.zero, 0.2f, wallMask.value);
         }
@@ -352,7 +352,7 @@ public class CharacterControl : MonoBehaviour
 
     private void WallJump()
     {
-        if (!mySpriteRenderer.flipX)
+        if (myTransform.localScale.x == 1)
         {
             myRigidbody2D.AddForce(new Vector2(1 * -wallJumpForce, 1 * wallJumpForce));
         }
@@ -367,7 +367,7 @@ public class CharacterControl : MonoBehaviour
         myRigidbody2D.velocity = Vector2.zero;
         isAirDashing = true;
 
-        if (mySpriteRenderer.flipX)
+        if (myTransform.localScale.x == -1)
         {
             myRigidbody2D.AddForce(Vector2.right * -airDashForce);
         }
@@ -414,7 +414,7 @@ public class CharacterControl : MonoBehaviour
 
             if (pIndex == 1)
             {
-                if (!mySpriteRenderer.flipX)
+                if (myTransform.localScale.x != -1)
                 {
                     pickupObject.transform.position = pickupR.position;
                 }
@@ -441,7 +441,7 @@ public class CharacterControl : MonoBehaviour
         // Undoes the +10 sorting order from PickUp.
         pickupRenderer.sortingOrder -= 10;
 
-        if (!mySpriteRenderer.flipX)
+        if (myTransform.localScale.x != -1)
         {
             pickupRigidBody.AddForce(new Vector2(throwForceX, throwForceY));
         }
@@ -476,7 +476,7 @@ public class CharacterControl : MonoBehaviour
             return;
         }
 
-        if (!mySpriteRenderer.flipX)
+        if (myTransform.localScale.x != -1)
         {
             enemyHit = Physics2D.BoxCast(new Vector2(normalAttackPos.position.x, normalAttackPos.position.y), new Vector2(normalAttackLength, 0.4f), 0f, Vector2.zero, 0.2f, enemyMask.value);
         }
@@ -492,7 +492,7 @@ public class CharacterControl : MonoBehaviour
 
             if(enemyRigidBody != null)
             {
-                if (mySpriteRenderer.flipX)
+                if (myTransform.localScale.x == -1)
                 {
                     enemyRigidBody.AddForce(new Vector2(-400f, 0f));
                 }
