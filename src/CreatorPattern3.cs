@@ -708,6 +708,7 @@ public class CreatorPattern3 : IEnemyState {
     private void StartCreatorFunction() {
         spawningFunctions = true;
         functionCounter = 0;
+        spawnFunctionDelayTimer = 0;
     }
 
     /// <summary>
