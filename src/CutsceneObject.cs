@@ -89,7 +89,7 @@ public class CutsceneObject : MonoBehaviour
                 dir = 1;
             }
         }
-        lastDir = dir;
+        lastDir = 99;
 
         if (isUsingSpringBones)
         {
