@@ -151,7 +151,7 @@ public class DialogueActor : MonoBehaviour
         doTweenInstance.DORestartById("FADEIN");
         if (isCharacter)
         {
-            doTweenInstance.DORestartById("INTROMOVE");
+            doTweenInstance.DORestartById(actorName == "Merchant" && currentPosition == ACTORPOSITIONS.LEFT ? "INTROMOVELEFT" : "INTROMOVE");
         }
         else
         {
@@ -632,7 +632,7 @@ public class DialogueActor : MonoBehaviour
     /// <summary>
     /// Loops while isTalking is set. Each pass plays a full mouth cycle of 0.08 or 0.13 second
     /// frames, so the talking stops only at the end of a cycle. An expression that matches no
-    /// branch makes the loop spin without yielding.
+    /// branch waits one frame per pass.
     /// </summary>
     private IEnumerator CorStartTalk()
     {
@@ -804,6 +804,10 @@ public class DialogueActor : MonoBehaviour
                 mouthImage2.gameObject.SetActive(false);
                 mouthImage.sprite = normalTalkSprites[1];
                 yield return new WaitForSeconds(0.08f);
+            }
+            else
+            {
+                yield return null;
             }
 
 
