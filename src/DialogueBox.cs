@@ -88,7 +88,7 @@ public class DialogueBox : MonoBehaviour
 
     public void MoveToChoice()
     {
-        doTweenInstance.DOPauseAllById("CHOICE");
+        doTweenInstance.DORestartById("CHOICE");
     }
 
     public void MoveToDefault()
