@@ -208,13 +208,13 @@ public class DialogueManager : MonoBehaviour
         }
         // In the Intro scene, while Skip is held and the intro has not been played, key presses do
         // not advance the dialogue. Holding Skip instead feeds the intro-skip timer below.
-        if (SceneManager.GetActiveScene().name == "Intro" && InputControlManager.instance.playerNavigationActions.Skip && !GameDataManager.instance.hasPlayedIntro)
+        if (SceneManager.GetActiveScene().name == "Intro" && InputControlManager.instance && InputControlManager.instance.playerNavigationActions.Skip && !GameDataManager.instance.hasPlayedIntro)
         {
             //dont skip in intro
         }
         else
         {
-            if (Input.anyKeyDown || InputControlManager.instance.playerNavigationActions.AnyKey.IsPressed)
+            if (Input.anyKeyDown || (InputControlManager.instance && InputControlManager.instance.playerNavigationActions.AnyKey.IsPressed))
             {
                 if (isDialogueActive)
                 {
@@ -229,7 +229,7 @@ public class DialogueManager : MonoBehaviour
 
         if (isCutscene)
         {
-            if(SceneManager.GetActiveScene().name == "Intro" && InputControlManager.instance.playerNavigationActions.Skip && !GameDataManager.instance.hasPlayedIntro)
+            if(SceneManager.GetActiveScene().name == "Intro" && InputControlManager.instance && InputControlManager.instance.playerNavigationActions.Skip && !GameDataManager.instance.hasPlayedIntro)
             {
                 // The hold time builds up only while Skip stays held. Releasing it reaches the
                 // else branch further down, which resets skipIntroTimer to 0.
@@ -252,7 +252,7 @@ public class DialogueManager : MonoBehaviour
             {
                 // Holding any key for more than one second fast-forwards the cutscene. Time, music
                 // and any playing movie all go to 3x.
-                if (Input.anyKey || InputControlManager.instance.playerNavigationActions.AnyKey)
+                if (Input.anyKey || (InputControlManager.instance && InputControlManager.instance.playerNavigationActions.AnyKey))
                 {
                     skipTimeTimer += Time.fixedUnscaledDeltaTime;
                     if (skipTimeTimer > 1)
@@ -568,6 +568,9 @@ public class DialogueManager : MonoBehaviour
                 if(currentDialogueActor == null)
                 {
                     Debug.LogError("Current actor with name: " + data.name + " not found.");
+                    lastDialogueActor = null;
+                    textHasBeenDisplayed = true;
+                    return;
                 }
 
                 // Expression keywords change the speaker's face. "shake" shakes only the speaker.
@@ -666,7 +669,8 @@ public class DialogueManager : MonoBehaviour
             // The UI selection is cleared before the buttons are shown. The number of choices must
             // not exceed choicesTexts or choicesButtons, or indexing will throw. Buttons are only
             // switched on here.
-            InputControlManager.instance.currentEventSystem.SetSelectedGameObject(null);
+            if (InputControlManager.instance)
+                InputControlManager.instance.currentEventSystem.SetSelectedGameObject(null);
             isChoiceOpen = true;
             for(int i = 0; i < _choices.Length; i++)
             {
