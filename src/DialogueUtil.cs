@@ -7,9 +7,8 @@ public class DialogueUtil : MonoBehaviour
 
     void Start()
     {
-        // Plays only when a DialogueManager instance exists; the playDialogueOnStart flag is not
-        // checked here.
-        if (DialogueManager.instance)
+        // Plays only when playDialogueOnStart is set and a DialogueManager instance exists.
+        if (playDialogueOnStart && DialogueManager.instance)
             DialogueManager.instance.PlayDialogue(dialogueToPlayOnStart);
     }
    
