@@ -265,7 +265,7 @@ public class EnemyAttackCollider : MonoBehaviour
 
             // Goldify, slow and burn are already applied at this point, so a dead player can still
             // receive them. Only the damage is skipped.
-            if (!player.isDead && !player.cantGetRollDamaged)
+            if (!player.isDead && !(player.cantGetRollDamaged && canGetRolled))
             {
                 // The cast truncates toward zero. For example, base 15 × 1.5 = 22.5 becomes 22.
                 int damage = (int)(enemyBase.GetDamage() * damageMultiplier);
@@ -295,14 +295,14 @@ public class EnemyAttackCollider : MonoBehaviour
             }
 
             // Each player collider ignores the enemy body right away and collides again 0.5 s
-            // later. Both coroutines run on this object, so disabling it during that window stops
-            // the re-enable step.
+            // later. Both coroutines run on the player, so disabling this object during that window
+            // does not stop the re-enable step.
             if (tempDisableCollision)
             {
                 foreach (Collider2D playerCol in player.playerColliders)
                 {
-                    StartCoroutine(ToggleIgnoreCollision(enemyBase.MyCollider2D, playerCol, true, 0f));
-                    StartCoroutine(ToggleIgnoreCollision(enemyBase.MyCollider2D, playerCol, false, 0.5f));
+                    player.StartCoroutine(ToggleIgnoreCollision(enemyBase.MyCollider2D, playerCol, true, 0f));
+                    player.StartCoroutine(ToggleIgnoreCollision(enemyBase.MyCollider2D, playerCol, false, 0.5f));
                 }
             }
 
