@@ -516,6 +516,8 @@ public class EnemyProjectile : MonoBehaviour
 			objectPooler = FindObjectOfType<ObjectPooler>();
 		}
 
+		enemyProjectileParticlePooler = objectPooler;
+
 		transform.localScale = new Vector3(projectileScale, projectileScale, 1);
 
 		if (hasTweenScript)
