@@ -113,6 +113,8 @@ public class FallingDebris : MonoBehaviour
 
 		currentHealth = health;
 		spriteRenderer.material = defaultMaterial;
+		isTakingDamage = false;
+		hasFinishedFlashing = true;
 
         hasHitGround = false;
 
@@ -323,8 +325,8 @@ public class FallingDebris : MonoBehaviour
 			}
 			if (playAudioOnHit) 
 			{
-				// Reads the on-enable round-robin flag, not isOnHitAudioRoundRobin.
-				if (isOnEnableAudioRoundRobin) 
+				// Reads the on-hit round-robin flag.
+				if (isOnHitAudioRoundRobin) 
 				{
 					PlayRoundRobinAudio (PLAY_AUDIO.ONHIT);
 				}
@@ -362,7 +364,7 @@ public class FallingDebris : MonoBehaviour
 			}
 			if (playAudioOnHit) 
 			{
-				if (isOnEnableAudioRoundRobin) 
+				if (isOnHitAudioRoundRobin) 
 				{
 					PlayRoundRobinAudio (PLAY_AUDIO.ONHIT);
 				}
@@ -377,7 +379,7 @@ public class FallingDebris : MonoBehaviour
 		{
 			if (playAudioOnHitGround) 
 			{
-				if (isOnEnableAudioRoundRobin) 
+				if (isOnHitGroundRoundRobin) 
 				{
 					PlayRoundRobinAudio (PLAY_AUDIO.ONHITLEVEL);
 				}
@@ -393,7 +395,7 @@ public class FallingDebris : MonoBehaviour
 		{
 			if (playAudioOnHitGround) 
 			{
-				if (isOnEnableAudioRoundRobin) 
+				if (isOnHitGroundRoundRobin) 
 				{
 					PlayRoundRobinAudio (PLAY_AUDIO.ONHITLEVEL);
 				}
