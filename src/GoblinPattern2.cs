@@ -38,7 +38,7 @@ public class GoblinPattern2 : IEnemyState
     private bool canTridentFury;
     private bool tridentFuryEnabled;
     private bool canJumpStab;
-    private float jumpStabCooldown;
+    private float jumpStabCooldown = 2.75f;
     private bool jumpStabEnabled;
 
     private bool isJumpAttack;
@@ -77,7 +77,7 @@ public class GoblinPattern2 : IEnemyState
             jumpBackCooldown = 1.25f;
             rangedAttackCooldown = 1.5f;
             backflipCooldown = 2.0f;
-            // Without a difficulty override, jumpStabCooldown stays 0. jumpStabTimer starts at
+            // Without a difficulty override, jumpStabCooldown stays 2.75. jumpStabTimer starts at
             // 2.75, so the first jump stab is available immediately.
             jumpStabCooldown = 1.75f;
             tridentFuryCooldown = 1.5f;
@@ -136,6 +136,8 @@ public class GoblinPattern2 : IEnemyState
         {
             attackRestTimer = attackRestCooldown;
             attackRest = true;
+            enemyBase.MyAnim.SetBool("IsJumpAttack", false);
+            isJumpAttack = false;
         }
 
         if (hasAchillesStab)
