@@ -313,8 +313,8 @@ public class GolemPattern1 : IEnemyState
 
                     for (int i = 0; i < enemyBase.otherColliders.Length; i++)
                     {
+                        collidersInitialState[i] = enemyBase.otherColliders[i].enabled;
                         enemyBase.otherColliders[i].enabled = false;
-                        collidersInitialState[i] = enemyBase.otherColliders[i];
 
                         if (collidersInitialState[i])
                         {
