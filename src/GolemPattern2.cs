@@ -250,9 +250,8 @@ public class GolemPattern2 : IEnemyState
                 // Restart state of intial colliders
                 for (int i = 0; i < enemyBase.otherColliders.Length; i++)
                 {
-                    // Every collider that existed when the boss walked back is re-enabled here,
-                    // whatever its enabled state was before, since collidersInitialState records
-                    // existence.
+                    // Every collider that was enabled when the boss walked back is re-enabled
+                    // here, since collidersInitialState records the enabled state.
                     if (collidersInitialState[i])
                     {
                         enemyBase.otherColliders[i].enabled = true;
@@ -304,11 +303,9 @@ public class GolemPattern2 : IEnemyState
                     // Disable all colliders temporarily
                     for (int i = 0; i < enemyBase.otherColliders.Length; i++)
                     {
+                        // Record whether the collider was enabled before disabling it.
+                        collidersInitialState[i] = enemyBase.otherColliders[i].enabled;
                         enemyBase.otherColliders[i].enabled = false;
-                        // The Collider2D reference is converted to bool through
-                        // UnityEngine.Object, which tests whether the object exists, not whether
-                        // it was enabled; the collider is disabled on the line before in any case.
-                        collidersInitialState[i] = enemyBase.otherColliders[i];
                         if (collidersInitialState[i])
                         {
                             enemyBase.otherColliders[i].enabled = false;
