@@ -75,10 +75,15 @@ public class InputControlManager : MonoBehaviour
         Debug.Log("Attached: " + inputName);
 
 
-        // Any device attach rebuilds both action sets with default bindings, dropping custom
-        // bindings loaded earlier.
+        // Any device attach rebuilds both action sets, carrying over the bindings loaded earlier.
+        string controllerBindings = playerControllerActions.Save();
+        string navigationBindings = playerNavigationActions.Save();
+        playerControllerActions.Destroy();
+        playerNavigationActions.Destroy();
         playerControllerActions = PlayerControllerActions.CreateWithDefaultBindings();
         playerNavigationActions = PlayerNavigationActions.CreateWithDefaultBindings();
+        playerControllerActions.Load(controllerBindings);
+        playerNavigationActions.Load(navigationBindings);
     }
 
     private void OnDeviceDetached(string inputName)

@@ -105,6 +105,11 @@ namespace InControl
             }
         }
 
+        internal static void UnregisterSet(PlayerActionSet set)
+        {
+            sets.RemoveAll(reference => reference.TryGetTarget(out PlayerActionSet target) && target == set);
+        }
+
         /// <summary>Brings every live action set up to this frame.</summary>
         internal static void UpdateSets()
         {

@@ -44,6 +44,12 @@ namespace InControl
             get { return listeningAction != null; }
         }
 
+        /// <summary>Takes the set out of InputManager's per-frame update.</summary>
+        public void Destroy()
+        {
+            InputManager.UnregisterSet(this);
+        }
+
         protected PlayerAction CreatePlayerAction(string name)
         {
             return new PlayerAction(name, this);
