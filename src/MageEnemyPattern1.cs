@@ -153,6 +153,7 @@ public class MageEnemyPattern1 : IEnemyState
     {
         enemyBase.EvEndAttack -= AttackEnded;
         enemyBase.EvEnterAttack -= AttackEntered;
+        enemyBase.EvEndJump -= OnGrounded;
         enemyBase.EvCustomEvents[0] -= Tier1Spell;
         enemyBase.EvCustomEvents[1] -= Tier2Spell;
         enemyBase.EvCustomEvents[2] -= Tier3Spell;
@@ -412,7 +413,7 @@ public class MageEnemyPattern1 : IEnemyState
                     }
                     else //temp fix for locking camera bounds compared to old system that damaged the player if they were at the corners
                     {
-                        if (enemyBase.transform.position.x > 15.0f || enemyBase.transform.position.x < -15.0f || distInBetween < 12.0f)                        
+                        if (enemyBase.transform.position.x > 15.0f || enemyBase.transform.position.x < -15.0f || distInBetween >= 12.0f)                        
                         {
                             StopWalking();
                         }
