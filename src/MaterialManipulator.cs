@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 public class MaterialManipulator : MonoBehaviour 
 {
@@ -13,6 +14,17 @@ public class MaterialManipulator : MonoBehaviour
 
     public float floatTransitionMultiplier = 1;
 
+    private Dictionary<string, Coroutine> floatCoroutines = new Dictionary<string, Coroutine>();
+
+    private void StopFloatCoroutine(string floatName)
+    {
+        Coroutine running;
+        if (floatCoroutines.TryGetValue(floatName, out running) && running != null)
+        {
+            StopCoroutine(running);
+        }
+    }
+
     public void SetMaterialFloat(string floatName, float floatValue)
     {
         Debug.Log("ID: " + ID);
@@ -21,14 +33,15 @@ public class MaterialManipulator : MonoBehaviour
 
     public void FloatZeroToOne(string floatName)
     {
-        // Calls are not cancelled, so starting both directions at once leaves them fighting over
-        // the value.
-        StartCoroutine(CorFloatZeroToOne(floatName));
+        // A running transition on the same float is stopped before the new one starts.
+        StopFloatCoroutine(floatName);
+        floatCoroutines[floatName] = StartCoroutine(CorFloatZeroToOne(floatName));
     }
 
     public void FloatOneToZero(string floatName)
     {
-        StartCoroutine(CorFloatOneToZero(floatName));
+        StopFloatCoroutine(floatName);
+        floatCoroutines[floatName] = StartCoroutine(CorFloatOneToZero(floatName));
     }
 
     IEnumerator CorFloatZeroToOne(string floatName)
