@@ -268,6 +268,8 @@ public class MerchantEnemyPattern1 : IEnemyState
                 canChargeAttack = false;
                 chargeCounter = 0;
                 doChargeEndOnce = false;
+                chargingDelayTimer = 0;
+                doOnceChargeDelay = false;
                 enemyBase.MyAnim.SetBool("IsCharging", true);
                 enemyBase.MyAnim.SetTrigger("ChargeAttack");
                 // The normal speed is saved so AttackEnded can restore it after the charge, when
