@@ -172,6 +172,7 @@ public class MushroomPattern2 : IEnemyState
             // 2.3 seconds, and 1.95 on Heroic.
             attackRestTimer = attackRestCooldown + 1.3f;
             attackRest = true;
+            hasPoisonPollen = false;
         }
     }
 
