@@ -656,11 +656,11 @@ public class OverlordPattern1 : IEnemyState
     void Rest()
     {
         // After a wavy drop attack the rest is always 1.5 seconds, whatever the difficulty.
-        // lastIsDropWavy is never reset, so once a wavy drop has been used every later rest is 1.5
-        // seconds.
+        // lastIsDropWavy is reset here, so only the rest right after a wavy drop is 1.5 seconds.
         if (lastIsDropWavy)
         {
             attackRestTimer = 1.5f;
+            lastIsDropWavy = false;
         }
         else
         {
