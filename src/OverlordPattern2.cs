@@ -390,10 +390,11 @@ public class OverlordPattern2 : IEnemyState
     private void Rest()
     {
         // After the wavy drop attack the rest is a fixed 1.5 s on every difficulty, and
-        // attackRestCooldown is ignored. lastIsDropWavy is only ever set to true in this class.
+        // attackRestCooldown is ignored. lastIsDropWavy is cleared once that rest is set.
         if (lastIsDropWavy)
         {
             attackRestTimer = 1.5f;
+            lastIsDropWavy = false;
         }
         else
         {
