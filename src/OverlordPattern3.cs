@@ -189,7 +189,7 @@ public class OverlordPattern3 : IEnemyState
         else if (canfirePillar && HasFinishedAttacking() && firePillarEnabled)
         {
             canfirePillar = false;
-            enemyBase.otherAnimators[0].SetTrigger("Flame Pillar");
+            enemyBase.otherAnimators[doPattern3Init ? 1 : 0].SetTrigger("Flame Pillar");
         }
         else if (canDropGiantEyeball && HasFinishedAttacking())
         {
