@@ -41,8 +41,8 @@ public class PaladinEnemyPattern1 : IEnemyState
     {
         this.enemyBase = enemyBase;
 
-        // These handlers must be removed in Exit; EvEndJump is added here but Exit does not remove
-        // it, so OnGrounded stays subscribed after this state ends.
+        // These handlers must be removed in Exit, including EvEndJump, so OnGrounded does not stay
+        // subscribed after this state ends.
         enemyBase.EvEndAttack += AttackEnded;
         enemyBase.EvEnterAttack += AttackEntered;
         enemyBase.EvEndJump += OnGrounded;
@@ -153,6 +153,7 @@ public class PaladinEnemyPattern1 : IEnemyState
     {
         enemyBase.EvEndAttack -= AttackEnded;
         enemyBase.EvEnterAttack -= AttackEntered;
+        enemyBase.EvEndJump -= OnGrounded;
         enemyBase.EvCustomEvents[0] -= ChargedAttack;
     }
 
