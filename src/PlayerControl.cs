@@ -1489,9 +1489,9 @@ public class PlayerControl : MonoBehaviour
                 }
                 else
                 {
-                    // This branch is only entered when not grounded, so the grounded test here
-                    // never holds inside it. The air-cast limit is applied at input time instead.
-                    if (currentClass == CHARACTERCLASS.Mage && castAirOnce && !isFlight && flightEnded && grounded)
+                    // This branch is only entered when not grounded. A mage who has already used
+                    // the air cast is stopped here unless in flight.
+                    if (currentClass == CHARACTERCLASS.Mage && castAirOnce && !isFlight)
                     {
                         return;
                     }
@@ -1846,6 +1846,7 @@ public class PlayerControl : MonoBehaviour
                     {
                         hasDoubleJumped = false;
                     }
+                    doubleJump = false;
                     castAirOnce = false;
                     // hasJumped is set on every frame with no ground contact, not only after a
                     // jump. Walking off a ledge therefore also plays the landing effect and sound
@@ -2116,8 +2117,7 @@ public class PlayerControl : MonoBehaviour
         }
 
         // Only the Archer clears doubleJump every frame. For the other classes the request
-        // persists until the double jump actually triggers, and hasDoubleJumped stops it
-        // repeating.
+        // persists until the player lands, and hasDoubleJumped stops it repeating in the air.
         if (currentClass == CHARACTERCLASS.Archer)
         {
             doubleJump = false;
@@ -2370,6 +2370,7 @@ public class PlayerControl : MonoBehaviour
             // damage but give no invulnerability flash.
             if (goldifiedHitCount == 2)
             {
+                goldificationTimer = 0f;
                 RemoveGoldification();
             }
         }
