@@ -247,9 +247,10 @@ public class PlayerProjectile : MonoBehaviour {
 
 		tempProjectileSpeed = projectileSpeed;
 
+		spriterenderer = GetComponent<SpriteRenderer> ();
+
 		if (hasFade) {
 			tweenSpriteRendererAlpha = GetComponent<TweenSpriteRendererAlpha> ();
-			spriterenderer = GetComponent<SpriteRenderer> ();
 			// Faded projectiles start fully transparent so the fade-in tween has something to ramp
 			// from.
 			spriterenderer.color = new Color (1f, 1f, 1f, 0f);
@@ -280,15 +281,15 @@ public class PlayerProjectile : MonoBehaviour {
 
 	/// <summary>
 	/// Only pooled projectiles expire here; a projectile with isObjectPooled false never counts
-	/// down or returns itself.
+	/// down its lifetime or returns itself.
 	/// </summary>
 	void HandleLifetimeAndTimers () {
-		if (!isObjectPooled) {
-			return;
-		}
-
 		if (hitTimer > 0.0f) {
 			hitTimer -= Time.deltaTime;
+		}
+
+		if (!isObjectPooled) {
+			return;
 		}
 
 		if (lifetime > 0.0f) {
@@ -552,9 +553,8 @@ public class PlayerProjectile : MonoBehaviour {
 			}
 			
 			if (other.GetComponent<EnemyHitSpot> ()) {
-				// The enemy is found with a scene-wide search, not from the particle's collision
-				// target.
-				EnemyBase enemyBase = FindObjectOfType<EnemyBase> ();
+				// The enemy is taken from the hit spot the particle collided with.
+				EnemyBase enemyBase = other.GetComponent<EnemyHitSpot> ().enemyBase;
 				if (enemyBase.isFar || enemyBase.isDead || enemyBase.isOnHold) {
 					return;
 				}
@@ -720,10 +720,10 @@ public class PlayerProjectile : MonoBehaviour {
 
 		fallingDebris.DealDamage (damage);
 
-		// Both checks read the enemyBase field set in Initialize, not the debris.
-		if (spawnCriticalEffectOnHit && !enemyBase.isDead && isCrit && criticalEffectObject != string.Empty && criticalEffectObject != null) {
+		// The critical effect replaces the normal hit effect on debris.
+		if (spawnCriticalEffectOnHit && isCrit && criticalEffectObject != string.Empty && criticalEffectObject != null) {
 			SpawnObjectAtPosition (criticalEffectObject);
-		} else if (spawnHitEffectOnHit && !enemyBase.isDead) {
+		} else if (spawnHitEffectOnHit) {
 			SpawnObjectAtPosition (hitEffectName);
 		}
 
