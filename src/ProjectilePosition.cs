@@ -38,7 +38,7 @@ public class ProjectilePosition : MonoBehaviour
                 // Writes only when y has drifted from yValue.
                 if(myTransform.position.y != yValue)
                 {
-                    myTransform.position = new Vector3(myTransform.localPosition.x, yValue, myTransform.localPosition.z);
+                    myTransform.position = new Vector3(myTransform.position.x, yValue, myTransform.position.z);
                 }
             }
             else
