@@ -14,7 +14,7 @@ public class RockShield : MonoBehaviour {
 	Transform targetTransform;
 
 	void Awake () {
-		// An enemy shield follows the ally owning its attack collider; with no collider it follows
+		// An enemy shield follows the ally owning its attack collider; otherwise it follows
 		// the first EnemyBase found.
 		if (!isEnemyRockShield) {
 			targetTransform = FindObjectOfType<PlayerControl> ().transform;
@@ -23,6 +23,8 @@ public class RockShield : MonoBehaviour {
 			if (attackCollider) {
 				if (attackCollider.isFromPlayerAlly) {
 					targetTransform = attackCollider.playerAllyEnemyBase.transform;
+				} else {
+					targetTransform = FindObjectOfType<EnemyBase> ().transform;
 				}
 			} else {
 				targetTransform = FindObjectOfType<EnemyBase> ().transform;
@@ -36,6 +38,7 @@ public class RockShield : MonoBehaviour {
 			sprite.color = new Color (sprite.color.r, sprite.color.g, sprite.color.b, 0.0f);
 		}
 		StartCoroutine (FadeInSprites ());
+		timer = 0.0f;
 		StartCoroutine (StartTimer ());
 	}
 
@@ -60,7 +63,7 @@ public class RockShield : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// timer is never reset, so on a later enable the wait only covers whatever time is left.
+	/// timer is reset on each enable, so every enable waits the full secondsTillFade.
 	/// </summary>
 	float timer;
 
