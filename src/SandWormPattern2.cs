@@ -227,6 +227,7 @@ public class SandWormPattern2 : IEnemyState { //Quicksand
                 if (!doOnce)
                 {
                     doOnce = true;
+                    isDeath = true;
 
                     enemyBase.otherAnimators[1].SetBool("P2 Death", true);
                     enemyBase.PlayRoundRobinAudio(22);
