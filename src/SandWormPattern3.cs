@@ -201,6 +201,7 @@ public class SandWormPattern3 : IEnemyState
                 enemyBase.otherAnimators[1].SetTrigger("P3 Dive Attack");
                 doOnceBurrowOutReposition = false;
                 diveCounter = 0;
+                divingAttackCounter = 0;
                 hasFinishedDiving = false;
                 isDiveDownwards = false;
                 isDivingAttack = true;
