@@ -199,11 +199,12 @@ public class TutorialManager : MonoBehaviour
     /// </summary>
     private void SetButtonGraphics(PlayerAction pAction, UIButtonGraphic button1, UIButtonGraphic button2)
     {
-        // An action with zero bindings also lands here and throws when reading binding 0.
+        // An action with zero bindings also lands here; binding 0 is read only when it exists.
         if (pAction.Bindings.Count <= 1)
         {
             button2.gameObject.SetActive(false);
-            button1.SetButtonSprite(pAction.Bindings[0]);
+            if (pAction.Bindings.Count > 0)
+                button1.SetButtonSprite(pAction.Bindings[0]);
         }
         else
         {
@@ -222,7 +223,8 @@ public class TutorialManager : MonoBehaviour
         if (PCAction.Bindings.Count <= 1)
         {
             keyboard2.gameObject.SetActive(false);
-            keyboard1.SetText(PCAction.Bindings[0].Name);
+            if (PCAction.Bindings.Count > 0)
+                keyboard1.SetText(PCAction.Bindings[0].Name);
         }
         else
         {
