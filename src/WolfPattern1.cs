@@ -213,6 +213,7 @@ public class WolfPattern1 : IEnemyState {
                 }
                 else {
                     canAttack = false;
+                    attackCancelTimer = 0;
                     enemyBase.MyAnim.SetTrigger("Pounce");
                 }
             }
