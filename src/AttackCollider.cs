@@ -413,7 +413,7 @@ public class AttackCollider : MonoBehaviour {
         }
 
         if (playAudioOnHitDebris) {
-            if (isOnHitAudioRoundRobin) {
+            if (isOnHitGroundRoundRobin) {
                 PlayRoundRobinAudio(false);
             } else {
                 AudioManager.instance.sfxSource.PlayOneShot(audioClips[playAudioOnHitDebrisIndex], AudioManager.instance.sfxVolume);
