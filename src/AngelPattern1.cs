@@ -374,6 +374,7 @@ public class AngelPattern1 : IEnemyState
             else
             {
                 canAttack = false;
+                attackCancelTimer = 0;
                 enemyBase.otherAnimators[0].SetTrigger("Slash Right");
             }
 

@@ -262,6 +262,7 @@ public class AngelPattern2 : IEnemyState {
                 enemyBase.MoveTowardsTarget();
             } else {
                 canAttack = false;
+                attackCancelTimer = 0f;
                 enemyBase.otherAnimators[0].SetTrigger("Slash Right");
             }
         } else if (canReposition) {

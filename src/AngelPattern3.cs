@@ -293,6 +293,7 @@ public class AngelPattern3 : IEnemyState
             else
             {
                 canAttack = false;
+                attackCancelTimer = 0;
                 enemyBase.otherAnimators[0].SetTrigger("Slash Right");
             }
         }

@@ -277,6 +277,7 @@ public class WolfPattern2 : IEnemyState
             else
             {
                 canAttack = false;
+                attackCancelTimer = 0;
                 enemyBase.MyAnim.SetTrigger("Pounce");
             }
         }
