@@ -944,6 +944,7 @@ public class CreatorPattern1 : IEnemyState
     {
         spawningFunctions = true;
         functionCounter = 0;
+        spawnFunctionDelayTimer = 0;
 
     }
 

@@ -806,6 +806,7 @@ public class CreatorPattern2: IEnemyState
 	{
 		spawningFunctions = true;
 		functionCounter = 0;
+		spawnFunctionDelayTimer = 0;
 	}
 
 	private void StartCreatorProtocol()

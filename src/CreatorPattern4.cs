@@ -475,6 +475,7 @@ public class CreatorPattern4 : IEnemyState {
 	private void StartCreatorFunction() {
 		spawningFunctions = true;
 		functionCounter = 0;
+		spawnFunctionDelayTimer = 0;
 	}
 
 	private void StartCreatorProtocol() {

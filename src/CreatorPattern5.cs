@@ -566,6 +566,7 @@ public class CreatorPattern5 : IEnemyState
     {
         spawningFunctions = true;
         functionCounter = 0;
+        spawnFunctionDelayTimer = 0;
     }
 
     private void StartCreatorProtocol()
