@@ -452,6 +452,8 @@ public class CreatorPattern1 : IEnemyState
             chickenWalkCounter = 0;
 
             doChickenWalkEndOnce = false;
+            chargingDelayTimer = 0;
+            doOnceChickenWalkDelay = false;
 
             enemyBase.otherAnimators[0].SetBool("IsWalkingHeadbutt", true);
             enemyBase.otherAnimators[0].SetTrigger("StartWalkingHeadbutt");

@@ -336,6 +336,8 @@ public class CreatorPattern2: IEnemyState
 			canChickenWalk = false;
 			chickenWalkCounter = 0;
 			doChickenWalkEndOnce = false;
+			chargingDelayTimer = 0;
+			doOnceChickenWalkDelay = false;
 			enemyBase.otherAnimators[0].SetBool("IsWalkingHeadbutt", true);
 			enemyBase.otherAnimators[0].SetTrigger("StartWalkingHeadbutt");
 			tempMoveSpeedHolder = enemyBase.moveSpeed;
