@@ -190,12 +190,13 @@ public class MushroomPattern3 : IEnemyState
             isDiving = true;
         }
 
-        // The pollen adds 1.3 s to the rest. For example, Normal gives 1 + 1.3 = 2.3 s. This flag
-        // is never cleared here, so later attack ends also take this longer rest.
+        // The pollen adds 1.3 s to the rest. For example, Normal gives 1 + 1.3 = 2.3 s. The flag
+        // is cleared here, so only the pollen's own end takes this longer rest.
         if(hasPoisonPollen)
         {
             attackRestTimer = attackRestCooldown + 1.3f;
             attackRest = true;
+            hasPoisonPollen = false;
         }
     }
 
