@@ -303,7 +303,7 @@ public class MerchantEnemyPattern1 : IEnemyState
                 {
                     waitBeforeAvoidTimer -= Time.deltaTime;
                 }
-                else if (enemyBase.transform.position.x > 15 || enemyBase.transform.position.x < -15 || distInBetween < 8)
+                else if (enemyBase.transform.position.x > 15 || enemyBase.transform.position.x < -15 || distInBetween >= 8)
                 {
                     StopWalking();
                 }
