@@ -194,8 +194,8 @@ public class AssassinEnemyPattern1 : IEnemyState
     /// </summary>
     public void Exit()
     {
-        // The EvEndJump subscription made in Enter is not removed here.
         enemyBase.EvEndAttack -= AttackEnded;
+        enemyBase.EvEndJump -= OnGrounded;
         enemyBase.EvEnterAttack -= AttackEntered;
     }
     public void OnTriggerEnter(Collider2D other)

@@ -246,7 +246,7 @@ public class SlimeBossPattern1 : IEnemyState {
     }
 
     public void Exit() {
-        // Only the custom event handler is removed here; EvEndJump keeps its subscription.
+        enemyBase.EvEndJump -= JumpEnded;
         enemyBase.EvCustomEvents[0] -= Jump;
     }
 

@@ -208,6 +208,7 @@ public class SlimeBossPattern2 : IEnemyState {
     }
 
     public void Exit() {
+        enemyBase.EvEndJump -= JumpEnded;
         enemyBase.EvCustomEvents[0] -= Jump;
     }
 
