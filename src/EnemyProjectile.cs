@@ -1134,7 +1134,7 @@ public class EnemyProjectile : MonoBehaviour
 
 	void PlayerHit(PlayerControl playerControl, Collider2D other)
 	{
-		if (!playerControl.cantGetRollDamaged)
+		if (!(playerControl.cantGetRollDamaged && canGetRolled))
 		{
 			if (!playerControl.isDead)
 			{
