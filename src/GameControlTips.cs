@@ -129,8 +129,8 @@ public class GameControlTips : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows at most two bindings per action; any beyond the second are not displayed. An action
-    /// with zero bindings throws on Bindings[0].
+    /// Shows at most two bindings per action; any beyond the second are not displayed. Binding 0
+    /// is read only when it exists.
     /// </summary>
     private void SetButtonGraphics(PlayerAction pAction, UIButtonGraphic button1, UIButtonGraphic button2)
     {
@@ -139,7 +139,8 @@ public class GameControlTips : MonoBehaviour
             // With a single binding the second slot is hidden rather than left showing an older
             // sprite.
             button2.gameObject.SetActive(false);
-            button1.SetButtonSprite(pAction.Bindings[0]);
+            if (pAction.Bindings.Count > 0)
+                button1.SetButtonSprite(pAction.Bindings[0]);
         }
         else
         {
@@ -158,7 +159,8 @@ public class GameControlTips : MonoBehaviour
         if (PCAction.Bindings.Count <= 1)
         {
             keyboard2.gameObject.SetActive(false);
-            keyboard1.SetText(PCAction.Bindings[0].Name);
+            if (PCAction.Bindings.Count > 0)
+                keyboard1.SetText(PCAction.Bindings[0].Name);
         }
         else
         {
