@@ -175,12 +175,12 @@ public class GoblinPattern1 : IEnemyState
         {
             attackRestTimer = attackRestCooldown;
             attackRest = true;
+            enemyBase.MyAnim.SetBool("IsJumpAttack", false);
+            isJumpAttack = false;
         }
 
         if (hasAchillesStab)
         {
-            // isJumpAttack is set by Jump Back and never cleared. After the first jump back, every
-            // stab ending also clears the jump-attack animator flag.
             if (isJumpAttack)
                 enemyBase.MyAnim.SetBool("IsJumpAttack", false);
 

@@ -143,12 +143,12 @@ public class GoblinPattern3 : IEnemyState
         {
             attackRestTimer = attackRestCooldown;
             attackRest = true;
+            enemyBase.MyAnim.SetBool("IsJumpAttack", false);
+            isJumpAttack = false;
         }
 
         if (hasAchillesStab)
         {
-            // Only a jump-back-started stab clears IsJumpAttack here; isJumpAttack is never reset
-            // in this class, so once a jump back has happened this runs on every later stab.
             if (isJumpAttack)
                 enemyBase.MyAnim.SetBool("IsJumpAttack", false);
             hasAchillesStab = false;
