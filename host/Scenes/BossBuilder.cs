@@ -3,9 +3,9 @@ using Anima2D;
 using UnityEngine;
 
 /// <summary>
-/// What one boss needs beyond the common parts (scenes.md §3h): its pattern count, phase health, the highest
+/// What one boss needs beyond the common parts: its pattern count, phase health, the highest
 /// round-robin audio index its code plays, the array lengths its states index, and extras. The per-boss methods in
-/// BossesA.cs and BossesB.cs fill one of these.
+/// BossBuilder.Levels0To6.cs and BossBuilder.Levels7To12.cs fill one of these.
 /// </summary>
 public class BossSpec
 {
@@ -72,7 +72,8 @@ public class BossSpec
 /// Builds a boss as the level scene holds it: EnemyBase on a root object tagged "Enemy" with Animator (its controller),
 /// Rigidbody2D, a solid collider, AudioSource with the round-robin clips, an EnemyData asset, ground points, a
 /// Detection trigger at grandchild depth, hitbox children (EnemyAttackCollider), projectile positions, the arrays its
-/// states index, phases and phase health. The per-boss settings and controllers are in BossesA.cs and BossesB.cs.
+/// states index, phases and phase health. The per-boss settings and controllers are in BossBuilder.Levels0To6.cs and
+/// BossBuilder.Levels7To12.cs.
 /// </summary>
 public static partial class BossBuilder
 {

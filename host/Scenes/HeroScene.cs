@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
-/// The additive hero scenes "Paladin", "Archer", "Mage" and "Assassin" (scenes.md §3g): the hero tagged "Player" with
+/// The additive hero scenes "Paladin", "Archer", "Mage" and "Assassin": the hero tagged "Player" with
 /// PlayerControl (currentClass = the scene name), Rigidbody2D, Animator, colliders, hitboxes under a
 /// PlayerHitboxManager, a child sprite, camera anchor, ground points, particles, the Mage's arrays, and the on-screen
 /// touch buttons (MobileControllerHandler).

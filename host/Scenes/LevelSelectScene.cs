@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
-/// "Level Select" (free mode, scenes.md §3c): the level tower (LevelSelector, one glowing spot and one lock per
+/// "Level Select" (free mode): the level tower (LevelSelector, one glowing spot and one lock per
 /// level, clouds above the highest unlocked level), the camera that follows the cursor, and LevelSelectController's
 /// difficulty and hero panels, whose buttons call the controller's hover (on select) and click handlers.
 /// </summary>

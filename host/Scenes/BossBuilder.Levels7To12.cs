@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Per-boss settings, levels 7–12 and the story opponents (scenes.md §3h): patterns (= phases), the highest
+/// Per-boss settings, levels 7–12 and the story opponents: patterns (= phases), the highest
 /// round-robin audio index their code plays, the array lengths their states index, and extras.
 /// </summary>
 public static partial class BossBuilder

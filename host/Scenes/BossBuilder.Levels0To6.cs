@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Per-boss settings, levels 0–6 (scenes.md §3h): patterns (= phases), the highest round-robin audio index their code
+/// Per-boss settings, levels 0–6: patterns (= phases), the highest round-robin audio index their code
 /// plays (state files and EnemyBase's damage and death sounds), the array lengths their states index, and extras.
 /// </summary>
 public static partial class BossBuilder
