@@ -111,6 +111,40 @@ public class HeroTests : World
         Assert.Empty(Engine.Errors);
     }
 
+    /// <summary>
+    /// A double jump is spent on landing: the next plain jump does not play it again by itself.
+    /// </summary>
+    [Fact]
+    public void ADoubleJumpIsNotReplayedOnTheNextJump()
+    {
+        Fight(1, GameDataManager.CHARACTERS.Paladin);
+        PlayerControl hero = BattleSetup.Hero;
+        Press(KeyCode.Space);
+        Press(KeyCode.Space);
+        Assert.True(RunUntil(() => hero.grounded && hero.myRigidbody2D.velocity.y == 0f, 3f));
+
+        Press(KeyCode.Space);
+        Assert.False(hero.grounded);
+        Assert.True(RunUntil(() => hero.grounded, 3f));
+        Assert.Single(hero.myAnimator.triggerHistory, "IsDoubleJump");
+    }
+
+    /// <summary>
+    /// An airborne mage casts once per jump: a second press in the same jump casts nothing.
+    /// </summary>
+    [Fact]
+    public void AnAirborneMageCastsOncePerJump()
+    {
+        Fight(1, GameDataManager.CHARACTERS.Mage);
+        PlayerControl hero = BattleSetup.Hero;
+        Press(KeyCode.Space);
+        Press(KeyCode.J);
+        Engine.Run(0.4f);
+        Press(KeyCode.J);
+        Assert.False(hero.grounded);
+        Assert.Single(hero.myAnimator.triggerHistory, "MinorMagic");
+    }
+
     [Theory]
     [InlineData(GameDataManager.CHARACTERS.Archer, "arrow")]
     [InlineData(GameDataManager.CHARACTERS.Mage, "fire spell")]

@@ -364,6 +364,26 @@ public class OptionsTests : World
         Assert.Empty(Engine.Errors);
     }
 
+    /// <summary>
+    /// Plugging in a controller keeps a key rebound before: it still presses its action.
+    /// </summary>
+    [Fact]
+    public void PluggingInAControllerKeepsAReboundKey()
+    {
+        OpenOptionsFromTitle();
+        Choose("Controls");
+        Press(KeyCode.Return);
+        Press(KeyCode.P);
+
+        InputManager.AttachDevice(new InputDevice("Pad"));
+        Engine.Step();
+        Assert.Equal(new[] { "LeftArrow", "P" }, KeyNames(Actions.LeftPC));
+        Input.Hold(KeyCode.P);
+        Engine.Step();
+        Assert.True(Actions.LeftPC.IsPressed);
+        Assert.Empty(Engine.Errors);
+    }
+
     // ------------------------------------------------------------------ assist
 
     [Theory]

@@ -342,7 +342,7 @@ public class ResultsTests : World
 
     /// <summary>
     /// The arcade's last boss unlocks the hero's arcade achievement and boss rush; the notice shows
-    /// only on the first unlock.
+    /// only on the first unlock. The results play their music to the end.
     /// </summary>
     [Theory]
     [InlineData(GameDataManager.CHARACTERS.Archer, 16, false)]
@@ -363,6 +363,12 @@ public class ResultsTests : World
         Assert.True(data.bossRushEnabled);
         Assert.Equal(!bossRushWasOpen, EventNotifierManager.instance.notifierObject.activeSelf);
         Assert.True(ArcadeScreenManager.instance.arcadeFinishedPanel.activeSelf);
+
+        // The results music goes on past the fade that stopped the victory music.
+        Engine.Run(3f);
+        AudioManager audio = AudioManager.instance;
+        Assert.True(audio.nonLoopingMusicSource.isPlaying);
+        Assert.Same(audio.musicClips[9], audio.nonLoopingMusicSource.clip);
         Assert.Empty(Engine.Errors);
     }
 

@@ -257,6 +257,27 @@ done:
         Assert.Empty(Engine.Errors);
     }
 
+    /// <summary>
+    /// In the tutorial, binding Jump's only key to Attack 1 leaves Jump without a key; the legend
+    /// still follows and shows the key under Attack 1.
+    /// </summary>
+    [Fact]
+    public void TutorialLegendFollowsARebindThatLeavesAnActionWithoutAKey()
+    {
+        StartStory(GameDataManager.CHARACTERS.Paladin, "Tutorial");
+        var tutorial = Object.FindObjectOfType<TutorialManager>();
+        Hero();
+        Assert.True(RunUntil(() => tutorial.paladinActionsPanel.activeSelf, 3f));
+
+        Press(KeyCode.RightArrow);
+        OptionsManager.instance.controlsMenuIndex = 4;
+        OptionsManager.instance.RebindSelected();
+        Press(KeyCode.Space);
+        Assert.Empty(InputControlManager.instance.playerControllerActions.JumpPC.Bindings);
+        Assert.Contains("Space", new[] { tutorial.Attack1Keyboard1.buttonText.text, tutorial.Attack1Keyboard2.buttonText.text });
+        Assert.Empty(Engine.Errors);
+    }
+
     [Fact]
     public void Job30_CameraFxSwitchesTheProfileAndTheOptionTurnsItOff()
     {
