@@ -240,6 +240,30 @@ public class BossTestsB : World
     }
 
     /// <summary>
+    /// On Heroic the Overlord rests 1.5 s only right after its wavy drop: later in its first phase, with the hero
+    /// standing still, it attacks again within 1.3 s of an attack's end.
+    /// </summary>
+    [Fact]
+    public void OverlordRestsShortAgainAfterItsWavyDropOnHeroic()
+    {
+        BattleSetup.Fight(10, difficulty: DIFFICULTY.Heroic);
+        var drive = new BossDriver(BattleSetup.Boss);
+        Assert.True(drive.RunUntil(() => drive.CurrentState == "Wavy", 30f));
+        bool attacking = drive.Boss.Attack;
+        float ended = float.MaxValue;
+        Assert.True(drive.RunUntil(() =>
+        {
+            // A drop's second bounce follows its first at once, without a rest.
+            bool quick = drive.Boss.Attack && !attacking && Time.time - ended > 0.1f && Time.time - ended < 1.3f;
+            if (!drive.Boss.Attack && attacking)
+                ended = Time.time;
+            attacking = drive.Boss.Attack;
+            return quick;
+        }, 15f), "an attack starts within 1.3 s of the last one's end");
+        Assert.Equal("OverlordPattern1", drive.Pattern);
+    }
+
+    /// <summary>
     /// The Merchant's charge against a hero standing near the left wall: it meets the side wall (SideWallMerchant)
     /// without an error, the wall's custom event 0 (beside the one its charge clip sends) starts its next charge, and
     /// it goes on attacking.
@@ -346,6 +370,22 @@ public class BossTestsB : World
         Assert.True(drive.RunUntil(() => drive.Entered.Skip(from).Contains("StartStabbing"), 5f));
     }
 
+    /// <summary>
+    /// A charge ends with the Merchant near the hero standing still in the middle; its next charge, the hero 12 units
+    /// ahead, runs on without turning until it has come near the hero.
+    /// </summary>
+    [Fact]
+    public void MerchantNextChargeTurnsOnlyPastTheHero()
+    {
+        var drive = MerchantFight();
+        Transform boss = drive.Boss.transform, hero = drive.Hero.transform;
+        hero.position = new Vector3(0f, hero.position.y, 0f);
+        Assert.True(drive.RunUntil(() => drive.Entered.Count(e => e == "Charging") == 2, 120f));
+        bool right = drive.Boss.IsFacingRight();
+        hero.position = new Vector3(boss.position.x + (right ? 12f : -12f), hero.position.y, 0f);
+        Assert.False(drive.RunUntil(() => drive.Boss.IsFacingRight() != right, 1.2f), "it turns before reaching the hero");
+    }
+
     /// <summary>The Merchant's fight (the Assassin's story, Level_5) once it has begun, the player's assists chosen.</summary>
     static BossDriver MerchantFight()
     {
@@ -353,6 +393,23 @@ public class BossTestsB : World
         Assert.True(drive.RunUntil(() => NextLine() || drive.Pattern == "MerchantEnemyPattern1", 60f));
         drive.UseAssists();
         return drive;
+    }
+
+    /// <summary>
+    /// Resting after a spell, the Mage backs away from a hero standing still 10 units off, and stops once 12 away.
+    /// </summary>
+    [Fact]
+    public void MageBacksAwayFromANearHeroWhileResting()
+    {
+        var drive = new BossDriver(StoryFight(GameDataManager.CHARACTERS.Archer, DIFFICULTY.Novice, 95, "Level_7"));
+        Assert.True(drive.RunUntil(() => NextLine() || drive.Boss.Attack, 60f));
+        Assert.True(drive.RunUntil(() => !drive.Boss.Attack, 10f));
+        Transform boss = drive.Boss.transform, hero = drive.Hero.transform;
+        hero.position = new Vector3(boss.position.x - 10f, hero.position.y, 0f);
+        Animator anim = drive.Boss.MyAnim;
+        Assert.True(drive.RunUntil(() => anim.GetBool("IsWalkingBack"), 0.5f), "it backs away");
+        Assert.True(drive.RunUntil(() => !anim.GetBool("IsWalkingBack"), 1f), "it stops");
+        Assert.InRange(Vector2.Distance(boss.position, hero.position), 12f, 12.5f);
     }
 
     /// <summary>
