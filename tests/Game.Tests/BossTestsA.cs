@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -123,6 +125,37 @@ public class BossTestsA : World
     }
 
     /// <summary>
+    /// Each time the Wolf gets ready to pounce it stays ready its full 3 s unless it pounces: against a hero standing
+    /// still, a readiness (its pattern's canAttack) that ends without a pounce has lasted at least 2.9 s.
+    /// </summary>
+    [Fact]
+    public void WolfStaysReadyToPounceItsFullThreeSeconds()
+    {
+        BossDriver drive = Enter(0, GameDataManager.DIFFICULTY.Novice);
+        object pattern = typeof(EnemyBase).GetField("currentState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(drive.Boss);
+        FieldInfo canAttack = pattern.GetType().GetField("canAttack", BindingFlags.Instance | BindingFlags.NonPublic);
+        bool ready = false;
+        float since = 0f;
+        int pounces = 0;
+        var lapsed = new List<float>();
+        drive.RunUntil(() =>
+        {
+            bool now = (bool)canAttack.GetValue(pattern);
+            int n = drive.Entered.Count(e => e == "Pounce");
+            if (now && !ready)
+                since = Time.time;
+            if (ready && !now && n == pounces)
+                lapsed.Add(Time.time - since);
+            ready = now;
+            pounces = n;
+            return false;
+        }, 20f);
+        Assert.True(pounces >= 3, pounces + " pounces");
+        Assert.All(lapsed, span => Assert.True(span >= 2.9f, "ready for only " + span.ToString("F2") + " s"));
+        Assert.False(drive.Hero.isDead);
+    }
+
+    /// <summary>
     /// The hub's wolf fight (story): from the hub's start, the player walks on through its dialogues (the opening,
     /// the path event, the wolf event, whose STARTWOLFBATTLE starts the fight); the Wolf fights in the hub's arena
     /// (centred at x = -26, its charge turning 24 units either side of it).
@@ -218,6 +251,34 @@ public class BossTestsA : World
         Assert.Equal(nightmare, drive.Shots.ContainsKey("Laser"));
     }
 
+    /// <summary>
+    /// When the Golem walks into the background and back, in either phase, its body parts' colliders (otherColliders)
+    /// come back as they were before it walked off (in phase 2 the chest's on, the plate's off), not all switched on;
+    /// meanwhile the player keeps the hero away from it.
+    /// </summary>
+    [Fact]
+    public void GolemBodyPartsComeBackFromTheBackgroundAsTheyWere()
+    {
+        BossDriver drive = Enter(4, GameDataManager.DIFFICULTY.Novice);
+        Collider2D[] parts = drive.Boss.otherColliders;
+        for (int phase = 1; phase <= 2; phase++)
+        {
+            if (phase == 2)
+                Assert.True(drive.DepletePhase(30f) && drive.RunUntilPhase(2, 15f), "phase 2");
+            bool[] before = null;
+            Assert.True(drive.RunUntil(() =>
+            {
+                KeepAway(drive);
+                if (!drive.Boss.isFar)
+                    before = parts.Select(part => part.enabled).ToArray();
+                return drive.Boss.isFar;
+            }, 60f), "walks off in phase " + phase);
+            Assert.True(drive.RunUntil(() => KeepAway(drive) && !drive.Boss.isFar, 60f), "comes back in phase " + phase);
+            Input.ReleaseAll();
+            Assert.Equal(before, parts.Select(part => part.enabled).ToArray());
+        }
+    }
+
 
 
     [Theory]
@@ -237,7 +298,7 @@ public class BossTestsA : World
         Assert.True(drive.Boss.otherAnimators[0].GetCurrentAnimatorStateInfo(0).IsName("Intro"));
         FightThrough(drive, "SandWormPattern1: Body Slam@near",
             "SandWormPattern2: P2 Intro, $Worm Tail Projectile",
-            "SandWormPattern3: P3 Intro, P3 Dive Attack, IsDivingAttack, P3 BurrowOut" + (tail ? ", $Worm Tail Projectile" : ""));
+            "SandWormPattern3: P3 Intro, P3 Dive Attack, IsDivingAttack, P3 BurrowOut, P3 Dive Attack, IsDivingAttack, P3 BurrowOut" + (tail ? ", $Worm Tail Projectile" : ""));
         Assert.Equal(tail, drive.ShotLog.Contains("SandWormPattern3:Worm Tail Projectile"));
     }
 
@@ -248,5 +309,33 @@ public class BossTestsA : World
         BossDriver drive = Enter(6, GameDataManager.DIFFICULTY.Novice);
         FightThrough(drive, "GoblinPattern1: Trident Thrust, Trident Throw", "GoblinPattern2: Back Flip@near, Achilles Stab, Trident Fury",
             "GoblinPattern3: Powering Up, Coin Rain Gesture");
+    }
+
+    /// <summary>
+    /// On Novice too the Goblin's jump stab waits its cooldown: in its second phase, with the player keeping the hero
+    /// about 12.5 units off (the stab's reach), no two jump stabs come less than 2.75 s apart.
+    /// </summary>
+    [Fact]
+    public void GoblinJumpStabWaitsItsCooldownOnNovice()
+    {
+        BossDriver drive = Enter(6, GameDataManager.DIFFICULTY.Novice);
+        Assert.True(drive.DepletePhase(30f) && drive.RunUntilPhase(2, 15f));
+        int from = drive.Entered.Count;
+        var stabs = new List<float>();
+        drive.RunUntil(() =>
+        {
+            float dx = drive.Hero.transform.position.x - drive.Boss.transform.position.x;
+            bool back = Mathf.Abs(dx) < 12.3f;
+            Input.ReleaseAll();
+            if (back || Mathf.Abs(dx) > 12.7f)
+                Input.Hold((dx > 0f) == back ? KeyCode.RightArrow : KeyCode.LeftArrow);
+            if (drive.Entered.Skip(from).Count(e => e == "Jump Stab") > stabs.Count)
+                stabs.Add(Time.time);
+            return false;
+        }, 6f);
+        Input.ReleaseAll();
+        Assert.NotEmpty(stabs);
+        for (int i = 1; i < stabs.Count; i++)
+            Assert.True(stabs[i] - stabs[i - 1] >= 2.75f, "jump stabs " + (stabs[i] - stabs[i - 1]) + " s apart");
     }
 }
