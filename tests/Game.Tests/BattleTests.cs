@@ -69,7 +69,7 @@ public static class BattleSetup
 }
 
 /// <summary>
-/// Jobs 11 (battle flow and HUD), 14 (hazards and projectiles), 15 (allies) and 37 (battle presentation).
+/// The battle flow and HUD, hazards and projectiles, allies and the battle's presentation.
 /// </summary>
 public class BattleTests : World
 {

@@ -5,7 +5,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Job 12 (playing the hero) and the rules it rests on. The hero's animator plays its controller (host's HeroScene):
+/// Playing the hero and the rules it rests on. The hero's animator plays its controller (host's HeroScene):
 /// its states' behaviours and its clips' hitbox, arrow and spell events come from running frames.
 /// </summary>
 public class HeroTests : World

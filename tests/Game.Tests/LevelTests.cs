@@ -5,7 +5,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Jobs 9 (free-mode level select) and 10 (entering a stage).
+/// The free-mode level select and entering a stage.
 /// </summary>
 public class LevelTests : World
 {

@@ -10,14 +10,14 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The start and the main menu (jobs 1-6, 26, 34-36), driven by keys through the scenes the host builds.
+/// The start and the main menu, driven by keys through the scenes the host builds.
 /// </summary>
 public class MenuTests : World
 {
     // ---- jobs ----
 
     [Fact]
-    public void Job01_BootShowsTheLogoThenLoadsTheMainMenu()
+    public void BootShowsTheLogoThenLoadsTheMainMenu()
     {
         GameHost.Boot();
         var preloader = Object.FindObjectOfType<PreloaderManager>();
@@ -31,7 +31,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job02_TitleAndMainMenu()
+    public void TitleAndMainMenu()
     {
         BootToMenu();
         var audio = AudioManager.instance;
@@ -63,7 +63,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job03_SaveSlotsShowEmptySavedAndCorrupted()
+    public void SaveSlotsShowEmptySavedAndCorrupted()
     {
         BootToMenu();
         WriteSave(1, data =>
@@ -92,7 +92,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job04_DeleteASaveSlot()
+    public void DeleteASaveSlot()
     {
         BootToMenu();
         WriteSave(0, data => data.timeElapsed = 10f);
@@ -113,7 +113,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job05_HeroAndDifficultyThenTheIntro()
+    public void HeroAndDifficultyThenTheIntro()
     {
         BootToMenu();
         Keys(KeyCode.Return, KeyCode.Return, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return);
@@ -131,7 +131,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job06_SettingsAreKeptAcrossTwoLaunches()
+    public void SettingsAreKeptAcrossTwoLaunches()
     {
         BootToMenu();
         Assert.True(File.Exists(Application.persistentDataPath + "TTSystemSav.boi"));
@@ -160,7 +160,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job26_CreditsReturnToTheMainMenu()
+    public void CreditsReturnToTheMainMenu()
     {
         BootToMenu();
         Keys(KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return, KeyCode.DownArrow, KeyCode.Return);
@@ -177,7 +177,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job34_OpenALink()
+    public void OpenALink()
     {
         BootToMenu();
         Keys(KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return);
@@ -187,7 +187,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job35_GiveawayPicksAWinner()
+    public void GiveawayPicksAWinner()
     {
         BootToMenu();
         var giveaway = Object.FindObjectOfType<TwitterGiveaway>();
@@ -201,7 +201,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void Job36_DemoHotkeysLoadTheBootSceneOrTheMainMenu()
+    public void DemoHotkeysLoadTheBootSceneOrTheMainMenu()
     {
         BootToMenu();
         var firstMenu = Menu;

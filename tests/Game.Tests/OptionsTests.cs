@@ -8,7 +8,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Options, controls, pause and assist menus, control tips and audio (jobs 7, 8, 20, 21, 29, 33), driven with the
+/// Options, controls, pause and assist menus, control tips and audio, driven with the
 /// keys a player uses: arrows move, Return clicks, Left/Right change a value, Escape is the menu key, Tab the tips.
 /// </summary>
 public class OptionsTests : World
@@ -16,7 +16,7 @@ public class OptionsTests : World
     // ------------------------------------------------------------------ jobs
 
     [Fact]
-    public void Job07_OptionsFromTheTitleChangeApplyAndSaveGameVideoAndAudio()
+    public void OptionsFromTheTitleChangeApplyAndSaveGameVideoAndAudio()
     {
         OpenOptionsFromTitle();
 
@@ -57,7 +57,7 @@ public class OptionsTests : World
     }
 
     [Fact]
-    public void Job08_ARebindShowsTheNewKeyAndIsKeptAfterARestart()
+    public void ARebindShowsTheNewKeyAndIsKeptAfterARestart()
     {
         OpenOptionsFromTitle();
         Choose("Controls");
@@ -78,7 +78,7 @@ public class OptionsTests : World
     }
 
     [Fact]
-    public void Job20_TheMenuKeyPausesTheBattleAndResumesIt()
+    public void TheMenuKeyPausesTheBattleAndResumesIt()
     {
         ToBattle();
         PauseMenuManager pause = PauseMenuManager.instance;
@@ -103,7 +103,7 @@ public class OptionsTests : World
     }
 
     [Fact]
-    public void Job21_AssistRaisesTheHeroAndTheBossAndTheGameSpeed()
+    public void AssistRaisesTheHeroAndTheBossAndTheGameSpeed()
     {
         ToBattle();
         PlayerControl hero = Object.FindObjectOfType<PlayerControl>();
@@ -135,7 +135,7 @@ public class OptionsTests : World
     }
 
     [Fact]
-    public void Job29_TitleMusicAndAmbienceThenTheBossMusicInItsPhase()
+    public void TitleMusicAndAmbienceThenTheBossMusicInItsPhase()
     {
         BootToTitle();
         AudioManager audio = AudioManager.instance;
@@ -160,7 +160,7 @@ public class OptionsTests : World
     }
 
     [Fact]
-    public void Job33_TheTipsKeyShowsTheHerosBindingsAndPauses()
+    public void TheTipsKeyShowsTheHerosBindingsAndPauses()
     {
         ToBattle();
         GameControlTips tips = InputControlManager.instance.gameControlTips.GetComponent<GameControlTips>();

@@ -17,7 +17,7 @@ public class ResultsTests : World
     // ---- one test per job ----
 
     [Fact]
-    public void Job16_VictoryCountsUpSavesTheHighScoreAndGoesToLevelSelect()
+    public void VictoryCountsUpSavesTheHighScoreAndGoesToLevelSelect()
     {
         BattleSetup.Fight(0);
         var victory = VictoryScreenManager.instance;
@@ -43,7 +43,7 @@ public class ResultsTests : World
     }
 
     [Fact]
-    public void Job17_DefeatWindowTriesTheLevelAgain()
+    public void DefeatWindowTriesTheLevelAgain()
     {
         BattleSetup.Fight(3);
         var victory = VictoryScreenManager.instance;
@@ -64,7 +64,7 @@ public class ResultsTests : World
     }
 
     [Fact]
-    public void Job18_ArcadeRunGoesThroughTheBossesInOrderToTheResults()
+    public void ArcadeRunGoesThroughTheBossesInOrderToTheResults()
     {
         BootToMenu();
         Keys(KeyCode.Return, KeyCode.DownArrow, KeyCode.Return, KeyCode.Return, KeyCode.Return);
@@ -103,7 +103,7 @@ public class ResultsTests : World
     }
 
     [Fact]
-    public void Job19_BossRushRunChainsShuffledBossesUntilADefeat()
+    public void BossRushRunChainsShuffledBossesUntilADefeat()
     {
         BootToMenu();
         GameDataManager data = GameDataManager.instance;
@@ -146,7 +146,7 @@ public class ResultsTests : World
     }
 
     [Fact]
-    public void Job27_AchievementIsKeptAcrossLaunchesAndNoticesShowInTurn()
+    public void AchievementIsKeptAcrossLaunchesAndNoticesShowInTurn()
     {
         UseDialogues("dialogue 1\n    message UNLOCKACHIEVEMENT|3\n");
         BootToMenu();
@@ -176,7 +176,7 @@ public class ResultsTests : World
     }
 
     [Fact]
-    public void Job28_LeaderboardsViewListsThePlatformScores()
+    public void LeaderboardsViewListsThePlatformScores()
     {
         BootToMenu();
         PlatformServices.UploadScore("Arcade", "Rival", 90000);

@@ -123,7 +123,7 @@ public class StoryTests : World
     // ---- one test per job ----
 
     [Fact]
-    public void Job22_DialogueShowsSpeakersAndSubtitlesAndBranchesOnTheChosenChoice()
+    public void DialogueShowsSpeakersAndSubtitlesAndBranchesOnTheChosenChoice()
     {
         UseDialogues(@"
 dialogue 1
@@ -173,7 +173,7 @@ done:
     }
 
     [Fact]
-    public void Job23_HubNpcAndEventsPlayTheirDialogueAndTheWolfEventStartsTheFight()
+    public void HubNpcAndEventsPlayTheirDialogueAndTheWolfEventStartsTheFight()
     {
         StartStory(GameDataManager.CHARACTERS.Paladin, "Level_0_HUB");
         PlayerControl hero = Hero();
@@ -210,7 +210,7 @@ done:
     }
 
     [Fact]
-    public void Job24_NewStoryGameGoesThroughTheIntroToTheTutorial()
+    public void NewStoryGameGoesThroughTheIntroToTheTutorial()
     {
         GameHost.Boot();
         Assert.True(RunUntil(() => SceneIs("MainMenu"), 15f));
@@ -231,7 +231,7 @@ done:
     }
 
     [Fact]
-    public void Job25_TutorialPlacesTheHeroShowsItsMovesAndFollowsRebindingAndThePauseMenuLeavesToTheHub()
+    public void TutorialPlacesTheHeroShowsItsMovesAndFollowsRebindingAndThePauseMenuLeavesToTheHub()
     {
         StartStory(GameDataManager.CHARACTERS.Paladin, "Tutorial");
         var tutorial = Object.FindObjectOfType<TutorialManager>();
@@ -279,7 +279,7 @@ done:
     }
 
     [Fact]
-    public void Job30_CameraFxSwitchesTheProfileAndTheOptionTurnsItOff()
+    public void CameraFxSwitchesTheProfileAndTheOptionTurnsItOff()
     {
         UseDialogues(@"
 dialogue 1
@@ -303,7 +303,7 @@ dialogue 1
     }
 
     [Fact]
-    public void Job32_LoadingTipsCrossFadeTheHerosTips()
+    public void LoadingTipsCrossFadeTheHerosTips()
     {
         StartStory(GameDataManager.CHARACTERS.Archer, "Tutorial");
         var tips = Object.FindObjectOfType<TipsHandler>();

@@ -9,14 +9,14 @@ using Xunit.Abstractions;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Boss fights of levels 0–6 (job 13): each from its level's start through every pattern to the victory screen, the
+/// Boss fights of levels 0–6: each from its level's start through every pattern to the victory screen, the
 /// animators playing the program's controllers and the hero's blows landing through its own swing (BossDriver).
 /// </summary>
-public class BossTestsA : World
+public class BossTestsLevels0To6 : World
 {
     readonly ITestOutputHelper output;
 
-    public BossTestsA(ITestOutputHelper output)
+    public BossTestsLevels0To6(ITestOutputHelper output)
     {
         this.output = output;
     }

@@ -7,14 +7,14 @@ using Xunit.Abstractions;
 using DIFFICULTY = GameDataManager.DIFFICULTY;
 
 /// <summary>
-/// Boss fights of levels 7–12 and the story bosses (jobs.md 13), from the level's start to the victory, the animators
+/// Boss fights of levels 7–12 and the story bosses, from the level's start to the victory, the animators
 /// playing the program's controllers and the hero's blows landing through its own swing (BossDriver).
 /// </summary>
-public class BossTestsB : World
+public class BossTestsLevels7To12 : World
 {
     readonly ITestOutputHelper output;
 
-    public BossTestsB(ITestOutputHelper output)
+    public BossTestsLevels7To12(ITestOutputHelper output)
     {
         this.output = output;
     }
