@@ -11,10 +11,6 @@ public class CutsceneObject : MonoBehaviour
     public string objectID;
     public bool isUsingSpringBones;
     public bool isInversed;
-    /// <summary>
-    /// Facing is 1 when positive X scale matches isInversed being false, and -1 otherwise.
-    /// </summary>
-    int dir = 1;
     int lastDir = 99;
     private int lastSetSpringBoneValue;
 
@@ -67,30 +63,6 @@ public class CutsceneObject : MonoBehaviour
 
     void Initialize()
     {
-        if(transform.localScale.x > 0)
-        {
-            if (!isInversed)
-            {
-                dir = 1;
-            }
-            else
-            {
-                dir = -1;
-            }
-        }
-        else
-        {
-            if (!isInversed)
-            {
-                dir = -1;
-            }
-            else
-            {
-                dir = 1;
-            }
-        }
-        lastDir = 99;
-
         if (isUsingSpringBones)
         {
             // Only filled when isUsingSpringBones is set; SetSpringBones would fail on a null

@@ -143,7 +143,6 @@ public class PlayerControl : MonoBehaviour
     [HideInInspector]
     public float iFrameTimer;
     bool isFlight;
-    bool flightEnded = true;
     float flightTimer;
     float flightTempGravityHolder;
     int currentElementIndex;
@@ -2901,7 +2900,6 @@ public class PlayerControl : MonoBehaviour
                     // out.
                     flightTimer = 5f;
                     isFlight = true;
-                    flightEnded = false;
                     mageFlightAudioSource.volume = AudioManager.instance.sfxVolume;
                     mageFlightAudioSource.Play();
                     break;
