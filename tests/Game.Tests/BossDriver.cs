@@ -20,6 +20,7 @@ using Object = UnityEngine.Object;
 ///   drive.RunUntilPhase(n, seconds)    frames until the boss is in its phase n (1 = first pattern) and released.
 ///   drive.RunUntilVictory(seconds)     DepletePhase through every phase, until BattleManager.hasConcluded.
 ///   drive.Pattern / PatternsSeen       the boss's state class ("WolfPattern1" ...), and every one it has been in.
+///   drive.State                        the boss's state object itself.
 ///   drive.Entered                      every state its animators entered (its own and its body parts'), in order.
 ///   drive.CurrentState                 the state playing ("Idle" when none); drive.CanHit: HitBoss would land now.
 ///   drive.AttacksStarted               attack states entered (the boss's Attack set by EnemyAttackBehaviour).
@@ -94,11 +95,13 @@ public class BossDriver
 
     public bool HeroHurt { get { return Hero && Hero.currentHealth < HeroStartHealth; } }
 
+    public object State { get { return stateField.GetValue(Boss); } }
+
     public string Pattern
     {
         get
         {
-            object state = stateField.GetValue(Boss);
+            object state = State;
             return state == null ? "" : state.GetType().Name;
         }
     }

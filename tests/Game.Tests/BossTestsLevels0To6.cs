@@ -132,7 +132,7 @@ public class BossTestsLevels0To6 : World
     public void WolfStaysReadyToPounceItsFullThreeSeconds()
     {
         BossDriver drive = Enter(0, GameDataManager.DIFFICULTY.Novice);
-        object pattern = typeof(EnemyBase).GetField("currentState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(drive.Boss);
+        object pattern = drive.State;
         FieldInfo canAttack = pattern.GetType().GetField("canAttack", BindingFlags.Instance | BindingFlags.NonPublic);
         bool ready = false;
         float since = 0f;
