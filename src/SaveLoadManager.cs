@@ -1,5 +1,7 @@
 using UnityEngine;
+using System;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine.VR;
 
@@ -23,7 +25,7 @@ public static class SaveLoadManager
     {
         if (File.Exists(Application.persistentDataPath + "TTSystemSav.boi"))
         {
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new SaveDataBinder() };
             FileStream stream = new FileStream(Application.persistentDataPath + "TTSystemSav.boi", FileMode.Open);
 
             TowertaleSystemData data = formatter.Deserialize(stream) as TowertaleSystemData;
@@ -57,7 +59,7 @@ public static class SaveLoadManager
     {
         if (File.Exists(Application.persistentDataPath + "TTHscoresSav.boi"))
         {
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new SaveDataBinder() };
             FileStream stream = new FileStream(Application.persistentDataPath + "TTHscoresSav.boi", FileMode.Open);
 
             TowertaleScoreData data = formatter.Deserialize(stream) as TowertaleScoreData;
@@ -91,7 +93,7 @@ public static class SaveLoadManager
 	{
 		if (File.Exists(Application.persistentDataPath + "TTSav" + gameManager.currentSaveSlot + ".boi"))
 		{
-			BinaryFormatter formatter = new BinaryFormatter();
+			BinaryFormatter formatter = new BinaryFormatter { Binder = new SaveDataBinder() };
 			FileStream stream = new FileStream(Application.persistentDataPath + "TTSav" + gameManager.currentSaveSlot + ".boi", FileMode.Open);
 
 			GameData data = formatter.Deserialize(stream) as GameData;
@@ -112,7 +114,7 @@ public static class SaveLoadManager
 	{
 		if (File.Exists(Application.persistentDataPath + "TTSav" + saveSlot + ".boi"))
 		{
-			BinaryFormatter formatter = new BinaryFormatter();
+			BinaryFormatter formatter = new BinaryFormatter { Binder = new SaveDataBinder() };
 			FileStream stream = new FileStream(Application.persistentDataPath + "TTSav" + saveSlot + ".boi", FileMode.Open);
 
 			GameData data = formatter.Deserialize(stream) as GameData;
@@ -150,5 +152,27 @@ public static class SaveLoadManager
 #if UNITY_EDITOR
 		UnityEditor.AssetDatabase.ImportAsset( "Assets", UnityEditor.ImportAssetOptions.ForceUpdate);
 #endif
+	}
+
+	/// <summary>
+	/// Lets a save file name only the types that the game writes into its save files, so a file
+	/// from elsewhere cannot have other objects built while it is read.
+	/// </summary>
+	private sealed class SaveDataBinder : SerializationBinder
+	{
+		private static readonly Type[] saveTypes = { typeof(TowertaleSystemData), typeof(TowertaleScoreData), typeof(GameData),
+			typeof(CharacterData), typeof(LevelData), typeof(GameDataManager.DIFFICULTY), typeof(GameDataManager.BOSSES) };
+
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			foreach (Type type in saveTypes)
+			{
+				if (type.FullName == typeName)
+				{
+					return type;
+				}
+			}
+			throw new SerializationException("Save files do not hold " + typeName);
+		}
 	}
 }
