@@ -63,14 +63,14 @@ public class VictoryScreenManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Fight time accrues only after Initialize and only while the enemy reports battleStart. It
-    /// uses scaled deltaTime, so paused time is not counted.
+    /// Fight time accrues only after Initialize and only while the enemy reports battleStart, until
+    /// the victory screen opens. It uses scaled deltaTime, so paused time is not counted.
     /// </summary>
     private void Update()
     {
         if (isInitialized)
         {
-            if (enemyBase.battleStart)
+            if (enemyBase.battleStart && !victoryScreenOpen)
             {
                 battleTimeElapsed += Time.deltaTime;
             }
@@ -847,33 +847,34 @@ public class VictoryScreenManager : MonoBehaviour
         int mins = 0;
         int secs = 0;
 
-        // The time multiplier is taken here, before the readout below strips hours and minutes
-        // from battleTimeElapsed. It is 500 / seconds, clamped to the range 1–2. 250 s gives 2,
-        // 400 s gives 1.25, and 1000 s gives 0.5, which clamps to 1. A zero time divides to
-        // infinity and clamps to 2.
+        // The readout below strips hours and minutes from a copy, so battleTimeElapsed keeps the
+        // whole fight for GetTimeMultiplier. The time multiplier is 500 / seconds, clamped to the
+        // range 1–2. 250 s gives 2, 400 s gives 1.25, and 1000 s gives 0.5, which clamps to 1. A
+        // zero time divides to infinity and clamps to 2.
         float timeMultiplier = Mathf.Clamp(500f / battleTimeElapsed, 1, 2);
+        float timeLeft = battleTimeElapsed;
 
         // The checks are strict, so exactly 3600 s is shown as 60 minutes and exactly 60 s as 60
         // seconds.
-        if (battleTimeElapsed > 3600)
+        if (timeLeft > 3600)
         {
-            int hourcount = (int)(battleTimeElapsed / 3600);
+            int hourcount = (int)(timeLeft / 3600);
 
             hours = hourcount;
 
-            battleTimeElapsed = battleTimeElapsed - (hourcount * 3600);
+            timeLeft = timeLeft - (hourcount * 3600);
         }
 
-        if (battleTimeElapsed > 60)
+        if (timeLeft > 60)
         {
-            int mincount = (int)(battleTimeElapsed / 60);
+            int mincount = (int)(timeLeft / 60);
 
             mins = mincount;
 
-            battleTimeElapsed = battleTimeElapsed - (mincount * 60);
+            timeLeft = timeLeft - (mincount * 60);
         }
 
-        secs = (int)battleTimeElapsed;
+        secs = (int)timeLeft;
 
         // No zero padding is applied: 3725 s displays as "1:2:5".
         totalTimeText.text = hours + ":" + mins + ":" + secs;
@@ -1375,9 +1376,8 @@ public class VictoryScreenManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Uses the same formula as the count-up: 500 / battleTimeElapsed, clamped to 1–2. The result
-    /// depends on what battleTimeElapsed holds when this is called. After CorUpdateVictoryScreen
-    /// has run, that is only the seconds left over from the time readout.
+    /// Uses the same formula as the count-up: 500 / battleTimeElapsed, clamped to 1–2. The fight
+    /// clock stops when the victory screen opens, so this gives the multiplier the screen showed.
     /// </summary>
     public float GetTimeMultiplier()
     {

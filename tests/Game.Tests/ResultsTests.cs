@@ -102,6 +102,31 @@ public class ResultsTests : World
         Assert.Empty(Engine.Errors);
     }
 
+    /// <summary>
+    /// A fight of over 5 minutes has a time multiplier of 500 / its seconds: the arcade score kept for the level is
+    /// the total the victory screen showed, however long the screen stays open.
+    /// </summary>
+    [Fact]
+    public void ALongArcadeFightKeepsTheTotalTheVictoryScreenShowed()
+    {
+        BattleSetup.Enter(0, mode: GameDataManager.GAMEMODES.ARCADE);
+        Assert.True(RunUntil(() => !BattleSetup.Boss.isOnHold, 30f));
+        BattleSetup.Boss.isOnHold = true;
+        Engine.Run(300f);
+        BattleSetup.Boss.isOnHold = false;
+        BattleSetup.Win();
+        var victory = VictoryScreenManager.instance;
+        Assert.True(RunUntil(() => victory.victoryConfirmUI.activeSelf, 20f));
+        Assert.Matches(@"^0:5:\d+$", victory.totalTimeText.text);
+        int shown = int.Parse(victory.totalScoreText.text.Replace(",", ""));
+        Assert.InRange(shown, 3600, 4000);
+
+        Engine.Run(10f);
+        Press(KeyCode.Return);
+        Assert.Equal(shown, GameDataManager.instance.GetArcadeScore(0));
+        Assert.Empty(Engine.Errors);
+    }
+
     [Fact]
     public void BossRushRunChainsShuffledBossesUntilADefeat()
     {
