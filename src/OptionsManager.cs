@@ -652,10 +652,16 @@ public class OptionsManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Labels come from GameDataManager, not from the local fields, so changes that were not
-    /// applied are dropped from view when the menu reopens.
+    /// The local fields and labels are reset from GameDataManager, so changes that were not
+    /// applied are dropped when the menu reopens.
     /// </summary>
     public void RefreshVideoMenu() {
+        isFullScreen = GameDataManager.instance.isFullscreen;
+        tempResolutionIndex = resolutionIndex;
+        is60FPS = GameDataManager.instance.is60FPS;
+        isPostprocessingEnabled = GameDataManager.instance.postProcessingEnabled;
+        isVsyncEnabled = GameDataManager.instance.vsyncEnabled;
+
         if (GameDataManager.instance.isFullscreen) {
             fullscreenValue.text = "Enabled";
         } else {

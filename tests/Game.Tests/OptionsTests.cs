@@ -208,6 +208,27 @@ public class OptionsTests : World
     }
 
     [Fact]
+    public void VideoChangesLeftUnappliedAreDroppedWhenTheMenuReopens()
+    {
+        OpenOptionsFromTitle();
+        Choose("Video");
+        int width = Screen.width, frameRate = Application.targetFrameRate;
+        string frameRateLabel = OptionsManager.instance.framerateValue.text;
+        MoveTo("Resolution");
+        Press(KeyCode.LeftArrow);
+        MoveTo("Framerate");
+        Press(KeyCode.RightArrow);
+        Choose("Back");
+
+        Choose("Video");
+        Assert.Equal(frameRateLabel, OptionsManager.instance.framerateValue.text);
+        Choose("Apply");
+        Assert.Equal(width, Screen.width);
+        Assert.Equal(frameRate, Application.targetFrameRate);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void EscapeCancelsARebindAndResetRestoresTheDefaults()
     {
         OpenOptionsFromTitle();
