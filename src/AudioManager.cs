@@ -200,10 +200,13 @@ public class AudioManager : MonoBehaviour {
     }
 
     public void PlayMusic(int musicIndex) {
-        // Calling this with the track that is already playing does nothing, so the fade and
-        // playback position are not reset.
+        // Calling this with the track that is already playing keeps its playback position and
+        // only turns a running fade-out back into a fade-in.
         if(musicSource.clip == musicClips[musicIndex] 
             && musicSource.isPlaying) {
+            if (fadeOutMusic) {
+                FadeInMusic();
+            }
             return;
         }
 
@@ -260,7 +263,8 @@ public class AudioManager : MonoBehaviour {
 
     public void PlayFadeInMusic(int musicIndex) {
         // The volume is zeroed before PlayMusic so that its fade-in starts from silence. If the
-        // same track is already playing, PlayMusic returns early and the music stays muted.
+        // same track is already playing and not fading out, PlayMusic returns early and the music
+        // stays muted.
         musicSource.volume = 0;
         musicSource.loop = true;
         PlayMusic(musicIndex);

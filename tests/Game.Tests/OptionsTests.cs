@@ -160,6 +160,23 @@ public class OptionsTests : World
     }
 
     [Fact]
+    public void TheTitleMusicAskedForDuringItsFadeOutPlaysOn()
+    {
+        BootToTitle();
+        AudioManager audio = AudioManager.instance;
+        audio.FadeoutMusic();
+        Engine.Run(0.5f);
+        float time = audio.musicSource.time;
+        audio.PlayMusic(22);
+
+        Engine.Run(3f);
+        Assert.True(audio.musicSource.isPlaying);
+        Assert.Equal(audio.musicVolume, audio.musicSource.volume, 1);
+        Assert.True(audio.musicSource.time > time);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void TheTipsKeyShowsTheHerosBindingsAndPauses()
     {
         ToBattle();
