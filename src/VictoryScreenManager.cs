@@ -848,10 +848,10 @@ public class VictoryScreenManager : MonoBehaviour
         int secs = 0;
 
         // The readout below strips hours and minutes from a copy, so battleTimeElapsed keeps the
-        // whole fight for GetTimeMultiplier. The time multiplier is 500 / seconds, clamped to the
-        // range 1–2. 250 s gives 2, 400 s gives 1.25, and 1000 s gives 0.5, which clamps to 1. A
-        // zero time divides to infinity and clamps to 2.
-        float timeMultiplier = Mathf.Clamp(500f / battleTimeElapsed, 1, 2);
+        // whole fight, and the confirm's GetTimeMultiplier gives this same value. The time
+        // multiplier is 500 / seconds, clamped to the range 1–2. 250 s gives 2, 400 s gives 1.25,
+        // and 1000 s gives 0.5, which clamps to 1. A zero time divides to infinity and clamps to 2.
+        float timeMultiplier = GetTimeMultiplier();
         float timeLeft = battleTimeElapsed;
 
         // The checks are strict, so exactly 3600 s is shown as 60 minutes and exactly 60 s as 60
@@ -1376,8 +1376,8 @@ public class VictoryScreenManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Uses the same formula as the count-up: 500 / battleTimeElapsed, clamped to 1–2. The fight
-    /// clock stops when the victory screen opens, so this gives the multiplier the screen showed.
+    /// 500 / battleTimeElapsed, clamped to 1–2, for the count-up and the arcade confirm. The fight
+    /// clock stops when the victory screen opens, so both get the multiplier the screen showed.
     /// </summary>
     public float GetTimeMultiplier()
     {
